@@ -1,0 +1,159 @@
+using UnityEngine;
+
+public class FinalWaveOsf : Osf
+{
+	enum State
+	{
+		INITIAL = 0,
+		FADE_IN,
+		SHOWING,
+		FADE_OUT,
+		DONE
+	}
+
+	private State m_state;
+	private float m_timer;
+	
+	/// <summary>
+	/// Indexed by (int)State for the fades, but the end-of-state checks all read index 2 (SHOWING,
+	/// 1.0s).
+	/// </summary>
+	private static readonly float[] STATE_DURATION = new float[]
+	{
+		0.0f,
+		0.5f,
+		1.0f,
+		0.5f,
+		0.0f
+	};
+	
+	// Labels
+	private UILabel m_labelFront;
+	private UILabel m_labelBack;
+	
+	public void Awake()
+	{
+		m_labelFront = UnityEx.FindChild( transform, "FrontLabel", false ).GetComponent< UILabel >();
+		m_labelBack = UnityEx.FindChild( transform, "BackLabel", false ).GetComponent< UILabel >();
+		SetState( State.INITIAL );
+	}
+	
+	public void Start()
+	{
+	}
+	
+	// Called when game object is activated
+	public void OnEnable()
+	{
+	}
+	
+	// Called when game object is deactivated
+	public void OnDisable()
+	{
+	}
+	
+	public void Update()
+	{
+		m_timer += Time.deltaTime;
+		switch( m_state )
+		{
+		case State.INITIAL:
+			{
+				// Chillin
+			}
+			break;
+			
+		case State.FADE_IN:
+			{
+				m_labelFront.alpha = Easing.Apply( 0.0f, 1.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
+				m_labelBack.alpha = Easing.Apply( 0.0f, 1.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
+				// Because index 2 is checked, FADE_IN lasts 1.0s even though alpha reaches 1 at
+				// 0.5s.
+				if( m_timer >= STATE_DURATION[ 2 ] )
+				{
+					SetState( State.SHOWING );
+				}
+			}
+			break;
+			
+		case State.SHOWING:
+			{
+				if( m_timer >= STATE_DURATION[ 2 ] )
+				{
+					SetState( State.FADE_OUT );
+				}
+			}
+			break;
+			
+		case State.FADE_OUT:
+			{
+				m_labelFront.alpha = Easing.Apply( 1.0f, 0.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
+				m_labelBack.alpha = Easing.Apply( 1.0f, 0.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
+				// The fade reaches 0 at 0.5s, but Hide runs only at 1.0s, so the labels stay clear
+				// for the remaining half second.
+				if( m_timer >= STATE_DURATION[ 2 ] )
+				{
+					Hide();
+				}
+			}
+			break;
+			
+		case State.DONE:
+			{
+				// Noop
+			}
+			break;
+		}
+	}
+	
+	private void SetState( State state )
+	{
+		m_timer = 0.0f;
+		m_state = state;
+		switch( m_state )
+		{
+		case State.INITIAL:
+			{
+				m_labelBack.alpha = 0.0f;
+				m_labelFront.alpha = 0.0f;
+			}
+			break;
+			
+		case State.FADE_IN:
+			{
+			}
+			break;
+			
+		case State.SHOWING:
+			{
+			}
+			break;
+			
+		case State.FADE_OUT:
+			{
+			}
+			break;
+			
+		case State.DONE:
+			{
+			}
+			break;
+		}
+	}
+	
+	/// <summary>
+	/// FADE_IN does not zero the alphas; they start from whatever they were at, which is 0 after
+	/// Awake or after a finished fade-out.
+	/// </summary>
+	public override void Show()
+	{
+		base.Show();
+		SetState( State.FADE_IN );
+	}
+	
+	public override void Hide()
+	{
+		base.Hide();
+		SetState( State.DONE );
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// iOS achievements manager, inherits basic functionallity from main achievement manager
+/// </summary>
+public class IOSAchievementsManager : BaseAchievementsManager
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StoreManagerIOS : StoreManagerBase
+{
+    public StoreManagerIOS()
+        : base()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StoreManagerWin8 : StoreManagerBase
+{
+    public StoreManagerWin8()
+        : base()
+    {
+    }
+}

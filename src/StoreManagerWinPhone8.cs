@@ -1,0 +1,7 @@
+public class StoreManagerWinPhone8 : StoreManagerBase
+{
+    public StoreManagerWinPhone8()
+        : base()
+    {
+    }
+}

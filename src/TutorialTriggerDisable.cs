@@ -1,0 +1,55 @@
+using UnityEngine;
+
+/// <summary>
+/// Fires when tutorials are disabled.
+/// </summary>
+public class TutorialTriggerDisable : TutorialTriggerBase
+{
+	public TutorialTriggerDisable()
+	{
+	}
+	
+	public override void Awake() 
+	{
+		base.Awake();
+	}
+	
+	public override void Start() 
+	{
+		base.Start();
+	}
+	
+	//====================== Custom =================================
+	
+	
+	public override void OnEnable()
+	{
+		base.OnEnable();
+		EventManager.OnDisableTutorials += OnDisableTutorials;
+	}
+	
+	public override void OnDisable()
+	{
+		base.OnDisable();
+		EventManager.OnDisableTutorials -= OnDisableTutorials;
+	}
+	
+	/// <summary>
+	/// With no delay this path never sets DONE, so the trigger stays ACTIVE.
+	/// </summary>
+	private void OnDisableTutorials()
+	{
+		if (m_state == State.ACTIVE)
+		{
+			if (m_delay > 0)
+			{
+				m_timer = 0;
+				m_state = State.DELAY;
+			} 
+			else 
+			{
+				RaiseEvent();
+			}
+		}
+	}
+}
