@@ -25,7 +25,7 @@ public class FingerGestures
 
     public static GlobalTouchFilterDelegate GlobalTouchFilter { get; set; }
 
-    static readonly Dictionary<int, Finger> s_fingers = new Dictionary<int, Finger>();
+    static Dictionary<int, Finger> s_fingers = new Dictionary<int, Finger>();
 
     public class Finger
     {

@@ -110,8 +110,8 @@ namespace UnityEngine
     /// <summary>Keys come from the host; a key is down for the frame after it was pressed.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_next = new HashSet<KeyCode>();
+        static HashSet<KeyCode> s_down = new HashSet<KeyCode>();
+        static HashSet<KeyCode> s_next = new HashSet<KeyCode>();
 
         public static void PressKey(KeyCode key) { s_next.Add(key); }
 
@@ -187,7 +187,7 @@ namespace UnityEngine
     /// <summary>Assets under Resources/: .prefab (plain scene format), .xml/.txt (TextAsset), .png (Texture2D), .wav (AudioClip).</summary>
     public static class Resources
     {
-        static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
+        static Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
         public static Object Load(string path)
         {

@@ -14,15 +14,15 @@ namespace UnityEngine
         /// <summary>One frame of the host: 1/30 s.</summary>
         public const float FrameTime = 1f / 30f;
 
-        static readonly List<GameObject> s_objects = new List<GameObject>();
-        static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
-        static readonly List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
-        static readonly List<Object> s_destroyQueue = new List<Object>();
-        static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
+        static List<GameObject> s_objects = new List<GameObject>();
+        static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+        static List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
+        static List<Object> s_destroyQueue = new List<Object>();
+        static List<Coroutine> s_coroutines = new List<Coroutine>();
         static List<Action> s_posted = new List<Action>();
-        static readonly List<KeyValuePair<string, AsyncOperation>> s_loads = new List<KeyValuePair<string, AsyncOperation>>();
-        static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
-        static readonly Dictionary<string, Type> s_componentTypes = new Dictionary<string, Type>();
+        static List<KeyValuePair<string, AsyncOperation>> s_loads = new List<KeyValuePair<string, AsyncOperation>>();
+        static Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+        static Dictionary<string, Type> s_componentTypes = new Dictionary<string, Type>();
         static string s_root;
 
         public static int frameCount { get; private set; }

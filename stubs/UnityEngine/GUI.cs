@@ -24,8 +24,8 @@ namespace UnityEngine
     {
         static List<string> s_frame = new List<string>();
         static List<string> s_last = new List<string>();
-        static readonly List<string> s_pressNext = new List<string>();
-        static readonly List<string> s_pressNow = new List<string>();
+        static List<string> s_pressNext = new List<string>();
+        static List<string> s_pressNow = new List<string>();
         static string s_typeNext;
         static string s_typeNow;
 
