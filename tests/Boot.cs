@@ -22,7 +22,7 @@ public sealed class Game : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         Environment.SetEnvironmentVariable("UNITY_RANDOM_SEED", "1");
         ResetStatics(typeof(Engine).Assembly);
-        ResetStatics(typeof(GameManager).Assembly);
+        ResetStatics(Assembly.Load("Game"));
         Console.SetOut(m_log);
         session = new Session(scene, m_log);
     }
