@@ -31,8 +31,14 @@ public class Session
         Engine.Step();
     }
 
+    /// <summary>Frames for that long; while the application is paused no frame runs and real time passes.</summary>
     public void Wait(float seconds)
     {
+        if (Engine.paused)
+        {
+            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(seconds));
+            return;
+        }
         int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / Engine.FrameTime));
         for (int i = 0; i < frames && !Engine.quitRequested; i++)
         {
