@@ -10,9 +10,9 @@ public class Program
 {
     public static int Main(string[] args)
     {
-        Session session = new Session(args.Length > 0 ? args[0] : "Splash", Console.Out);
+        Session session = new Session(args.Length > 0 ? args[0] : "Splash", System.Console.Out);
         string line;
-        while (!Engine.quitRequested && (line = Console.In.ReadLine()) != null)
+        while (!Engine.quitRequested && (line = System.Console.In.ReadLine()) != null)
             session.Command(line);
         session.Command("quit");
         return 0;

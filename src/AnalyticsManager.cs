@@ -628,6 +628,7 @@ public class AnalyticsManager : MonoBehaviour
     void OnLeftStoreFirstBattles(int goldSpent = 0, int crystalsSpent = 0)
     {
     }
+    void OnLeftStoreFirstBattles() { OnLeftStoreFirstBattles(0, 0); }
 
 
     void LogArmoryEnterWithBattleNumber(int battle, string source = "")

@@ -109,6 +109,7 @@ public class BattleManager : MonoBehaviour
     public enum BattleState
     {
         IDLE,
+        READY = IDLE,
         IDLE_BEFORE_START,
         IDLE_BEFORE_END_WIN,
         IDLE_BEFORE_END_LOSE,

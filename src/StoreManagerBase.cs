@@ -20,6 +20,7 @@ public class StoreManagerBase : MonoBehaviour
     public enum State
     {
         NOT_READY = 0,            // Store not ready to take payments
+        IDLE_NO_CONNECTION = NOT_READY,
         READY,                  // Store ready to take payments
         REFRESHING,             // Fetching Products Information
         PURCHASING,             // Purchase of a product in progress

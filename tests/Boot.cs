@@ -14,7 +14,7 @@ public sealed class Game : IDisposable
     public readonly Session session;
     public readonly string dataPath;
     readonly StringWriter m_log = new StringWriter();
-    readonly TextWriter m_console = Console.Out;
+    readonly TextWriter m_console = System.Console.Out;
 
     Game(string scene, string dataPath)
     {
@@ -23,7 +23,7 @@ public sealed class Game : IDisposable
         Environment.SetEnvironmentVariable("UNITY_RANDOM_SEED", "1");
         ResetStatics(typeof(Engine).Assembly);
         ResetStatics(Assembly.Load("Game"));
-        Console.SetOut(m_log);
+        System.Console.SetOut(m_log);
         session = new Session(scene, m_log);
     }
 
@@ -62,7 +62,7 @@ public sealed class Game : IDisposable
     {
         if (!Engine.quitRequested)
             Engine.Quit();
-        Console.SetOut(m_console);
+        System.Console.SetOut(m_console);
     }
 
     /// <summary>Every static field back to its first value: zeroed, then the static constructors run again.</summary>

@@ -273,6 +273,30 @@ namespace UnityEngine
             return rects;
         }
 
+        /// <summary>The PNG signature and IHDR chunk with the size, all FromPng reads; no pixels are kept.</summary>
+        public byte[] EncodeToPNG()
+        {
+            byte[] png = new byte[33];
+            new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82 }.CopyTo(png, 0);
+            for (int i = 0; i < 4; i++)
+            {
+                png[16 + i] = (byte)(width >> (24 - 8 * i));
+                png[20 + i] = (byte)(height >> (24 - 8 * i));
+            }
+            png[24] = 8;
+            png[25] = 6;
+            return png;
+        }
+
+        /// <summary>Takes the size from the PNG header.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            Texture2D read = FromPng(data);
+            width = read.width;
+            height = read.height;
+            return true;
+        }
+
         /// <summary>The size from the PNG header; the pixels are not needed.</summary>
         internal static Texture2D FromPng(byte[] png)
         {
@@ -378,6 +402,12 @@ namespace UnityEngine
             m_until = clip == null ? 0f : (loop ? float.PositiveInfinity : Time.realtimeSinceStartup + clip.length);
         }
 
+        public void PlayDelayed(float delay)
+        {
+            m_pausedLeft = -1f;
+            m_until = clip == null ? 0f : (loop ? float.PositiveInfinity : Time.realtimeSinceStartup + delay + clip.length);
+        }
+
         public void Stop()
         {
             m_until = 0f;
@@ -398,5 +428,7 @@ namespace UnityEngine
         }
 
         public void PlayOneShot(AudioClip oneShot) { }
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 }

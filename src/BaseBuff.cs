@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of the buffs the elemental powers put on enemies.
+/// </summary>
+public abstract class BaseBuff : ICPBuff
+{
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// What a price is paid in.
+/// </summary>
+public enum CurrencyType
+{
+	GOLD,
+	CRYSTALS,
+	REAL_MONEY,
+	FREE
+}
