@@ -27,6 +27,7 @@ public class Session
     public Session(string firstScene, TextWriter output)
     {
         m_out = output;
+        System.Reflection.Assembly.Load("Game"); // the game's scripts, as Unity loads them before the first scene
         Engine.LoadScene(firstScene);
         Engine.Step();
     }

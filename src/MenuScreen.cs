@@ -11,6 +11,9 @@ public class MenuScreen : MonoBehaviour
 
 	public virtual void Awake()
 	{
+		m_menuManager = MenuManager.instance != null ? MenuManager.instance : FindObjectOfType(typeof(MenuManager)) as MenuManager;
+		m_panel = GetComponent<UIPanel>();
+		AttachButtons();
 	}
 
 	public virtual void Start()
@@ -34,10 +37,14 @@ public class MenuScreen : MonoBehaviour
 	/// </summary>
 	public virtual void Show(string param = null)
 	{
+		gameObject.SetActive(true);
+		EventManager.RaiseOnUIMenuShown(this);
 	}
 
 	public virtual void Hide()
 	{
+		EventManager.RaiseOnUIMenuHidden(this);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -45,13 +52,39 @@ public class MenuScreen : MonoBehaviour
 	/// </summary>
 	public virtual void OnClick(GameObject button)
 	{
+		EventManager.RaiseOnUIMenuButton(this, button.name);
 	}
 
 	/// <summary>
-	/// Makes every button under the screen, those added since included, report its clicks to
-	/// OnClick.
+	/// Makes every button (an object with a collider) under the screen, those added since included,
+	/// report its clicks to OnClick, and its presses and releases to OnPress and OnRelease.
 	/// </summary>
 	public void AttachButtons()
 	{
+		foreach (Collider button in GetComponentsInChildren<Collider>(true))
+		{
+			Attach(button.gameObject, UIButtonMessage.Trigger.OnClick, "OnClick");
+			Attach(button.gameObject, UIButtonMessage.Trigger.OnPress, "OnPress");
+			Attach(button.gameObject, UIButtonMessage.Trigger.OnRelease, "OnRelease");
+		}
+	}
+
+	private void Attach(GameObject button, UIButtonMessage.Trigger trigger, string functionName)
+	{
+		UIButtonMessage message = null;
+		foreach (UIButtonMessage existing in button.GetComponents<UIButtonMessage>())
+		{
+			if (existing.trigger == trigger)
+			{
+				message = existing;
+			}
+		}
+		if (message == null)
+		{
+			message = button.AddComponent<UIButtonMessage>();
+			message.trigger = trigger;
+		}
+		message.target = gameObject;
+		message.functionName = functionName;
 	}
 }

@@ -14,6 +14,11 @@ public class SimpleDBManager : MonoBehaviour
 
 	public static SimpleDBManager instance;
 
+	private void Awake()
+	{
+		instance = this;
+	}
+
 	public void Connect(Intent intent)
 	{
 	}

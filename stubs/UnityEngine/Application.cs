@@ -166,9 +166,17 @@ namespace UnityEngine
         public static void LogWarning(object message) { Write("Warning: " + message, "", LogType.Warning); }
         public static void LogError(object message) { Write("Error: " + message, Environment.StackTrace, LogType.Error); }
 
+        /// <summary>The stack stops where the engine called into the game, as Unity's does.</summary>
         public static void LogException(Exception exception)
         {
-            Write(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace, exception.StackTrace ?? "", LogType.Exception);
+            StringBuilder stack = new StringBuilder();
+            foreach (string line in (exception.StackTrace ?? "").Split('\n'))
+            {
+                if (line.TrimStart().StartsWith("at System.Reflection."))
+                    break;
+                stack.Append(line.TrimEnd()).Append('\n');
+            }
+            Write(exception.GetType().Name + ": " + exception.Message + "\n" + stack.ToString().TrimEnd(), stack.ToString(), LogType.Exception);
         }
     }
 
