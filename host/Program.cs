@@ -14,7 +14,8 @@ public class Program
         string line;
         while (!Engine.quitRequested && (line = System.Console.In.ReadLine()) != null)
             session.Command(line);
-        session.Command("quit");
+        if (!Engine.quitRequested)
+            session.Command("quit");
         return 0;
     }
 }
@@ -58,7 +59,10 @@ public class Session
         m_out.WriteLine("> " + line.Trim());
         try
         {
+            bool running = !Engine.quitRequested;
             Run(verb, rest);
+            if (running && Engine.quitRequested)
+                m_out.WriteLine("(the application has quit)");
         }
         catch (FormatException)
         {
@@ -165,7 +169,7 @@ public class Session
         }
     }
 
-    /// <summary>The visible UI: NGUI's screens with their labels, sprites and buttons, what OnGUI drew, and an open alert.</summary>
+    /// <summary>The visible UI: NGUI's screens with their labels, sprites and buttons, what OnGUI drew, the sounds playing and an open alert.</summary>
     public string Screen()
     {
         System.Text.StringBuilder text = new System.Text.StringBuilder();
@@ -176,6 +180,9 @@ public class Session
             foreach (string item in GUI.lastFrame)
                 text.AppendLine("  " + item);
         }
+        foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+            if (source.isPlaying)
+                text.AppendLine("Playing: " + source.clip.name + (source.loop ? " (loop)" : "") + " on " + source.name);
         if (EtceteraAndroid.PendingAlert != null)
             text.AppendLine("Alert: " + EtceteraAndroid.PendingAlert);
         return text.ToString();

@@ -112,12 +112,11 @@ public class GameManager : MonoBehaviour {
 
     public void EndSession() {
         PlayerData.m_currentSession++;
-        // Running mean of session length: old mean times previous count, plus this session,
-        // divided by the new count. The result is then divided by 60, so m_sessionTime in seconds
-        // becomes minutes, but the stored mean is divided again each call. Example: mean 2, count
-        // becoming 3, session 120 s gives (2*2+120)/3/60 ≈ 0.69.
+        // Running mean of session length in minutes: old mean times previous count, plus this
+        // session (m_sessionTime is in seconds), divided by the new count. Example: mean 2, count
+        // becoming 3, session 120 s gives (2*2+2)/3 = 2.
         PlayerData.m_averageSessionDuration = (PlayerData.m_averageSessionDuration
-                                               * (PlayerData.m_currentSession - 1) + m_sessionTime) / PlayerData.m_currentSession / 60f;
+                                               * (PlayerData.m_currentSession - 1) + m_sessionTime / 60f) / PlayerData.m_currentSession;
         m_sessionTime = 0;
         PlayerData.Save();
     }

@@ -2,9 +2,12 @@ using UnityEngine;
 
 public class ScreenCredits : MenuScreen
 {
+	private string m_param;
+
 	public override void Show(string param = null)
 	{
 		base.Show(param);
+		m_param = param;
 	}
 
 	void Update()
@@ -13,9 +16,9 @@ public class ScreenCredits : MenuScreen
 
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
-			// Escape and ButtonBack both return to the pause state, so the device back key matches
-			// the on-screen button.
-			m_menuManager.Back(Constants.gamePauseState, false);
+			// Escape and ButtonBack both return with the state Options passed in (the pause state
+			// when opened from pause), so the device back key matches the on-screen button.
+			m_menuManager.Back(m_param, false);
 		}
 	}
 
@@ -25,7 +28,7 @@ public class ScreenCredits : MenuScreen
 		
 		if (button.name == "ButtonBack")
 		{
-			m_menuManager.Back(Constants.gamePauseState, false);
+			m_menuManager.Back(m_param, false);
 		}
 	}
 }

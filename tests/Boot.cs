@@ -1,9 +1,11 @@
-// Boots the game the way the host does, in this process: fresh static state in the game and the
-// stand-ins, a data folder of the test's own, then the first scene and frames driven by host commands.
+// Boots the game the way the host does, in this process: a data folder of the test's own, then the
+// first scene and frames driven by host commands. Each test runs its body through Isolated.Run, which
+// loads the game, the stand-ins and the host afresh, so every test starts from fresh static state.
 using System;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -21,21 +23,23 @@ public sealed class Game : IDisposable
         this.dataPath = dataPath;
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         Environment.SetEnvironmentVariable("UNITY_RANDOM_SEED", "1");
-        ResetStatics(typeof(Engine).Assembly);
-        ResetStatics(Assembly.Load("Game"));
         System.Console.SetOut(m_log);
         session = new Session(scene, m_log);
     }
 
-    /// <summary>A new game on an empty data folder (or on the given one, to restart over its saves).</summary>
+    /// <summary>A new empty data folder.</summary>
+    public static string NewDataPath()
+    {
+        string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataPath);
+        return dataPath;
+    }
+
+    /// <summary>A new game on an empty data folder, or on the given one (a restart over its saves, in
+    /// a test body of its own).</summary>
     public static Game Start(string dataPath = null, string scene = "Splash")
     {
-        if (dataPath == null)
-        {
-            dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dataPath);
-        }
-        return new Game(scene, dataPath);
+        return new Game(scene, dataPath ?? NewDataPath());
     }
 
     /// <summary>Starts and waits until the main menu is shown.</summary>
@@ -64,21 +68,47 @@ public sealed class Game : IDisposable
             Engine.Quit();
         System.Console.SetOut(m_console);
     }
+}
 
-    /// <summary>Every static field back to its first value: zeroed, then the static constructors run again.</summary>
-    static void ResetStatics(Assembly assembly)
+/// <summary>Runs a test body in its own load context: the game, the stand-ins, the host and this test
+/// assembly are loaded anew for it, and unloaded after.</summary>
+public static class Isolated
+{
+    public static void Run(Action body) { Invoke(body, new object[0]); }
+
+    public static void Run<T>(Action<T> body, T argument) { Invoke(body, new object[] { argument }); }
+
+    static void Invoke(Delegate body, object[] arguments)
     {
-        const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        foreach (Type type in assembly.GetTypes())
+        Context context = new Context();
+        try
         {
-            if (type.IsGenericTypeDefinition || type.IsDefined(typeof(CompilerGeneratedAttribute), false))
-                continue;
-            foreach (FieldInfo field in type.GetFields(flags))
-                if (!field.IsLiteral && !field.IsInitOnly)
-                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            Assembly tests = context.LoadFromAssemblyPath(typeof(Isolated).Assembly.Location);
+            MethodBase method = tests.ManifestModule.ResolveMethod(body.Method.MetadataToken);
+            object target = method.IsStatic ? null : Activator.CreateInstance(method.DeclaringType, true);
+            method.Invoke(target, arguments);
         }
-        foreach (Type type in assembly.GetTypes())
-            if (!type.IsGenericTypeDefinition && !type.IsDefined(typeof(CompilerGeneratedAttribute), false) && type.TypeInitializer != null)
-                type.TypeInitializer.Invoke(null, null);
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+        finally
+        {
+            context.Unload();
+        }
+    }
+
+    sealed class Context : AssemblyLoadContext
+    {
+        static readonly string[] s_fresh = { "Game", "Stubs", "Host", "Tests" };
+
+        public Context() : base(true) { }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            if (Array.IndexOf(s_fresh, name.Name) < 0)
+                return null;
+            return LoadFromAssemblyPath(Path.Combine(Path.GetDirectoryName(typeof(Isolated).Assembly.Location), name.Name + ".dll"));
+        }
     }
 }

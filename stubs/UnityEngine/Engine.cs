@@ -76,8 +76,9 @@ namespace UnityEngine
 
             AdvanceLoads();
             RunStarts();
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
-                if (mb.m_started && Runs(mb))
+            // what was running when the frame began: an object shown during this frame updates from the next
+            foreach (MonoBehaviour mb in s_behaviours.FindAll(b => b.m_started && Runs(b)))
+                if (Runs(mb))
                     Invoke(mb, "Update");
             RunStarts();
             AdvanceCoroutines();
@@ -252,7 +253,7 @@ namespace UnityEngine
             Type found;
             if (s_componentTypes.TryGetValue(name, out found))
                 return found;
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Assembly assembly in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Engine).Assembly).Assemblies)
             {
                 Type[] types;
                 try

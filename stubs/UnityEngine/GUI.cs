@@ -64,7 +64,7 @@ namespace UnityEngine
 
         public static void DrawTexture(Rect position, Texture image)
         {
-            s_frame.Add("texture: " + (image == null ? "null" : image.name));
+            s_frame.Add(string.Format("texture: {0} {1:F0}x{2:F0}", image == null ? "null" : image.name, position.width, position.height));
         }
 
         public static string TextField(Rect position, string text)
