@@ -22,9 +22,17 @@ public class GameEntity : MonoBehaviour
 
 	public virtual void SetActive()
 	{
+		m_is_alive = true;
+		gameObject.SetActive(true);
 	}
 
+	/// <summary>
+	/// Puts the entity away under the pool's parent until it is handed out again.
+	/// </summary>
 	public virtual void SetInactive()
 	{
+		m_is_alive = false;
+		gameObject.SetActive(false);
+		ResourcePool.AttachToPoolParent(this);
 	}
 }

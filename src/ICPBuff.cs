@@ -3,4 +3,15 @@
 /// </summary>
 public interface ICPBuff
 {
+	/// <summary>
+	/// Called by the enemy every frame while the buff lasts.
+	/// </summary>
+	void Update();
+
+	bool IsOver();
+
+	/// <summary>
+	/// Takes the buff's effect off the enemy.
+	/// </summary>
+	void Remove();
 }
