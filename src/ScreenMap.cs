@@ -81,7 +81,7 @@ public class ScreenMap : MenuScreen
 		
 		m_noLivesView = new NoLivesView(UnityEx.FindChild(transform, "NoLivesArea"));
 		
-		m_storeManager = FindObjectOfType(typeof(StoreManagerBase)) as StoreManagerBase;
+		m_storeManager = GameManager.instance.m_storeManager;
 	}
 	
 	public override void Show(string param = null)
