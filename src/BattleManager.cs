@@ -150,6 +150,7 @@ public class BattleManager : MonoBehaviour
 
         SetState( BattleState.IDLE_BEFORE_START );
 
+        EventManager.RaiseOnResetTutorialTriggers();
         EventManager.RaiseOnBattleStarted( this );
 
         m_reviveCounter = 0;

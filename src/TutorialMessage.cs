@@ -1,7 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A tutorial message of the battle screen, shown and hidden by tutorial triggers.
+/// A tutorial message of the battle screen, shown and hidden by tutorial triggers. Its show trigger
+/// (child "ShowTrigger") is armed with every active trigger at battle start; when it fires, the
+/// message shows its text in the battle screen's TutorialFrame and arms its hide trigger (child
+/// "HideTrigger", an object active only while the message is shown). A stop trigger, or the end of
+/// the battle, ends the message for the rest of the battle.
 /// </summary>
 public class TutorialMessage : MonoBehaviour
 {
@@ -12,10 +16,126 @@ public class TutorialMessage : MonoBehaviour
 	public float m_pauseTimeScale;
 
 	/// <summary>
-	/// Whether the message has an OK button (battle input is blocked until it is pressed).
+	/// Id of the message text in the Tutorial strings.
+	/// </summary>
+	public string m_textId;
+
+	public TutorialTriggerBase[] m_stopTriggers;
+
+	private TutorialTriggerBase m_showTrigger;
+	private TutorialTriggerBase m_hideTrigger;
+	private TutorialAnimationBase m_animation;
+
+	private GameObject m_frame;
+	private UILabel m_label;
+	private GameObject m_button;
+
+	private bool m_shown;
+
+	private void Awake()
+	{
+		m_showTrigger = UnityEx.FindChild(transform, "ShowTrigger", true).GetComponent<TutorialTriggerBase>();
+		m_hideTrigger = UnityEx.FindChild(transform, "HideTrigger", true).GetComponent<TutorialTriggerBase>();
+		m_animation = GetComponent<TutorialAnimationBase>();
+
+		Transform screen = GameManager.instance.m_menu.GetScreen("ScreenGame").transform;
+		m_frame = UnityEx.FindChild(screen, "TutorialFrame", true).gameObject;
+		m_label = UnityEx.FindChild(m_frame.transform, "TutorialMessageLabel", true).GetComponent<UILabel>();
+		m_button = UnityEx.FindChild(m_frame.transform, "TutorialButton", true).gameObject;
+
+		m_showTrigger.OnTriggerFired += OnShowTriggerFired;
+		m_hideTrigger.OnTriggerFired += OnHideTriggerFired;
+		foreach (TutorialTriggerBase trigger in m_stopTriggers)
+		{
+			trigger.OnTriggerFired += OnStopTriggerFired;
+		}
+	}
+
+	private void OnEnable()
+	{
+		EventManager.OnBattleOver += OnBattleOver;
+	}
+
+	private void OnDisable()
+	{
+		EventManager.OnBattleOver -= OnBattleOver;
+	}
+
+	/// <summary>
+	/// Whether the message has an OK button (battle input is blocked until it is pressed). The
+	/// button only closes the frame, so the messages that have it are those a closed frame hides.
 	/// </summary>
 	public bool HasButton()
 	{
-		return false;
+		return m_hideTrigger is TutorialTriggerFrameClosed;
+	}
+
+	private void Show()
+	{
+		// A trigger fires once for its message; the hide trigger is armed afresh each time.
+		m_showTrigger.Deactivate();
+		m_shown = true;
+
+		m_hideTrigger.gameObject.SetActive(true);
+		m_hideTrigger.Reset();
+		m_hideTrigger.Activate();
+
+		m_label.text = StringManager.Instance.GetString(m_textId);
+		m_button.SetActive(HasButton());
+		m_frame.SetActive(true);
+		if (m_animation != null)
+		{
+			m_animation.Show();
+		}
+
+		EventManager.RaiseOnTutorialMessageShown(this);
+	}
+
+	private void Hide()
+	{
+		m_shown = false;
+
+		m_hideTrigger.Deactivate();
+		m_hideTrigger.gameObject.SetActive(false);
+
+		m_frame.SetActive(false);
+		if (m_animation != null)
+		{
+			m_animation.Hide();
+		}
+
+		EventManager.RaiseOnTutorialMessageHidden(this);
+	}
+
+	/// <summary>
+	/// Nothing more of this message in this battle; a shown message is hidden.
+	/// </summary>
+	private void Stop()
+	{
+		m_showTrigger.Deactivate();
+		if (m_shown)
+		{
+			Hide();
+		}
+	}
+
+	private void OnShowTriggerFired(TutorialTriggerBase trigger)
+	{
+		Show();
+	}
+
+	private void OnHideTriggerFired(TutorialTriggerBase trigger)
+	{
+		Hide();
+	}
+
+	private void OnStopTriggerFired(TutorialTriggerBase trigger)
+	{
+		Stop();
+	}
+
+	private void OnBattleOver(BattleManager battle)
+	{
+		Stop();
 	}
 }
