@@ -4,8 +4,8 @@ using UnityEngine;
 /// A tutorial message of the battle screen, shown and hidden by tutorial triggers. Its show trigger
 /// (child "ShowTrigger") is armed with every active trigger at battle start; when it fires, the
 /// message shows its text in the battle screen's TutorialFrame and arms its hide trigger (child
-/// "HideTrigger", an object active only while the message is shown). A stop trigger, or the end of
-/// the battle, ends the message for the rest of the battle.
+/// "HideTrigger", an object active only while the message is shown). Messages show one at a time.
+/// A stop trigger, or the end of the battle, ends the message for the rest of the battle.
 /// </summary>
 public class TutorialMessage : MonoBehaviour
 {
@@ -25,18 +25,21 @@ public class TutorialMessage : MonoBehaviour
 	private TutorialTriggerBase m_showTrigger;
 	private TutorialTriggerBase m_hideTrigger;
 	private TutorialAnimationBase m_animation;
+	private BattleManager m_battle;
 
 	private GameObject m_frame;
 	private UILabel m_label;
 	private GameObject m_button;
 
 	private bool m_shown;
+	private bool m_waiting;
 
 	private void Awake()
 	{
 		m_showTrigger = UnityEx.FindChild(transform, "ShowTrigger", true).GetComponent<TutorialTriggerBase>();
 		m_hideTrigger = UnityEx.FindChild(transform, "HideTrigger", true).GetComponent<TutorialTriggerBase>();
 		m_animation = GetComponent<TutorialAnimationBase>();
+		m_battle = FindObjectOfType(typeof(BattleManager)) as BattleManager;
 
 		Transform screen = GameManager.instance.m_menu.GetScreen("ScreenGame").transform;
 		m_frame = UnityEx.FindChild(screen, "TutorialFrame", true).gameObject;
@@ -54,11 +57,13 @@ public class TutorialMessage : MonoBehaviour
 	private void OnEnable()
 	{
 		EventManager.OnBattleOver += OnBattleOver;
+		EventManager.OnTutorialMessageHidden += OnTutorialMessageHidden;
 	}
 
 	private void OnDisable()
 	{
 		EventManager.OnBattleOver -= OnBattleOver;
+		EventManager.OnTutorialMessageHidden -= OnTutorialMessageHidden;
 	}
 
 	/// <summary>
@@ -72,8 +77,7 @@ public class TutorialMessage : MonoBehaviour
 
 	private void Show()
 	{
-		// A trigger fires once for its message; the hide trigger is armed afresh each time.
-		m_showTrigger.Deactivate();
+		// The hide trigger is armed afresh each time.
 		m_shown = true;
 
 		m_hideTrigger.gameObject.SetActive(true);
@@ -113,15 +117,37 @@ public class TutorialMessage : MonoBehaviour
 	private void Stop()
 	{
 		m_showTrigger.Deactivate();
+		m_waiting = false;
 		if (m_shown)
 		{
 			Hide();
 		}
 	}
 
+	/// <summary>
+	/// One message at a time: a message whose moment comes while another is shown waits until that
+	/// one is hidden.
+	/// </summary>
 	private void OnShowTriggerFired(TutorialTriggerBase trigger)
 	{
-		Show();
+		m_showTrigger.Deactivate();
+		if (m_battle.m_tutorial)
+		{
+			m_waiting = true;
+		}
+		else
+		{
+			Show();
+		}
+	}
+
+	private void OnTutorialMessageHidden(TutorialMessage message)
+	{
+		if (m_waiting && !m_battle.m_tutorial)
+		{
+			m_waiting = false;
+			Show();
+		}
 	}
 
 	private void OnHideTriggerFired(TutorialTriggerBase trigger)

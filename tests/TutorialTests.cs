@@ -75,4 +75,129 @@ public class TutorialTests
             Assert.Contains("logEvent Tut Lightning #3", game.log);
         });
     }
+
+    [Fact]
+    public void TheBuyLightningLessonPointsAtTheButtonWhichRefillsLightningAndMovesOn()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = ToBattle(3);
+            game.Do("wait 2.6");
+            string screen = game.Screen();
+            Assert.Contains(Shown("Out of lightning? Tap the lightning button to refill it with crystals."), screen);
+            Assert.Contains("sprite LightningTutorialBuyButtonArrow", screen);
+            Assert.True(Battle.m_player.m_weapon_lightning.m_ammo < Battle.m_player.m_weapon_lightning.m_base_ammo);
+
+            game.Do("click BuyLightningButton\nwait 0.1");
+            screen = game.Screen();
+            Assert.Equal(Battle.m_player.m_weapon_lightning.m_base_ammo, Battle.m_player.m_weapon_lightning.m_ammo);
+            Assert.DoesNotContain("LightningTutorialBuyButtonArrow", screen);
+            Assert.Contains(Shown("Your lightning is full again. Use it well!"), screen);
+            Assert.Contains(OkButton, screen);
+            game.Do("click TutorialButton\nwait 0.1");
+            Assert.DoesNotContain("TutorialMessageLabel", game.Screen());
+            Assert.Contains("logEvent Tut Buy lightning #2", game.log);
+        });
+    }
+
+    [Fact]
+    public void AtLevelThreeTheFireLessonFillsManaAndAnElementChangeClosesItThenTheWaitingTapLessonShows()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_playerLevel = 3;
+            GameManager.instance.EnterGameScene(1);
+            game.Do("wait 3.7");
+            Assert.Contains(Shown("You can now use Fire magic! Tap the Fire button to switch to it."), game.Screen());
+            Assert.Equal(Battle.m_player.m_weapon_ground.m_baseAmmo[0], Battle.m_player.m_weapon_ground.ammo);
+            game.Do("click IceElementalButton\nwait 0.1");
+            Assert.Contains(Shown("Tap an enemy to fire the ballista!"), game.Screen());
+        });
+    }
+
+    [Fact]
+    public void SwitchedOffTutorialsHideTheMessageAndShowNoMore()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = ToBattle(1);
+            game.Do("wait 3.7");
+            Assert.Contains("TutorialMessageLabel", game.Screen());
+            EventManager.RaiseOnDisableTutorials();
+            Assert.False(Battle.m_tutorial);
+            Assert.Equal(1f, Time.timeScale);
+            game.Do("tap 683 400\nwait 4");
+            Assert.DoesNotContain("TutorialMessageLabel", game.Screen());
+        });
+    }
+
+    [Fact]
+    public void AReplayedBeatenBattleShowsNoLesson()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_currentBattle = 4;
+            GameManager.instance.EnterGameScene(3);
+            game.Do("wait 5");
+            Assert.DoesNotContain("TutorialMessageLabel", game.Screen());
+            game.Do("click BuyLightningButton");
+            Assert.Equal(5, PlayerData.m_currencyCrystals);
+        });
+    }
+
+    [Fact]
+    public void LeavingABattleFromThePauseMenuLeavesNoTriggerPausedIntoTheNext()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = ToBattle(3);
+            game.Do("wait 1.5\nclick PauseButton\nclick ButtonQuit\nclick ButtonQuit\nwait 1");
+            Assert.StartsWith("ScreenMainMenu", game.Screen());
+            GameManager.instance.EnterGameScene(3);
+            game.Do("wait 2.6");
+            Assert.Contains(Shown("Out of lightning? Tap the lightning button to refill it with crystals."), game.Screen());
+        });
+    }
+
+    [Fact]
+    public void ATriggerFiresOnlyWhileActiveAfterItsDelayInRealTimeAndNotWhilePaused()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.Start();
+            TutorialTriggerTap trigger = new GameObject("Trigger").AddComponent<TutorialTriggerTap>();
+            int fired = 0;
+            trigger.OnTriggerFired += t => { fired++; t.Deactivate(); };
+            EventManager.RaiseOnInputOneVector(Vector3.zero);
+            trigger.Activate();
+            EventManager.RaiseOnInputOneVector(Vector3.zero);
+            EventManager.RaiseOnInputOneVector(Vector3.zero);
+            trigger.Activate();
+            EventManager.RaiseOnInputOneVector(Vector3.zero);
+            Assert.Equal(1, fired);
+
+            EventManager.RaiseOnResetTutorialTriggers();
+            trigger.m_delay = 1;
+            Time.timeScale = 0;
+            EventManager.RaiseOnInputOneVector(Vector3.zero);
+            game.Do("wait 0.9");
+            Assert.Equal(1, fired);
+            game.Do("wait 0.2");
+            Assert.Equal(2, fired);
+
+            EventManager.RaiseOnResetTutorialTriggers();
+            EventManager.RaiseOnInputOneVector(Vector3.zero);
+            game.Do("wait 0.5");
+            EventManager.RaiseOnGamePaused(true);
+            game.Do("wait 2");
+            Assert.Equal(2, fired);
+            EventManager.RaiseOnGamePaused(false);
+            game.Do("wait 0.4");
+            Assert.Equal(2, fired);
+            game.Do("wait 0.2");
+            Assert.Equal(3, fired);
+        });
+    }
 }
