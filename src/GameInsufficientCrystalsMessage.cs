@@ -132,7 +132,7 @@ public class GameInsufficientCrystalsMessage : MonoBehaviour
 		m_items					= new List<StoreItemVisual>();
 		CreateStoreItems();
 
-		m_storeManager 			= (StoreManagerBase)FindObjectOfType(typeof(StoreManagerBase));
+		m_storeManager 			= GameManager.instance.m_storeManager;
 		m_storeMessageParent 	= UnityEx.FindChild(transform, "StoreMessage", false);
 		m_storeMessageTitle 	= UnityEx.FindChild(m_storeMessageParent, "StoreMessageTitle", false).GetComponent<UILabel>();
 		m_storeMessageDescription = UnityEx.FindChild(m_storeMessageParent, "StoreMessageDescription", false).GetComponent<UILabel>();

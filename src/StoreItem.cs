@@ -208,6 +208,7 @@ public class StoreItem : BaseStoreItem
                 break;
             case StoreItemType.LUCK:
                 PlayerData.m_luckLevel++;
+                EventManager.RaiseOnPlayerStatUpgradeSuccess(UpgradeStat.LUCK);
                 break;
             case StoreItemType.SCAVENGE:
                 PlayerData.m_scavengeLevel++;
