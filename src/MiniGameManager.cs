@@ -153,6 +153,14 @@ public class MiniGameManager : MonoBehaviour
 	{
 		EventManager.RaiseOnDailyBonusClaimed(PlayerData.m_bonusDays);
 		m_rewardClaiemdThisSession = true;
+
+		// The day shown is paid once, when it is claimed.
+		MiniGameRewardProperties reward = GetBonusForDay(PlayerData.m_bonusDays);
+		if (reward != null)
+		{
+			PlayerData.m_currencyGold += reward.goldBonus;
+			PlayerData.m_currencyCrystals += reward.crystalBonus;
+		}
 		
 		// Player has played yesterday
 		if(CheckDailyBonusConditions() )

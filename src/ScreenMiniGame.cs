@@ -100,11 +100,6 @@ public class ScreenMiniGame : MenuScreen
 					m_results[i].Show(MiniGameResult.DisplayState.CURRENT, props.iconName);
 					m_goldBonus.text = props.goldBonus.ToString();
 					m_crystalBonus.text = props.crystalBonus.ToString();
-					
-					// Gold and crystals are added on every Show, not once per day. Showing this
-					// screen again pays the reward again.
-					PlayerData.m_currencyGold += props.goldBonus;
-					PlayerData.m_currencyCrystals += props.crystalBonus;
 				}
 				else if (i < PlayerData.m_bonusDays)
 				{
