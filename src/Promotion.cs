@@ -293,6 +293,15 @@ public class Promotion : MonoBehaviour {
 				Application.OpenURL(m_linkUrl);
 				break;
 		}
+
+		// The history counts the uses of the day it holds.
+		PromotionHistory history;
+		if (PlayerData.m_promotionsHistory.TryGetValue(m_id, out history) && DateTime.Parse(history.date).Date == DateTime.Now.Date) {
+			history.count++;
+		}
+		else {
+			PlayerData.m_promotionsHistory[m_id] = new PromotionHistory(1, DateTime.Now.ToString("yyyy-MM-d"));
+		}
 	}
 
 	/// <summary>

@@ -1305,7 +1305,7 @@ public class ScreenGameOver : MenuScreen
                             if (friends != null && friends.Count > 0)
                             {
                                 this.m_trophyIndex = rank;
-                                PlayerData.m_battlesHistory[lastBattle].facebookRank = rank;
+                                PlayerData.m_battlesHistory[lastBattle - 1].facebookRank = rank;
                                 m_battle.m_previousRank = rank;
                                 return true;
                             }

@@ -230,7 +230,7 @@ public class StoreItem : BaseStoreItem
             m_currentLevel++;
 
             // Reports the entry just bought (level - 1) and the new level number.
-            EventManager.RaiseOnStoreItemTransactionComplete(m_type.ToString(), m_levelProperties[m_currentLevel - 1].price.ToString(), m_levelProperties[m_currentLevel - 1].currencyType.ToString(), prevResource.ToString(), false, m_currentLevel.ToString());
+            EventManager.RaiseOnStoreItemTransactionComplete(m_type.ToString(), m_levelProperties[m_currentLevel - 1].price.ToString(), m_levelProperties[m_currentLevel - 1].currencyType.ToString(), prevResource.ToString(), true, m_currentLevel.ToString());
         }
 
         return true;
