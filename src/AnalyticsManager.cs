@@ -42,14 +42,13 @@ public class AnalyticsManager : MonoBehaviour
 
     ScreenArmory m_armory = null;
 	/// <summary>
-	/// The scene is searched again whenever the cached reference is null, so a ScreenArmory that
-	/// appears after Awake is still found. Store handlers read durationInStore through this
-	/// property.
+	/// The menu is asked again whenever the cached reference is null, so the ScreenArmory, shown or
+	/// hidden, is found after Awake. Store handlers read durationInStore through this property.
 	/// </summary>
 	ScreenArmory Armory {
 		get {
 			if (m_armory == null) {
-				m_armory = FindObjectOfType(typeof(ScreenArmory)) as ScreenArmory;
+				m_armory = MenuManager.instance.GetScreen("ScreenArmory") as ScreenArmory;
 			}
 			return m_armory;
 		}
