@@ -178,13 +178,9 @@ public class ScreenGameOver : MenuScreen
         this.m_livesHearthRed = UnityEx.FindTransform(gameObject.transform, "TopBarLivesHearthRed").GetComponent<UISprite>();
         this.m_livesHearthRedAnim = UnityEx.FindTransform(gameObject.transform, "TopBarLivesHearthAnimRed").GetComponent<UISprite>();
         this.m_livesHearthAnim = UnityEx.FindTransform(gameObject.transform, "TopBarLivesHearthAnim").GetComponent<UISprite>();
-    }
 
-    public override void Start()
-    {
-        base.Start();
-
-        // Create coins for the "rising" coins animation.
+        // Create coins for the "rising" coins animation. Made here rather than in Start: the menu
+        // hides this screen before its Start, and Show already needs them.
         m_coins = new UISprite[GOLD_COINS_COUNT];
         m_crystals = new UISprite[CRYSTALS_COUNT];
         // Pooled copies of the template coin are placed at its position and hidden. The animation

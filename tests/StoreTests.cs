@@ -23,6 +23,41 @@ public class StoreTests
     }
 
     [Fact]
+    public void ResultsAddTheBattlesXpGoldAndBonusesThenContinueToTheDuePromotion()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameManager.instance.EnterGameScene(1);
+            game.Do("wait 3");
+            BattleManager battle = UnityEngine.Object.FindObjectOfType<BattleManager>();
+            battle.m_battleXp = 150;
+            battle.m_dayGoldGain = 40;
+            EventManager.RaiseOnDebugForceEndDay();
+            game.Do("wait 6");
+            Assert.StartsWith("ScreenGameOver", game.Screen());
+            Assert.Equal(2, PlayerData.m_playerLevel);
+            Assert.Equal(150, PlayerData.m_playerTotalXp);
+            Assert.Equal(300 + 150 + 40 + 100, PlayerData.m_currencyGold);
+            Assert.Equal(10 + 1 + 1, PlayerData.m_currencyCrystals);
+            Assert.Contains("logEvent Level up {Player level=2", game.log);
+
+            game.Do("wait 10");
+            string screen = game.Screen();
+            Assert.Contains("label BattleWonLabel: \"Battle 1 won\"", screen);
+            Assert.Contains("label CurrentLevelLabel: \"Level 2\"", screen);
+            Assert.Contains("label LevelXPLabel: \"150/300\"", screen);
+            Assert.Contains("label GoldBonusLabel: \"290\"", screen);
+            Assert.Contains("label CrystalBonusLabel: \"2\"", screen);
+            Assert.Contains("label TopBarGoldLabel: \"590\"", screen);
+
+            game.Do("click ButtonContinue");
+            Assert.StartsWith("ScreenPromotion", game.Screen());
+            Assert.Contains("label PromotionButtonText: \"Collect\"", game.Screen());
+        });
+    }
+
+    [Fact]
     public void ArmoryOpensOnItsTabAndBuysAnUpgrade()
     {
         Isolated.Run(static () =>
@@ -81,6 +116,39 @@ public class StoreTests
             options.OnClick(options.transform.FindChild("ButtonRestore").gameObject);
             Assert.Equal(10, PlayerData.m_currencyCrystals);
             Assert.False(PlayerData.m_coinDoublerEnabled);
+        });
+    }
+
+    [Fact]
+    public void CrystalsDialogInBattleListsThePacksEndsItsStatesAndReturns()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameManager.instance.EnterGameScene(1);
+            game.Do("wait 3");
+            PlayerData.m_currencyCrystals = 0;
+            game.Do("click BuyLightningButton");
+            string screen = game.Screen();
+            Assert.Contains("label CrystalsPurchaseTitle: \"Not enough crystals! Get more:\"", screen);
+            Assert.Contains("button+sprite BuyCrystalPack5", screen);
+            Assert.DoesNotContain("BuyGoldPack1", screen);
+            Assert.Equal(0f, Time.timeScale);
+
+            game.Do("click BuyCrystalPack2");
+            Assert.Contains("[GoogleIAB] purchaseProduct crystals_pack_2", game.log);
+            Assert.Contains("label StoreMessageTitle: \"Purchase failed\"", game.Screen());
+            game.Do("click StoreMessageButtonClose\nclick CrystalsPurchaseButtonClose");
+            Assert.DoesNotContain("CrystalsPurchaseTitle", game.Screen());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(0, PlayerData.m_currencyCrystals);
+
+            EventManager.RaiseOnPlayerTakeDamage(1000);
+            game.Do("wait 0.5\nclick ReviveButton");
+            Assert.Contains("CrystalsPurchaseTitle", game.Screen());
+            game.Do("click CrystalsPurchaseButtonClose");
+            Assert.Contains("button+sprite ReviveButton", game.Screen());
+            Assert.DoesNotContain("CrystalsPurchaseTitle", game.Screen());
         });
     }
 
@@ -152,6 +220,27 @@ public class StoreTests
             menu.SetScreen("ScreenPromotion", string.Empty, true);
             game.Do("click PromotionButtonAccept");
             Assert.Contains("[Application] OpenURL market://details?id=com.example.game", game.log);
+        });
+    }
+
+    [Fact]
+    public void PreSaleHintsShowTheBattlesOffersAndOpenTheArmorysTabs()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            game.Do("click ButtonPlay\nwait 2\nclick Button1");
+            string screen = game.Screen();
+            Assert.Contains("label UpgradeMessageLabel: \"Upgrade your ballista before the battle!\"", screen);
+            Assert.Contains("button+sprite ButtonPreSaleElemental: upgrades_button_ice", screen);
+            foreach ((string hint, string item) in new[] { ("ButtonPreSaleCastle", "Stronger Wall"), ("ButtonPreSaleElemental", "Ice: Slow"), ("ButtonPreSalePickup", "Luck") })
+            {
+                game.Do("click Button1\nclick " + hint);
+                Assert.StartsWith("ScreenArmory", game.Screen());
+                Assert.Contains("label ItemTitleLabel: \"" + item + "\"", game.Screen());
+                game.Do("click ButtonBack\nwait 1");
+                Assert.StartsWith("ScreenMap", game.Screen());
+            }
         });
     }
 
