@@ -33,13 +33,14 @@ public class StoreTests
             BattleManager battle = UnityEngine.Object.FindObjectOfType<BattleManager>();
             battle.m_battleXp = 150;
             battle.m_dayGoldGain = 40;
+            PlayerData.m_currencyGold += 40;
             EventManager.RaiseOnDebugForceEndDay();
             game.Do("wait 6");
             Assert.StartsWith("ScreenGameOver", game.Screen());
             Assert.Equal(2, PlayerData.m_playerLevel);
             Assert.Equal(150, PlayerData.m_playerTotalXp);
-            Assert.Equal(300 + 150 + 40 + 100, PlayerData.m_currencyGold);
-            Assert.Equal(10 + 1 + 1, PlayerData.m_currencyCrystals);
+            Assert.Equal(340 + 100 + 200, PlayerData.m_currencyGold);
+            Assert.Equal(10 + 1 + 2, PlayerData.m_currencyCrystals);
             Assert.Contains("logEvent Level up {Player level=2", game.log);
 
             game.Do("wait 10");
@@ -47,9 +48,9 @@ public class StoreTests
             Assert.Contains("label BattleWonLabel: \"Battle 1 won\"", screen);
             Assert.Contains("label CurrentLevelLabel: \"Level 2\"", screen);
             Assert.Contains("label LevelXPLabel: \"150/300\"", screen);
-            Assert.Contains("label GoldBonusLabel: \"290\"", screen);
-            Assert.Contains("label CrystalBonusLabel: \"2\"", screen);
-            Assert.Contains("label TopBarGoldLabel: \"590\"", screen);
+            Assert.Contains("label GoldBonusLabel: \"340\"", screen);
+            Assert.Contains("label CrystalBonusLabel: \"3\"", screen);
+            Assert.Contains("label TopBarGoldLabel: \"640\"", screen);
 
             game.Do("click ButtonContinue");
             Assert.StartsWith("ScreenPromotion", game.Screen());
