@@ -34,13 +34,14 @@ public class StoreTests
             battle.m_battleXp = 150;
             battle.m_dayGoldGain = 40;
             PlayerData.m_currencyGold += 40;
+            int gold = PlayerData.m_currencyGold, crystals = PlayerData.m_currencyCrystals;
             EventManager.RaiseOnDebugForceEndDay();
             game.Do("wait 6");
             Assert.StartsWith("ScreenGameOver", game.Screen());
             Assert.Equal(2, PlayerData.m_playerLevel);
             Assert.Equal(150, PlayerData.m_playerTotalXp);
-            Assert.Equal(340 + 100 + 200, PlayerData.m_currencyGold);
-            Assert.Equal(10 + 1 + 2, PlayerData.m_currencyCrystals);
+            Assert.Equal(gold + 100 + 200, PlayerData.m_currencyGold);
+            Assert.Equal(crystals + 1 + 2, PlayerData.m_currencyCrystals);
             Assert.Contains("logEvent Level up {Player level=2", game.log);
 
             game.Do("wait 10");
@@ -50,7 +51,7 @@ public class StoreTests
             Assert.Contains("label LevelXPLabel: \"150/300\"", screen);
             Assert.Contains("label GoldBonusLabel: \"340\"", screen);
             Assert.Contains("label CrystalBonusLabel: \"3\"", screen);
-            Assert.Contains("label TopBarGoldLabel: \"640\"", screen);
+            Assert.Contains(string.Format("label TopBarGoldLabel: \"{0:n0}\"", gold + 300), screen);
 
             game.Do("click ButtonContinue");
             Assert.StartsWith("ScreenPromotion", game.Screen());
@@ -66,6 +67,7 @@ public class StoreTests
             using Game game = Game.ToMainMenu();
             int goldSpent = 0;
             EventManager.OnLeftStoreAndBoughtItems += (gold, crystals) => goldSpent = gold;
+            int goldBefore = PlayerData.m_currencyGold;
             game.Do("click ButtonArmory");
             string screen = game.Screen();
             Assert.StartsWith("ScreenArmory", screen);
@@ -74,7 +76,7 @@ public class StoreTests
             Assert.Equal("upgrade_level2", Pip(Row("BuyWall"), 1));
 
             game.Do("click BuyWall");
-            Assert.Equal(150, PlayerData.m_currencyGold);
+            Assert.Equal(goldBefore - 150, PlayerData.m_currencyGold);
             Assert.Equal(1, PlayerData.m_wallHealthLevel);
             Assert.Equal("spell_level", Pip(Row("BuyWall"), 1));
             Assert.Contains("label ItemPriceLabel: \"    400\"", game.Screen());
@@ -99,6 +101,7 @@ public class StoreTests
             using Game game = Game.ToMainMenu();
             Assert.All(UnityEngine.Object.FindObjectsOfType<StoreManagerBase>(), store => Assert.IsType<StoreManagerAndroid>(store));
             Assert.True(GameManager.instance.m_storeManager.IsReady());
+            int gold = PlayerData.m_currencyGold, crystals = PlayerData.m_currencyCrystals;
 
             game.Do("click ButtonArmory\nclick TabCrystals");
             foreach ((string button, string product) in new[] { ("BuyCrystalPack1", "crystals_pack_1"), ("BuyGoldPack1", "gold_pack_1"), ("BuyCoinDoubler", "coin_doubler") })
@@ -108,14 +111,14 @@ public class StoreTests
                 Assert.Contains("label StoreMessageTitle: \"Purchase failed\"", game.Screen());
                 game.Do("click StoreMessageButtonClose");
             }
-            Assert.Equal(300, PlayerData.m_currencyGold);
-            Assert.Equal(10, PlayerData.m_currencyCrystals);
+            Assert.Equal(gold, PlayerData.m_currencyGold);
+            Assert.Equal(crystals, PlayerData.m_currencyCrystals);
             Assert.False(PlayerData.m_coinDoublerEnabled);
 
             game.Do("click ButtonBack\nclick ButtonOptions");
             MenuScreen options = GameManager.instance.m_menu.GetScreen("ScreenOptions");
             options.OnClick(options.transform.FindChild("ButtonRestore").gameObject);
-            Assert.Equal(10, PlayerData.m_currencyCrystals);
+            Assert.Equal(crystals, PlayerData.m_currencyCrystals);
             Assert.False(PlayerData.m_coinDoublerEnabled);
         });
     }
@@ -196,11 +199,12 @@ public class StoreTests
             Assert.Null(promotions.GetPromotion());
 
             PlayerData.m_playerLevel = 2;
+            int gold = PlayerData.m_currencyGold;
             Assert.Equal("level_gold", promotions.GetPromotion().id);
             menu.SetScreen("ScreenPromotion", string.Empty, true);
             Assert.Contains("label PromotionButtonText: \"Collect\"", game.Screen());
             game.Do("click PromotionButtonAccept");
-            Assert.Equal(800, PlayerData.m_currencyGold);
+            Assert.Equal(gold + 500, PlayerData.m_currencyGold);
             Assert.Equal(1, PlayerData.m_promotionsHistory["level_gold"].count);
             game.Do("click PromotionButtonClose");
             Assert.StartsWith("ScreenMainMenu", game.Screen());
@@ -297,6 +301,8 @@ public class StoreTests
             using Game game = Game.ToMainMenu();
             string file = Path.Combine(game.dataPath, "user.bin");
             File.Delete(file);
+            PlayerData.m_currencyGold = 300;
+            PlayerData.m_currencyCrystals = 10;
             Assert.Equal((bool)args[1], PlayerData.DoTransaction(new PriceTag((string)args[0])));
             Assert.Equal((int)args[2], PlayerData.m_currencyGold);
             Assert.Equal((int)args[3], PlayerData.m_currencyCrystals);
@@ -314,6 +320,7 @@ public class StoreTests
             bool? success = null;
             EventManager.OnStoreCrystalsTransactionComplete += (id, title, price, currency, ok, message, source) => success = ok;
 
+            int crystals = PlayerData.m_currencyCrystals;
             store.Refresh();
             Assert.False(store.Purchase("crystals_pack_1"));
             Assert.DoesNotContain("purchaseProduct", game.log);
@@ -323,14 +330,14 @@ public class StoreTests
             Assert.Equal(StoreManagerBase.State.PURCHASING, store.state);
             game.Do("wait 0.1");
             Assert.False(success);
-            Assert.Equal(10, PlayerData.m_currencyCrystals);
+            Assert.Equal(crystals, PlayerData.m_currencyCrystals);
             Assert.True(store.IsReady());
 
             store.Purchase("crystals_pack_1");
             GoogleIAB.CompletePurchaseForTest("crystals_pack_1");
             game.Do("wait 0.1");
             Assert.True(success);
-            Assert.Equal(60, PlayerData.m_currencyCrystals);
+            Assert.Equal(crystals + 50, PlayerData.m_currencyCrystals);
             Assert.Equal(1, PlayerData.m_realMoneyPurchasesCount);
         });
     }
