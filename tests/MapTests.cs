@@ -82,8 +82,9 @@ public class MapTests
             GameManager.instance.m_menu.Back();
             game.Do("wait 1\nclick Button1\nclick ButtonFight\nwait 0.3");
             Assert.StartsWith("ScreenMap", game.Screen());
-            game.Do("wait 0.3");
+            game.Do("wait 1");
             Assert.StartsWith("ScreenGame", game.Screen());
+            Assert.Contains("label BattleIndexFrontLabel: \"Battle 1\"", game.Screen());
         });
     }
 
@@ -119,6 +120,42 @@ public class MapTests
             game.Do("click RechargeButton\nwait 0.5");
             Assert.Contains("[GoogleIAB] purchaseProduct lives_refill", game.log);
             Assert.Equal(0, PlayerData.m_currentLives);
+        });
+    }
+
+    static BattleManager Battle { get { return (BattleManager)UnityEngine.Object.FindObjectOfType(typeof(BattleManager)); } }
+
+    [Fact]
+    public void PauseFreezesTheBattleAndQuitAbortsItForALife()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = ToMap();
+            game.Do("click Button1\nclick ButtonFight\nwait 10\nclick PauseButton");
+            Assert.StartsWith("ScreenPause", game.Screen());
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(Battle.m_player.m_input_active);
+            Assert.False(GameManager.instance.m_music.IsPlaying());
+            game.Do("click ButtonResume");
+            Assert.StartsWith("ScreenGame", game.Screen());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(Battle.m_player.m_input_active);
+            Assert.Contains("Playing: music_game", game.Screen());
+
+            game.Do("key Escape\nclick ButtonOptions\nclick ButtonBack");
+            Assert.StartsWith("ScreenPause", game.Screen());
+            game.Do("click ButtonResume\npause\nresume\nclick ButtonQuit\nclick ButtonResume");
+            Assert.StartsWith("ScreenPause", game.Screen());
+
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType(typeof(EnemyEntity)));
+            Battle.m_score = 50;
+            game.Do("click ButtonQuit\nclick ButtonQuit");
+            Assert.StartsWith("ScreenMainMenu", game.Screen());
+            Assert.Equal(4, PlayerData.m_currentLives);
+            Assert.Equal(0, PlayerData.m_totalScore);
+            Assert.Equal(BattleManager.BattleState.IDLE, Battle.State);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(EnemyEntity)));
+            Assert.DoesNotContain("Exception", game.log);
         });
     }
 
