@@ -331,11 +331,10 @@ public class FacebookFriendsView
     }
 
     #region Clicks this script manages
-    private Dictionary<string, FacebookVisualFriend> m_friendsButtonsMap;
+    private Dictionary<string, FacebookVisualFriend> m_friendsButtonsMap = new Dictionary<string, FacebookVisualFriend>();
 
     /// <summary>
-    /// Only names from the last Show are known. m_friendsButtonsMap is null until Show has run
-    /// while logged in.
+    /// Only names from the last Show are known; until Show has run while logged in, none is.
     /// </summary>
     public void OnClick(string name)
     {

@@ -77,6 +77,9 @@ public class MapTests
             Assert.Contains("label BattleNumberLabel: \"Battle 1\"", screen);
             Assert.Contains("label UpgradeMessageLabel: \"Upgrade your ballista before the battle!\"", screen);
             Assert.Contains("button+sprite ButtonPreSaleElemental: upgrades_button_ice", screen);
+            game.Do("click TopBarGoldButton\nclick ButtonBack");
+            Assert.Contains("ButtonFight", game.Screen());
+            Assert.DoesNotContain("Exception", game.log);
             game.Do("click ButtonPreSaleElemental");
             Assert.StartsWith("ScreenArmory", game.Screen());
             GameManager.instance.m_menu.Back();
