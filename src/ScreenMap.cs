@@ -358,6 +358,7 @@ public class ScreenMap : MenuScreen
 					if (PlayerData.m_currencyCrystals >= GameSettings.m_rechargePrice)
 					{
 						PlayerData.m_currencyCrystals -= GameSettings.m_rechargePrice;
+						m_topBar.m_totalCrystalLabel.text = string.Format("{0:n0}", PlayerData.m_currencyCrystals);
 						// Paying crystals refills lives to the maximum at once.
 						PlayerData.m_currentLives = GameSettings.m_maxLives;
 						
