@@ -178,13 +178,9 @@ public class ScreenGameOver : MenuScreen
         this.m_livesHearthRed = UnityEx.FindTransform(gameObject.transform, "TopBarLivesHearthRed").GetComponent<UISprite>();
         this.m_livesHearthRedAnim = UnityEx.FindTransform(gameObject.transform, "TopBarLivesHearthAnimRed").GetComponent<UISprite>();
         this.m_livesHearthAnim = UnityEx.FindTransform(gameObject.transform, "TopBarLivesHearthAnim").GetComponent<UISprite>();
-    }
 
-    public override void Start()
-    {
-        base.Start();
-
-        // Create coins for the "rising" coins animation.
+        // Create coins for the "rising" coins animation. Made here rather than in Start: the menu
+        // hides this screen before its Start, and Show already needs them.
         m_coins = new UISprite[GOLD_COINS_COUNT];
         m_crystals = new UISprite[CRYSTALS_COUNT];
         // Pooled copies of the template coin are placed at its position and hidden. The animation
@@ -798,8 +794,9 @@ public class ScreenGameOver : MenuScreen
                     m_levelBar.fillAmount = ((float)(m_oldXp - ExperienceManager.GetXpForLevel(m_currentLevel)) / (float)(ExperienceManager.GetXpForLevel(m_currentLevel + 1) - ExperienceManager.GetXpForLevel(m_currentLevel)));
                     m_levelXpLabel.text = string.Format("{0}/{1}", ( string.Format("{0:n0}", m_oldXp)), ( string.Format("{0:n0}", (ExperienceManager.GetXpForLevel(m_currentLevel + 1)))));
 
-                    // Coin bonuses
-                    m_currentGold = PlayerData.m_currencyGold;
+                    // Coin bonuses. BattleManager has already paid the gold collected in the battle,
+                    // so the count starts that much lower.
+                    m_currentGold = PlayerData.m_currencyGold - m_battle.m_dayGoldGain;
                     m_currentCrystals = PlayerData.m_currencyCrystals;
                     // Battle bonuses are zero on a loss. They are also zero when the battle
                     // counter was not incremented, except when m_currentBattle - 1 is exactly 100.
@@ -814,7 +811,7 @@ public class ScreenGameOver : MenuScreen
                     // the bonus is therefore only the collected gold.
                     m_goldBonus += m_collectedGold;
  
-                    PlayerData.m_currencyGold += m_goldBonus;
+                    PlayerData.m_currencyGold += m_goldBonus - m_collectedGold;
                     PlayerData.m_currencyCrystals += m_crystalBonus;
 
                     // Level-up bonuses
@@ -1305,7 +1302,7 @@ public class ScreenGameOver : MenuScreen
                             if (friends != null && friends.Count > 0)
                             {
                                 this.m_trophyIndex = rank;
-                                PlayerData.m_battlesHistory[lastBattle].facebookRank = rank;
+                                PlayerData.m_battlesHistory[lastBattle - 1].facebookRank = rank;
                                 m_battle.m_previousRank = rank;
                                 return true;
                             }
