@@ -309,7 +309,7 @@ public class BattleManager : MonoBehaviour
 
                 // configure the spawinig manager for the current battle
 
-                m_spawner.SetDifficulty     ( m_difficulty, m_spawnRate, m_battles[ m_currentBattle ].StartMinCapacity, m_battles[ m_currentBattle ].EndMinCapacity, m_enemiesCurrentSpeed );
+                m_spawner.SetDifficulty     ( m_difficulty, m_spawnRate, m_battles[ m_currentBattle ].StartMinCapacity, m_battles[ m_currentBattle ].StartMaxCapacity, m_enemiesCurrentSpeed );
                 m_spawner.EnableSpawning    ();
 
                 // music
@@ -478,7 +478,7 @@ public class BattleManager : MonoBehaviour
     {
         if ( Time.time > m_spawnRateLastRiseTimeStamp + m_spawnRateRiseTime && m_spawnRate + 1 <= m_battles[ m_currentBattle ].EndSpawnRate )
         {
-            m_spawnRate --;
+            m_spawnRate ++;
             m_spawner.m_wave_spawnrate = m_spawnRate;
 
             m_spawnRateLastRiseTimeStamp = Time.time;
@@ -833,7 +833,7 @@ public class BattleManager : MonoBehaviour
             // Kill gold is the scavenge-scaled base gold truncated to an int, then scaled by the
             // battle multiplier and floored. With a base of 7, a modifier of 0.5 and a multiplier
             // of 1.5: 10 becomes 15.
-            gold = Mathf.FloorToInt( gold * ScoreManager.GetGoldMultiplierForBattle( m_currentBattle ) );
+            gold = Mathf.FloorToInt( gold * ScoreManager.GetGoldMultiplierForBattle( m_currentBattle - 1 ) );
             PlayerData.m_currencyGold += PlayerData.m_coinDoublerEnabled ? gold * 2 : gold;
             m_dayGoldGain += gold;
             m_totalGoldGain += gold;

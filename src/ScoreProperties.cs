@@ -33,7 +33,8 @@ public class ScoreProperties
 	}
 
 	/// <summary>
-	/// One entry per battle, the first for battle 2 (winning battle 1 pays no bonus).
+	/// One entry per battle, the first for battle 1 (ScreenGameOver reads battle - 1 once a win has
+	/// moved the battle on).
 	/// </summary>
 	public List<BattleBonus> battleBonuses = new List<BattleBonus>();
 

@@ -798,8 +798,9 @@ public class ScreenGameOver : MenuScreen
                     m_levelBar.fillAmount = ((float)(m_oldXp - ExperienceManager.GetXpForLevel(m_currentLevel)) / (float)(ExperienceManager.GetXpForLevel(m_currentLevel + 1) - ExperienceManager.GetXpForLevel(m_currentLevel)));
                     m_levelXpLabel.text = string.Format("{0}/{1}", ( string.Format("{0:n0}", m_oldXp)), ( string.Format("{0:n0}", (ExperienceManager.GetXpForLevel(m_currentLevel + 1)))));
 
-                    // Coin bonuses
-                    m_currentGold = PlayerData.m_currencyGold;
+                    // Coin bonuses. BattleManager has already paid the gold collected in the battle,
+                    // so the count starts that much lower.
+                    m_currentGold = PlayerData.m_currencyGold - m_battle.m_dayGoldGain;
                     m_currentCrystals = PlayerData.m_currencyCrystals;
                     // Battle bonuses are zero on a loss. They are also zero when the battle
                     // counter was not incremented, except when m_currentBattle - 1 is exactly 100.
@@ -814,7 +815,7 @@ public class ScreenGameOver : MenuScreen
                     // the bonus is therefore only the collected gold.
                     m_goldBonus += m_collectedGold;
  
-                    PlayerData.m_currencyGold += m_goldBonus;
+                    PlayerData.m_currencyGold += m_goldBonus - m_collectedGold;
                     PlayerData.m_currencyCrystals += m_crystalBonus;
 
                     // Level-up bonuses

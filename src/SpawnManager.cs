@@ -145,11 +145,17 @@ public class SpawnManager
 	}
 
 	/// <summary>
-	/// Stops the normal waves ahead of the final wave; those on their way go on.
+	/// Stops spawning ahead of the final wave: no more waves, no more enemies from those on their
+	/// way.
 	/// </summary>
 	public void DelayBeforeFinalWave()
 	{
 		m_spawning = false;
+		foreach (SpawningWave wave in m_enqueued_waves)
+		{
+			wave.m_pending.Clear();
+			wave.m_waiting = false;
+		}
 	}
 
 	/// <summary>
@@ -245,14 +251,20 @@ public class SpawnManager
 	}
 
 	/// <summary>
-	/// How many more enemies the wave may bring onto the field now.
+	/// How many more enemies the wave may bring onto the field now, besides those on it and those
+	/// still to come from the waves on their way.
 	/// </summary>
 	private int Room(WaveProperties wave)
 	{
-		int room = wave.m_enemy_cap - m_enemies.Count;
+		int count = m_enemies.Count;
+		foreach (SpawningWave spawning in m_enqueued_waves)
+		{
+			count += spawning.m_waiting ? 0 : spawning.m_pending.Count;
+		}
+		int room = wave.m_enemy_cap - count;
 		if (!wave.m_ignoreBattleCap)
 		{
-			room = Mathf.Min(room, (int)(m_enemies_count_range.max * m_enemies_count_factor) - m_enemies.Count);
+			room = Mathf.Min(room, (int)(m_enemies_count_range.max * m_enemies_count_factor) - count);
 		}
 		return room;
 	}
