@@ -11,9 +11,9 @@ using UnityEngine;
 /// at random weighted by probability. A wave marked once comes once per player, one not persistent
 /// once per battle; an exclusive wave holds back every other until its enemies are gone. A wave too
 /// big for the room left under its enemy cap and the range's maximum (unless it ignores the battle
-/// cap) spawns anyway, waits for room, spawns in part or is skipped, as its onenemycap says; one
-/// needing clear rows waits for them. Enemies come on free cells of the back row (or under the
-/// wave's UFO once it opens), each after its delay.
+/// cap) spawns anyway, waits for room (holding back the others), spawns in part or is skipped, as
+/// its onenemycap says; one needing clear rows waits for them. Enemies come on free cells of the
+/// back row (or under the wave's UFO once it opens), each after its delay.
 /// </summary>
 public class SpawnManager
 {
@@ -193,7 +193,7 @@ public class SpawnManager
 			UpdateWave(wave);
 		}
 
-		if (m_spawning && !m_exclusive_lock && (Time.time >= m_nextWaveTime || m_enemies.Count < m_enemies_count_range.min * m_enemies_count_factor))
+		if (m_spawning && !m_exclusive_lock && !m_enqueued_waves.Exists(wave => wave.m_waiting) && (Time.time >= m_nextWaveTime || m_enemies.Count < m_enemies_count_range.min * m_enemies_count_factor))
 		{
 			string path = ChooseWave();
 			if (path != null && StartWave(path, true))
