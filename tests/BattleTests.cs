@@ -80,10 +80,11 @@ public class BattleTests
             Assert.Equal("1", waves[0]);
             Assert.True(PlayerData.AlreadySpawned(1));
             Assert.Equal(enemies.Count, new HashSet<Vector2>(enemies.ConvertAll(e => new Vector2(e.m_position.x, e.m_position.y))).Count);
-            float z = enemies[0].transform.position.z;
-            game.Do("wait 25");
-            Assert.True(enemies.Count == 0 || enemies[0].transform.position.z < z);
-            Assert.True(Player.m_player_wall.m_currentHealth < 100);
+            EnemyEntity enemy = enemies[0];
+            float z = enemy.transform.position.z;
+            game.Do("wait 5");
+            Assert.True(enemy.transform.position.z < z);
+            Until(game, () => Player.m_player_wall.m_currentHealth < 100);
             Assert.Contains("label LabelHealth: \"" + Player.m_player_wall.m_currentHealth + "\"", game.Screen());
             Assert.Equal(100 - Player.m_player_wall.m_currentHealth, Battle.m_dayDamageTaken);
         });
@@ -219,14 +220,16 @@ public class BattleTests
             EventManager.OnFinalWave += finalWaves.Add;
             using Game game = ToBattle(1);
             game.Do("wait 3");
-            bool finalWaveShown = false;
+            bool finalWaveShown = false, victoryShown = false;
             while (Battle.State != BattleManager.BattleState.IDLE)
             {
                 EnemyEntity enemy = Nearest();
                 game.Do(enemy != null && Player.m_weapon_ballista.canShoot ? "tap " + Pixels(enemy.transform.position) : "wait 0.1");
                 finalWaveShown |= game.Screen().Contains("label FrontLabel: \"Final wave!\"");
+                victoryShown |= game.Screen().Contains("label ResultLabel: \"Victory!\"");
             }
             Assert.True(finalWaveShown);
+            Assert.True(victoryShown);
             Assert.Equal(new List<int> { 1 }, finalWaves);
             Assert.Equal(100, Player.m_player_wall.m_currentHealth);
             Assert.Equal(2, PlayerData.m_currentBattle);
