@@ -11,9 +11,9 @@ using UnityEngine;
 /// at random weighted by probability. A wave marked once comes once per player, one not persistent
 /// once per battle; an exclusive wave holds back every other until its enemies are gone. A wave too
 /// big for the room left under its enemy cap and the range's maximum (unless it ignores the battle
-/// cap) spawns anyway, waits for room, spawns in part or is skipped, as its onenemycap says; one
-/// needing clear rows waits for them. Enemies come on free cells of the back row (or under the
-/// wave's UFO once it opens), each after its delay.
+/// cap) spawns anyway, waits for room (holding back the others), spawns in part or is skipped, as
+/// its onenemycap says; one needing clear rows waits for them. Enemies come on free cells of the
+/// back row (or under the wave's UFO once it opens), each after its delay.
 /// </summary>
 public class SpawnManager
 {
@@ -145,11 +145,17 @@ public class SpawnManager
 	}
 
 	/// <summary>
-	/// Stops the normal waves ahead of the final wave; those on their way go on.
+	/// Stops spawning ahead of the final wave: no more waves, no more enemies from those on their
+	/// way.
 	/// </summary>
 	public void DelayBeforeFinalWave()
 	{
 		m_spawning = false;
+		foreach (SpawningWave wave in m_enqueued_waves)
+		{
+			wave.m_pending.Clear();
+			wave.m_waiting = false;
+		}
 	}
 
 	/// <summary>
@@ -187,7 +193,7 @@ public class SpawnManager
 			UpdateWave(wave);
 		}
 
-		if (m_spawning && !m_exclusive_lock && (Time.time >= m_nextWaveTime || m_enemies.Count < m_enemies_count_range.min * m_enemies_count_factor))
+		if (m_spawning && !m_exclusive_lock && !m_enqueued_waves.Exists(wave => wave.m_waiting) && (Time.time >= m_nextWaveTime || m_enemies.Count < m_enemies_count_range.min * m_enemies_count_factor))
 		{
 			string path = ChooseWave();
 			if (path != null && StartWave(path, true))
@@ -245,14 +251,20 @@ public class SpawnManager
 	}
 
 	/// <summary>
-	/// How many more enemies the wave may bring onto the field now.
+	/// How many more enemies the wave may bring onto the field now, besides those on it and those
+	/// still to come from the waves on their way.
 	/// </summary>
 	private int Room(WaveProperties wave)
 	{
-		int room = wave.m_enemy_cap - m_enemies.Count;
+		int count = m_enemies.Count;
+		foreach (SpawningWave spawning in m_enqueued_waves)
+		{
+			count += spawning.m_waiting ? 0 : spawning.m_pending.Count;
+		}
+		int room = wave.m_enemy_cap - count;
 		if (!wave.m_ignoreBattleCap)
 		{
-			room = Mathf.Min(room, (int)(m_enemies_count_range.max * m_enemies_count_factor) - m_enemies.Count);
+			room = Mathf.Min(room, (int)(m_enemies_count_range.max * m_enemies_count_factor) - count);
 		}
 		return room;
 	}
