@@ -412,8 +412,10 @@ public class Console : MonoBehaviour
 			
 			// Every 10 frames the rate is taken from that one frame's time, not an average.
 			// Integer division is used: a 16 ms frame reads 62.
+			// A 0 ms frame would divide by zero; the rate then keeps its last value.
 			if(m_t_frame_skip_current == m_t_frame_skip) {
-				m_t_frames_per_second = (1000 / t_current_frame);
+				if(t_current_frame > 0)
+					m_t_frames_per_second = (1000 / t_current_frame);
 				m_t_frame_skip_current = 0;
 			}
 			

@@ -1031,7 +1031,7 @@ public static class PlayerData
 
 	/// <summary>
 	/// Has an effect only when debugging is enabled. It writes the subset read by LoadFromXML to
-	/// Resources/Schemas/Save.xml under Application.dataPath. The attribute names must match the
+	/// Resources/Save.xml under Application.dataPath. The attribute names must match the
 	/// ones LoadFromXML reads.
 	/// </summary>
 	public static void SaveToXML ()
@@ -1125,7 +1125,7 @@ public static class PlayerData
 			save.Add (elem);
 
 			xDoc.Add (save);
-			xDoc.Save (UnityEngine.Application.dataPath + "/Resources/Schemas/Save.xml");
+			xDoc.Save (UnityEngine.Application.dataPath + "/Resources/Save.xml");
 		}
 	}
 }
