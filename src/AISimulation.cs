@@ -80,12 +80,14 @@ public class AISimulation : MonoBehaviour
 	{
 		EventManager.OnLevelDayStart += OnLevelDayStart;
 		EventManager.OnEnemySpawn += OnEnemySpawn;
+		EventManager.OnBattleWon += OnBattleWon;
 	}
 
     public void OnDisable()
 	{
 		EventManager.OnLevelDayStart -= OnLevelDayStart;
 		EventManager.OnEnemySpawn -= OnEnemySpawn;
+		EventManager.OnBattleWon -= OnBattleWon;
 	}
 	
 	public void Update()
