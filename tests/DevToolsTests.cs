@@ -93,7 +93,7 @@ public class DevToolsTests
     }
 
     [Fact]
-    public void ResetProfileResetsTheSavedProfileToItsDefaults()
+    public void ResetProfileResetsTheSavedProfileAndButtonDebugTurnsTheToolsOffAgain()
     {
         string data = Game.NewDataPath();
         Isolated.Run(static data =>
@@ -103,6 +103,12 @@ public class DevToolsTests
             Command(game, "add 1000 crystal");
             game.Do("key BackQuote\nclick ButtonResetProfile");
             Assert.Equal(0, PlayerData.m_currencyCrystals);
+            game.Do("click ButtonDebug");
+            Assert.False(GameManager.DEBUG_ENABLED);
+            string screen = game.Screen();
+            Assert.DoesNotContain("OnGUI", screen);
+            Assert.DoesNotContain("ButtonResetProfile", screen);
+            Assert.Contains("ButtonDebug", screen);
         }, data);
         Isolated.Run(static data =>
         {
