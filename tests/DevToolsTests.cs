@@ -216,6 +216,32 @@ public class DevToolsTests
     }
 
     [Fact]
+    public void SpawnOffHoldsNewWavesBackAndSpawnOnLetsThemGoAgain()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = DebugBattle();
+            game.Do("key BackQuote");
+            Command(game, "spawn off");
+            game.Do("key BackQuote\ngui Tools\ngui Spawners ON\nwait 1");
+            string waves = History(game.Screen());
+            game.Do("wait 15");
+            Assert.Equal(waves, History(game.Screen()));
+            game.Do("gui Tools\nkey BackQuote");
+            Command(game, "spawn on");
+            game.Do("key BackQuote\ngui Tools\nwait 15");
+            Assert.NotEqual(waves, History(game.Screen()));
+        });
+    }
+
+    /// <summary>The spawners panel's history: the waves started, with their times.</summary>
+    static string History(string screen)
+    {
+        string history = screen.Substring(screen.LastIndexOf("box: ["));
+        return history.Substring(0, history.IndexOf("\n  box:"));
+    }
+
+    [Fact]
     public void LanguageTakesTheRestOfTheLineSavesAndQuits()
     {
         Isolated.Run(static () =>
