@@ -169,7 +169,8 @@ public class Session
         }
     }
 
-    /// <summary>The visible UI: NGUI's screens with their labels, sprites and buttons, what OnGUI drew, the sounds playing and an open alert.</summary>
+    /// <summary>The visible UI: NGUI's screens with their labels, sprites and buttons, what OnGUI drew, the
+    /// objects the main camera shows on the field (at screen pixels), the sounds playing and an open alert.</summary>
     public string Screen()
     {
         System.Text.StringBuilder text = new System.Text.StringBuilder();
@@ -180,6 +181,14 @@ public class Session
             foreach (string item in GUI.lastFrame)
                 text.AppendLine("  " + item);
         }
+        Camera view = Camera.main;
+        if (view != null)
+            foreach (Renderer shown in UnityEngine.Object.FindObjectsOfType<Renderer>())
+            {
+                Vector3 at = view.WorldToScreenPoint(shown.transform.position);
+                if (shown.enabled && at.x >= 0 && at.x <= UnityEngine.Screen.width && at.y >= 0 && at.y <= UnityEngine.Screen.height)
+                    text.AppendLine(string.Format("Field: {0} at {1:F0} {2:F0}", shown.name.Replace("(Clone)", ""), at.x, at.y));
+            }
         foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
             if (source.isPlaying)
                 text.AppendLine("Playing: " + source.clip.name + (source.loop ? " (loop)" : "") + " on " + source.name);
