@@ -62,7 +62,7 @@ public class DevToolsTests
         {
             using Game game = DebugBattle();
             game.Do("gui Tools\ngui Splash ON\ntap 683 400\nwait 0.6");
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(DebugSplashEntity)));
+            Assert.Contains("Field: SplashArea at 683 400", game.Screen());
             game.Do("gui LVL UP\ngui Life--\ngui tScale+\ngui WATER\ngui Spawners ON\ngui Grid ON\ngui UNLOCK FIRE");
             string screen = game.Screen();
             Assert.Contains("box: Level: 2", screen);
@@ -70,7 +70,7 @@ public class DevToolsTests
             Assert.Contains("box: TimeScale:1.250", screen);
             Assert.Contains("[FIRE]", screen);
             Assert.Contains("[Grid OFF]", screen);
-            Assert.True(NavigationGrid.m_debug_locator_renderers[0, 0].enabled);
+            Assert.Contains("Field: Locator at 222 717", screen);
             Assert.Contains("button+sprite FireElementalButton", screen);
             Assert.Contains("box: Enemies:" + Battle.m_spawner.m_enemies.Count, screen);
             Assert.Contains(" alive", screen);
@@ -188,9 +188,9 @@ public class DevToolsTests
             Command(game, "free 3,4");
             Command(game, "is_empty 3,4");
             Command(game, "grid on");
-            Assert.True(NavigationGrid.m_debug_locator_renderers[6, 6].enabled);
+            Assert.Contains("Field: Locator at 1144 102", game.Screen());
             Command(game, "grid off");
-            Assert.False(NavigationGrid.m_debug_locator_renderers[6, 6].enabled);
+            Assert.DoesNotContain("Field: Locator", game.Screen());
             Assert.Matches(@"\] False\n\[[^\]]*\] Nearest: \d+,\d+\n\[[^\]]*\] True\n", Console.instance.ToString());
         });
     }
