@@ -40,7 +40,6 @@ public class DevToolsTests
             game.Do("key BackQuote");
             Assert.Contains("box: Romans 1.1.88", game.Screen());
             Assert.Equal(0f, Time.timeScale);
-            Command(game, "add 50 gold");
             Command(game, "goldd 5");
             string screen = game.Screen();
             Assert.Contains("Unknown command - `goldd`", screen);
