@@ -17,7 +17,7 @@ public class GameManager : MonoBehaviour {
     public MenuManager m_menu;
     public MusicManager m_music;
     public AudioSource m_audio;
-    public static bool DEBUG_ENABLED = false;
+    public static bool DEBUG_ENABLED = Debug.isDebugBuild;
     public DateTime m_pauseTime;
     public float m_sessionTime = 0;
 

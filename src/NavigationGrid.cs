@@ -121,13 +121,14 @@ static public class NavigationGrid
                 // separately.
                 m_grid_locators[i, j] = far_diag_curr - (far_diag_curr - near_diag_curr) * j * step_v;
 
-                // The hidden debug locators are made whether or not debugging is on yet, so the
-                // grid can be shown when debugging is turned on from the main menu later.
+                if (GameManager.DEBUG_ENABLED)
                 {
                     GameObject locator = GameObject.Instantiate(ResourceManager.GetResource("Debug/Locator")) as GameObject;
                     locator.transform.position = m_grid_locators[i, j];
                     locator.transform.parent = locators_container.transform;
 
+                    // Renderers are only stored when debugging is on; otherwise the array stays
+                    // full of nulls and DebugDrawGridState would throw.
                     Renderer renderer = locator.renderer;
                     renderer.enabled = false;
                     m_debug_locator_renderers[i, j] = renderer;

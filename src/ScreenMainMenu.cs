@@ -215,6 +215,7 @@ public class ScreenMainMenu : MenuScreen
             GameSettings.m_facebookLoginPromotionCurrentIteration++;
         }
 
+        NGUITools.SetActive(m_debugButton.gameObject, GameManager.DEBUG_ENABLED);
         NGUITools.SetActive(m_zooLevelButton.gameObject, GameManager.DEBUG_ENABLED);
         NGUITools.SetActive(m_resetProfileLevelButton.gameObject, GameManager.DEBUG_ENABLED);
         NGUITools.SetActive(m_simulationButton.gameObject, GameManager.DEBUG_ENABLED);

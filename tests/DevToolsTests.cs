@@ -5,12 +5,18 @@ using Xunit;
 
 public class DevToolsTests
 {
-    /// <summary>The main menu with debugging turned on by its ButtonDebug.</summary>
+    /// <summary>The main menu of a development build, where debugging starts on.</summary>
     static Game DebugMenu(string dataPath = null)
     {
-        Game game = Game.ToMainMenu(dataPath);
-        game.Do("click ButtonDebug");
-        return game;
+        Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "1");
+        try
+        {
+            return Game.ToMainMenu(dataPath);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", null);
+        }
     }
 
     /// <summary>Debugging on, then battle 1 under way.</summary>

@@ -155,6 +155,9 @@ namespace UnityEngine
 
     public static class Debug
     {
+        /// <summary>A development build: UNITY_DEVELOPMENT_BUILD=1 when the host starts.</summary>
+        public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD") == "1"; } }
+
         static void Write(string text, string stackTrace, LogType type)
         {
             Console.Out.WriteLine(text);
@@ -172,7 +175,7 @@ namespace UnityEngine
             StringBuilder stack = new StringBuilder();
             foreach (string line in (exception.StackTrace ?? "").Split('\n'))
             {
-                if (line.TrimStart().StartsWith("at System.Reflection."))
+                if (line.TrimStart().StartsWith("at System.Reflection.") || line.TrimStart().StartsWith("at InvokeStub_"))
                     break;
                 stack.Append(line.TrimEnd()).Append('\n');
             }
