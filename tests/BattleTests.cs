@@ -10,6 +10,7 @@ public class BattleTests
     static Game ToBattle(int battle)
     {
         Game game = Game.ToMainMenu();
+        GameObject.Find("Tutorials").SetActive(false); // the lessons of the first battles (TutorialTests) would stop this one
         GameManager.instance.EnterGameScene(battle);
         return game;
     }
@@ -149,6 +150,7 @@ public class BattleTests
         {
             using Game game = Game.ToMainMenu();
             PlayerData.m_fireUnlocked = true;
+            GameObject.Find("Tutorials").SetActive(false); // the lessons of the first battles (TutorialTests) would stop this one
             GameManager.instance.EnterGameScene(1);
             game.Do("wait 5");
             WeaponGround ground = Player.m_weapon_ground;

@@ -23,6 +23,7 @@ public class DevToolsTests
     static Game DebugBattle()
     {
         Game game = DebugMenu();
+        GameObject.Find("Tutorials").SetActive(false); // the lessons of the first battles (TutorialTests) would stop this one
         GameManager.instance.EnterGameScene(1);
         game.Do("wait 3");
         return game;

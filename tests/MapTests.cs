@@ -135,6 +135,7 @@ public class MapTests
         Isolated.Run(static () =>
         {
             using Game game = ToMap();
+            GameObject.Find("Tutorials").SetActive(false); // the lessons of the first battles (TutorialTests) would stop this one
             game.Do("click Button1\nclick ButtonFight\nwait 10\nclick PauseButton");
             Assert.StartsWith("ScreenPause", game.Screen());
             Assert.Equal(0f, Time.timeScale);

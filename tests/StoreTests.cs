@@ -28,6 +28,7 @@ public class StoreTests
         Isolated.Run(static () =>
         {
             using Game game = Game.ToMainMenu();
+            GameObject.Find("Tutorials").SetActive(false); // the lessons of the first battles (TutorialTests) would stop this one
             GameManager.instance.EnterGameScene(1);
             game.Do("wait 3");
             BattleManager battle = UnityEngine.Object.FindObjectOfType<BattleManager>();
@@ -129,6 +130,7 @@ public class StoreTests
         Isolated.Run(static () =>
         {
             using Game game = Game.ToMainMenu();
+            GameObject.Find("Tutorials").SetActive(false); // the lessons of the first battles (TutorialTests) would stop this one
             GameManager.instance.EnterGameScene(1);
             game.Do("wait 3");
             PlayerData.m_currencyCrystals = 0;
