@@ -126,14 +126,6 @@ public class AndroidAchievementsManager : BaseAchievementsManager
     /// </summary>
     public override void Show()
     {
-        // The screens are looked up on the first Show. The sign-in handlers use both, so Show must
-        // have run before those callbacks arrive.
-        if (m_mainMenu == null)
-        {
-            m_mainMenu = MenuManager.instance.GetScreen("ScreenMainMenu") as ScreenMainMenu;
-            m_options = MenuManager.instance.GetScreen("ScreenOptions") as ScreenOptions;
-        }
-        
         if (m_authenticated == true)
         {
             PlayGameServices.showAchievements();
@@ -171,11 +163,7 @@ public class AndroidAchievementsManager : BaseAchievementsManager
 			PlayerData.m_currencyGold += GameSettings.m_googleBonus;
 		}
         
-        // Signed in: the options screen shows the button and the main menu hides it. Failure and
-        // sign-out reverse both.
-        m_options.ShowGoogleButton(true);
-
-        m_mainMenu.ShowGoogleButton(false);
+        ShowGoogleButtons(true);
 
         if (GameManager.DEBUG_ENABLED)
         {
@@ -194,9 +182,7 @@ public class AndroidAchievementsManager : BaseAchievementsManager
         }
         m_authenticated = false;
         
-        m_options.ShowGoogleButton(false);
-
-        m_mainMenu.ShowGoogleButton(true);
+        ShowGoogleButtons(false);
     }
 
     public void OnIncrementAchievementFailed(string id, string msg)
@@ -232,6 +218,26 @@ public class AndroidAchievementsManager : BaseAchievementsManager
     }
 
     /// <summary>
+    /// Signed in: the options screen shows the button and the main menu hides it; failure and
+    /// sign-out reverse both. The screens are known once the menu is loaded. An automatic sign-in
+    /// from Init comes before that, and the main menu then reads the sign-in state when shown.
+    /// </summary>
+    private void ShowGoogleButtons(bool signedIn)
+    {
+        if (m_mainMenu == null && MenuManager.instance != null)
+        {
+            m_mainMenu = MenuManager.instance.GetScreen("ScreenMainMenu") as ScreenMainMenu;
+            m_options = MenuManager.instance.GetScreen("ScreenOptions") as ScreenOptions;
+        }
+
+        if (m_mainMenu != null)
+        {
+            m_options.ShowGoogleButton(signedIn);
+            m_mainMenu.ShowGoogleButton(!signedIn);
+        }
+    }
+
+    /// <summary>
     /// Remove UI and false value
     /// </summary>
     public void OnSignedOut()
@@ -243,9 +249,7 @@ public class AndroidAchievementsManager : BaseAchievementsManager
 
         m_authenticated = false;
         
-        m_options.ShowGoogleButton(false);
-
-        m_mainMenu.ShowGoogleButton(true);
+        ShowGoogleButtons(false);
 
 		EventManager.RaiseOnGooglePlusAuth(false);
     }

@@ -154,9 +154,10 @@ public class BIAnatylitcs : MonoBehaviour
 	}
 	
     /// <summary>
-    /// Receives every analytics event; nothing is sent anywhere while this body is empty.
+    /// Receives every analytics event and sends it to the BI collector under its EVENT_NAMES name.
     /// </summary>
     private void LogEventWithParameters(BIAnatylitcs.Type type, Dictionary<string,string> parameters)
 	{
+		BIServer.Send(EVENT_NAMES[(int)type], parameters);
 	}
 }

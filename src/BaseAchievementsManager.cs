@@ -30,7 +30,8 @@ public class BaseAchievementsManager : MonoBehaviour
     /// </summary>
     public virtual void OnEnable()
     {
-
+        EventManager.OnResetProfile += OnResetProfile;
+        EventManager.OnAchievementUpdate += UpdateAchievement;
     }
 	
     /// <summary>
@@ -40,6 +41,7 @@ public class BaseAchievementsManager : MonoBehaviour
     {
         // Derived managers call base.OnDisable, so this removal runs for them too.
         EventManager.OnResetProfile -= OnResetProfile;
+        EventManager.OnAchievementUpdate -= UpdateAchievement;
     }
 		
     /// <summary>

@@ -8,9 +8,11 @@ public class LeaderboardsManager : MonoBehaviour {
 	public bool m_printMessages = false;
 
 	public void OnEnable() {
+		EventManager.OnAchievementsAuthenticated += OnPlayerAuthenticated;
 	}
 	
 	public void OnDisable() {
+		EventManager.OnAchievementsAuthenticated -= OnPlayerAuthenticated;
 	}
     
 	private void Start() {
@@ -41,11 +43,13 @@ public class LeaderboardsManager : MonoBehaviour {
 		if (GameManager.DEBUG_ENABLED && m_printMessages) Debug.Log(string.Format("LeaderBoards: submit score: {0}", score.ToString()));
 		if (m_authenticated)
 		{
+			PlayGameServices.submitScore(m_id, score);
 		}
 	}
 
 	/// <summary>
-	/// This is the only place that sets m_authenticated, and Authenticate never calls it.
+	/// This is the only place that sets m_authenticated: the Play Games sign-in
+	/// (OnAchievementsAuthenticated) calls it.
 	/// </summary>
 	public void OnPlayerAuthenticated()
 	{

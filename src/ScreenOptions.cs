@@ -51,7 +51,7 @@ public class ScreenOptions : MenuScreen
 		{
 			NGUITools.SetActive(m_facebookLogout.gameObject, GameManager.instance.m_facebook.loggedIn);
 		}
-		NGUITools.SetActive(m_googleLogout.gameObject, false);
+		NGUITools.SetActive(m_googleLogout.gameObject, PlayGameServices.isSignedIn());
 		NGUITools.SetActive(m_restoreButton.gameObject, false);
 	}
 	
@@ -181,6 +181,6 @@ public class ScreenOptions : MenuScreen
 	
 	public void ShowGoogleButton(bool show)
 	{
-		NGUITools.SetActive(m_googleLogout.gameObject, false);
+		NGUITools.SetActive(m_googleLogout.gameObject, show);
 	}
 }

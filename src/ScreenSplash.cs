@@ -340,7 +340,8 @@ public class ScreenSplash : MonoBehaviour
 	private void OnFileManagerReady(bool online, float transferTime, float filesLoadingTime, string transferError)
 	{
 		// The Menu scene starts loading only after the file manager signals ready. The arguments
-		// are not used.
+		// are kept for the analytics of the end of loading.
+		AnalyticsData.SetLoadingData(online, transferTime, filesLoadingTime, transferError);
 		m_asyncMenuState = Application.LoadLevelAdditiveAsync("Menu");
 		m_loadingState = LoadingState.MENU_SCENE_LOADING;
 	}

@@ -14,6 +14,17 @@ public class SimpleDBManager : MonoBehaviour
 
 	public static SimpleDBManager instance;
 
+	/// <summary>
+	/// Scores a simulated friend holds at each battle the player has reached: the first friend the
+	/// first value, and so on.
+	/// </summary>
+	private static readonly int[] SIMULATED_SCORES = { 1500, 900, 400 };
+
+	/// <summary>
+	/// Null until the friends' scores arrive, and after ClearFriends.
+	/// </summary>
+	private Dictionary<string, Dictionary<int, int>> m_friends;
+
 	private void Awake()
 	{
 		instance = this;
@@ -21,6 +32,12 @@ public class SimpleDBManager : MonoBehaviour
 
 	public void Connect(Intent intent)
 	{
+		switch (intent)
+		{
+			case Intent.GET_FRIENDS:
+				SimpleDB.GetScores(GameManager.instance.m_facebook.GetFriendsIds(), OnGotFriends);
+				break;
+		}
 	}
 
 	/// <summary>
@@ -28,10 +45,27 @@ public class SimpleDBManager : MonoBehaviour
 	/// </summary>
 	public void ConnectSimulation(Intent intent)
 	{
+		switch (intent)
+		{
+			case Intent.GET_FRIENDS:
+				Dictionary<string, Dictionary<int, int>> friends = new Dictionary<string, Dictionary<int, int>>();
+				string[] ids = GameManager.instance.m_facebook.GetFriendsIds();
+				for (int i = 0; i < ids.Length; ++i)
+				{
+					friends[ids[i]] = new Dictionary<int, int>();
+					for (int battle = 1; battle <= PlayerData.m_currentBattle; ++battle)
+					{
+						friends[ids[i]][battle] = SIMULATED_SCORES[i % SIMULATED_SCORES.Length];
+					}
+				}
+				OnGotFriends(friends);
+				break;
+		}
 	}
 
 	public void ClearFriends()
 	{
+		m_friends = null;
 	}
 
 	/// <summary>
@@ -39,6 +73,15 @@ public class SimpleDBManager : MonoBehaviour
 	/// </summary>
 	public void Save()
 	{
+		Dictionary<int, int> scores = new Dictionary<int, int>();
+		for (int i = 0; i < PlayerData.m_battlesHistory.Count; ++i)
+		{
+			if (PlayerData.m_battlesHistory[i].bestScore > 0)
+			{
+				scores[i + 1] = PlayerData.m_battlesHistory[i].bestScore;
+			}
+		}
+		SimpleDB.PutScores(PlayerData.m_facebookID, scores);
 	}
 
 	/// <summary>
@@ -46,6 +89,12 @@ public class SimpleDBManager : MonoBehaviour
 	/// </summary>
 	public Dictionary<string, Dictionary<int, int>> GetFriends()
 	{
-		return null;
+		return m_friends;
+	}
+
+	private void OnGotFriends(Dictionary<string, Dictionary<int, int>> friends)
+	{
+		m_friends = friends;
+		EventManager.RaiseOnSimpleDBGotFriends();
 	}
 }

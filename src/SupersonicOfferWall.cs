@@ -14,12 +14,18 @@ public class SupersonicOfferWall : BaseOfferWall
 
     private void OnEnable()
     {
-
+        SupersonicManager.noMoreOffersEvent += noMoreOffersEvent;
+        SupersonicManager.onAdFinishedEvent += onAdFinishedEvent;
+        SupersonicManager.onInitFailEvent += onInitFailEvent;
+        SupersonicManager.onInitSuccessEvent += onInitSuccessEvent;
     }
 
     private void OnDisable()
     {
-
+        SupersonicManager.noMoreOffersEvent -= noMoreOffersEvent;
+        SupersonicManager.onAdFinishedEvent -= onAdFinishedEvent;
+        SupersonicManager.onInitFailEvent -= onInitFailEvent;
+        SupersonicManager.onInitSuccessEvent -= onInitSuccessEvent;
     }
 
     #endregion Events
@@ -51,6 +57,7 @@ public class SupersonicOfferWall : BaseOfferWall
         ext_params = new Dictionary<string, object>();
         ext_params.Add("demoCampaigns", 1); //1 for on, 0 for off
 
+        Supersonic.initOfferWall(APPLICATION_KEY_ANDROID, SystemInfo.deviceUniqueIdentifier, ext_params);
         #endif
     }
 
@@ -59,7 +66,7 @@ public class SupersonicOfferWall : BaseOfferWall
         if (m_availableCampaigns > 0)
         {
             #if !UNITY_EDITOR
-            
+            Supersonic.showOfferWall();
             #endif
         }
     }

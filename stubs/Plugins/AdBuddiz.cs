@@ -1,10 +1,13 @@
-// Stand-in for the AdBuddiz interstitial ads plugin: offline, logs every call; no ad is ever ready to show.
+// Stand-in for the AdBuddiz interstitial ads plugin: offline, logs every call. Once CacheAds has been called a local
+// interstitial is ready; showing it only logs it (nothing is drawn), and the next one is ready at once.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 public static class AdBuddizBinding
 {
+    private static bool m_cached;
+
     public enum ABLogLevel
     {
         Info
@@ -28,17 +31,18 @@ public static class AdBuddizBinding
     public static void CacheAds()
     {
         Log("CacheAds");
+        m_cached = true;
     }
 
     public static bool IsReadyToShowAd()
     {
-        Log("IsReadyToShowAd -> False");
-        return false;
+        Log("IsReadyToShowAd -> " + m_cached);
+        return m_cached;
     }
 
     public static void ShowAd()
     {
-        Log("ShowAd (no ad offline)");
+        Log("ShowAd: local interstitial shown and closed");
     }
 
     private static void Log(string message)

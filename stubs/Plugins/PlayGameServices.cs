@@ -1,9 +1,12 @@
 // Stand-in for the Prime31 Play Game Services (Android) plugin: offline, logs what it is asked and plays a local
 // player. Sign-in succeeds on the next frame; while signed in, achievement unlocks and increments succeed on the next
-// frame (they fail when signed out); the achievements UI is only logged.
+// frame (they fail when signed out); the achievements UI and leaderboard scores are only logged. Like Google Play
+// services on a device, it remembers a signed-in player across launches (a marker file in the data folder): init then
+// signs that player in again on the next frame, until signOut.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 
 /// <summary>
 /// Achievement metadata. The game only keeps the list, which the stand-in leaves empty.
@@ -17,6 +20,8 @@ public static class PlayGameServices
     // The name of the local player the stand-in signs in as.
     private const string PLAYER_NAME = "Local Player";
 
+    private const string SIGNED_IN_FILE = "playgames-signed-in.txt";
+
     private static bool m_signedIn;
     private static readonly List<string> m_unlocked = new List<string>();
 
@@ -28,6 +33,11 @@ public static class PlayGameServices
     public static void init(string clientId, bool requestAppStateScope, bool fetchMetadataAfterAuthentication, bool pauseUnityWhileShowingFullScreenViews)
     {
         Log("init " + clientId + " " + requestAppStateScope + " " + fetchMetadataAfterAuthentication + " " + pauseUnityWhileShowingFullScreenViews);
+        if (File.Exists(SignedInPath()))
+        {
+            Log("signing in again the player of the last launch");
+            UnityEngine.Engine.Post(SignIn);
+        }
     }
 
     public static bool isSignedIn()
@@ -39,17 +49,26 @@ public static class PlayGameServices
     public static void authenticate()
     {
         Log("authenticate");
-        UnityEngine.Engine.Post(() =>
-        {
-            m_signedIn = true;
-            GPGManager.RaiseAuthenticationSucceeded(PLAYER_NAME);
-        });
+        UnityEngine.Engine.Post(SignIn);
+    }
+
+    private static void SignIn()
+    {
+        m_signedIn = true;
+        File.WriteAllText(SignedInPath(), PLAYER_NAME);
+        GPGManager.RaiseAuthenticationSucceeded(PLAYER_NAME);
+    }
+
+    private static string SignedInPath()
+    {
+        return Path.Combine(UnityEngine.Application.persistentDataPath, SIGNED_IN_FILE);
     }
 
     public static void signOut()
     {
         Log("signOut");
         m_signedIn = false;
+        File.Delete(SignedInPath());
         UnityEngine.Engine.Post(GPGManager.RaiseUserSignedOut);
     }
 
@@ -83,6 +102,11 @@ public static class PlayGameServices
             else
                 GPGManager.RaiseIncrementAchievementFailed(achievementId, "not signed in");
         });
+    }
+
+    public static void submitScore(string leaderboardId, long score)
+    {
+        Log("submitScore " + leaderboardId + " " + score + (m_signedIn ? "" : " (not signed in: dropped)"));
     }
 
     public static void showAchievements()

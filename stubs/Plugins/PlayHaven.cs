@@ -1,5 +1,6 @@
 // Stand-in for the PlayHaven SDK (content placements and rewards): offline, logs every content request. A request
-// gets an increasing id and completes on the next frame (OnRequestCompleted) with no content shown and no reward.
+// gets an increasing id and completes on the next frame (OnRequestCompleted); no content is shown, except that the
+// reward placements of REWARDS grant their local reward (OnRewardGiven) first.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +14,12 @@ namespace PlayHaven
     {
         public string name { get; private set; }
         public int quantity { get; private set; }
+
+        internal Reward(string name, int quantity)
+        {
+            this.name = name;
+            this.quantity = quantity;
+        }
     }
 
     /// <summary>
@@ -28,12 +35,17 @@ public class PlayHavenManager : UnityEngine.MonoBehaviour
     public delegate void RewardTriggerHandler(int requestId, PlayHaven.Reward reward);
     public delegate void SuccessHandler(int requestId);
 
+    // The local reward of each reward placement: placement, reward name and quantity.
+    private static readonly Dictionary<string, PlayHaven.Reward> REWARDS = new Dictionary<string, PlayHaven.Reward>()
+    {
+        { "crystal_reward", new PlayHaven.Reward("crystal", 5) },
+        { "coin_reward", new PlayHaven.Reward("coin", 50) }
+    };
+
     private static PlayHavenManager m_instance;
     private static int m_lastRequestId;
 
-#pragma warning disable 0067 // the offline stand-in grants no reward, but the game subscribes to it
     public event RewardTriggerHandler OnRewardGiven;
-#pragma warning restore 0067
     public event SuccessHandler OnRequestCompleted;
 
     /// <summary>
@@ -78,6 +90,13 @@ public class PlayHavenManager : UnityEngine.MonoBehaviour
 
         UnityEngine.Engine.Post(() =>
         {
+            PlayHaven.Reward reward;
+            if (REWARDS.TryGetValue(placement, out reward))
+            {
+                UnityEngine.Debug.Log("[PlayHaven] -> OnRewardGiven " + requestId + " " + reward.name + " x" + reward.quantity);
+                if (OnRewardGiven != null)
+                    OnRewardGiven(requestId, reward);
+            }
             UnityEngine.Debug.Log("[PlayHaven] -> OnRequestCompleted " + requestId + " (" + placement + ", no content offline)");
             if (OnRequestCompleted != null)
                 OnRequestCompleted(requestId);

@@ -1,6 +1,7 @@
-// Stand-in for the Trialpay offer wall plugin: offline, logs every call. No touchpoint is ever available and the
-// balance is always 0. The offer wall cannot load offline, so it closes on the next frame: "offerwall_close" is sent
-// through UnitySendMessage to the object and method the game registered.
+// Stand-in for the Trialpay offer wall plugin: offline, logs every call. No interstitial touchpoint is ever available.
+// The offer wall plays a local account that completes one offer worth OFFER_CURRENCY to the balance and closes on the
+// next frame: "offerwall_close" is sent through UnitySendMessage to the object and method the game registered, and
+// withdrawBalance then hands the balance over (and empties it).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,6 +30,10 @@ public static class TrialpayIntegration
 
     private class OfflineTrialpay : ITrialpayIntegration
     {
+        // The currency the local offer earns.
+        private const int OFFER_CURRENCY = 5;
+
+        private int m_balance;
         private string m_gameObjectName;
         private string m_methodName;
 
@@ -51,7 +56,8 @@ public static class TrialpayIntegration
 
         public void openOfferwallForTouchpoint(string touchpointName)
         {
-            Log("openOfferwallForTouchpoint " + touchpointName + " (nothing loads offline, it closes)");
+            Log("openOfferwallForTouchpoint " + touchpointName + ": the local offer completes, " + OFFER_CURRENCY + " to the balance");
+            m_balance += OFFER_CURRENCY;
             UnityEngine.Engine.Post(() => SendToGame("offerwall_close"));
         }
 
@@ -68,8 +74,10 @@ public static class TrialpayIntegration
 
         public int withdrawBalance(string touchpointName)
         {
-            Log("withdrawBalance " + touchpointName + " -> 0");
-            return 0;
+            int balance = m_balance;
+            m_balance = 0;
+            Log("withdrawBalance " + touchpointName + " -> " + balance);
+            return balance;
         }
 
         // UnitySendMessage: the named method is called on the GameObject of the registered name.

@@ -1,12 +1,18 @@
 // Stand-in for the Unity Ads (Applifier) video ads plugin: offline, logs every call and keeps the callbacks it is
-// given; no campaign is ever available, so nothing can be shown and no callback is called.
+// given. A local campaign is available on the next frame after the game gives its callback; show plays a local
+// rewarded video over the next frames (show, video started, video completed with the reward key REWARD_ITEM_KEY, not
+// skipped, hide). Nothing is drawn or fetched.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 public static class UnityAds
 {
-    private static Action m_campaignsAvailable;
+    // The reward item of the local video zone, in the "currency_amount" form of the Unity Ads dashboard.
+    private const string REWARD_ITEM_KEY = "crystal_5";
+
+    private static bool m_campaignsAvailable;
+
     private static Action m_campaignsFetchFailed;
     private static Action m_show;
     private static Action m_hide;
@@ -16,7 +22,12 @@ public static class UnityAds
     public static void setCampaignsAvailableDelegate(Action action)
     {
         Log("setCampaignsAvailableDelegate");
-        m_campaignsAvailable = action;
+        UnityEngine.Engine.Post(() =>
+        {
+            m_campaignsAvailable = true;
+            Log("-> campaigns available (a local video)");
+            action();
+        });
     }
 
     public static void setCampaignsFetchFailedDelegate(Action action)
@@ -51,20 +62,42 @@ public static class UnityAds
 
     public static bool canShow()
     {
-        Log("canShow -> False");
-        return false;
+        Log("canShow -> " + m_campaignsAvailable);
+        return m_campaignsAvailable;
     }
 
     public static bool canShowAds()
     {
-        Log("canShowAds -> False");
-        return false;
+        Log("canShowAds -> " + m_campaignsAvailable);
+        return m_campaignsAvailable;
     }
 
     public static bool show(string zoneId)
     {
-        Log("show " + zoneId + " -> False (no campaign offline)");
-        return false;
+        Log("show " + zoneId + " -> " + m_campaignsAvailable);
+        if (!m_campaignsAvailable)
+            return false;
+
+        UnityEngine.Engine.Post(() =>
+        {
+            Log("-> show, video started");
+            Call(m_show);
+            Call(m_videoStarted);
+            UnityEngine.Engine.Post(() =>
+            {
+                Log("-> video completed " + REWARD_ITEM_KEY + " (not skipped), hide");
+                if (m_videoCompleted != null)
+                    m_videoCompleted(REWARD_ITEM_KEY, false);
+                Call(m_hide);
+            });
+        });
+        return true;
+    }
+
+    private static void Call(Action action)
+    {
+        if (action != null)
+            action();
     }
 
     private static void Log(string message)
