@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class SocialTests
+{
+    static int Count(string log, string text)
+    {
+        int count = 0;
+        for (int i = log.IndexOf(text); i >= 0; i = log.IndexOf(text, i + 1))
+            count++;
+        return count;
+    }
+
+    [Fact]
+    public void FacebookLogInPaysItsBonusOnceAndFetchesTheFriendsScores()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            int gold = PlayerData.m_currencyGold;
+            game.Do("click ButtonFacebookLogin\nwait 1");
+            Assert.Equal("1000000100", PlayerData.m_facebookID);
+            Assert.Equal(gold + 500, PlayerData.m_currencyGold);
+            Assert.Contains("[Facebook] reauthorizeWithPublishPermissions publish_actions", game.log);
+            Assert.Contains("FacebookUniqueLogin {Source=MainMenu}", game.log);
+            Dictionary<string, Dictionary<int, int>> friends = SimpleDBManager.instance.GetFriends();
+            Assert.Equal(3, friends.Count);
+            Assert.Equal(1500, friends["1000000101"][1]);
+            Assert.DoesNotContain("ButtonFacebookLogin", game.Screen());
+
+            game.Do("click ButtonOptions\nclick ButtonFacebookLogout\nclick ButtonBack");
+            Assert.Contains("[Facebook] logout", game.log);
+            Assert.Empty(SimpleDBManager.instance.GetFriends());
+            game.Do("click ButtonFacebookLogin\nwait 1");
+            Assert.Equal(gold + 500, PlayerData.m_currencyGold);
+        });
+    }
+
+    [Fact]
+    public void TwitterLogInPaysItsBonusOnceAndAPostRaisesTheShare()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            int gold = PlayerData.m_currencyGold;
+            int shares = 0;
+            EventManager.OnTwitterShare += () => shares++;
+            GameManager.instance.m_twitter.Login();
+            game.Do("wait 0.5");
+            GameManager.instance.m_twitter.Login();
+            game.Do("wait 0.5");
+            Assert.Equal(gold + 500, PlayerData.m_currencyGold);
+            Assert.Equal("local_player", PlayerData.m_twitterUsername);
+            GameManager.instance.m_twitter.PostMessage("A battle won", string.Empty);
+            game.Do("wait 0.5");
+            Assert.Equal(1, shares);
+            Assert.Contains("[PlayHaven] ContentRequest user_twshare", game.log);
+        });
+    }
+
+    [Fact]
+    public void GooglePlayGamesSignsInShowsAchievementsUnlocksAndSignsOut()
+    {
+        string data = Game.NewDataPath();
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            int gold = PlayerData.m_currencyGold;
+            game.Do("click ButtonGoogleLogin\nwait 0.5");
+            Assert.Equal(gold + 500, PlayerData.m_currencyGold);
+            Assert.Contains("ButtonAchievements", game.Screen());
+            Assert.DoesNotContain("ButtonGoogleLogin", game.Screen());
+            game.Do("click ButtonAchievements\nclick ButtonOptions\nclick ButtonCredits\nwait 0.5\nclick ButtonBack");
+            Assert.Contains("[PlayGameServices] showAchievements", game.log);
+            Assert.Contains("[PlayGameServices] unlockAchievement ACHIEVEMENT_ID_VISIT_CREDITS", game.log);
+        }, data);
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            Assert.Contains("ButtonAchievements", game.Screen());
+            Assert.Contains("unlockAchievement ACHIEVEMENT_ID_VISIT_CREDITS", game.log);
+            game.Do("click ButtonOptions\nclick ButtonGoogleLogout\nwait 0.5\nclick ButtonBack");
+            Assert.Contains("ButtonGoogleLogin", game.Screen());
+            Assert.DoesNotContain("ButtonAchievements", game.Screen());
+        }, data);
+    }
+
+    [Fact]
+    public void AnalyticsLogTheFirstSessionOnceAndTheBISets()
+    {
+        string data = Game.NewDataPath();
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            game.Do("click ButtonPlay\nwait 2");
+            Assert.Contains("[Flurry] logEvent 1st Session - MainMenu", game.log);
+            Assert.Contains("[Apsalar] SendEvent 1st Session - ButtonPlay", game.log);
+            Assert.Contains("[BI] OPENING {UserID=" + PlayerData.m_userID, game.log);
+        }, data);
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            game.Do("click ButtonPlay\nwait 2");
+            Assert.Contains("[Flurry] logEvent EndLoading", game.log);
+            Assert.DoesNotContain("1st Session", game.log);
+        }, data);
+    }
+
+    [Fact]
+    public void AdsShowAtTheMainMenuAndPlayHavenRewardsAreCredited()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            Assert.Equal(10 + 5, PlayerData.m_currencyCrystals);
+            Assert.Equal(300 + 50, PlayerData.m_currencyGold);
+            game.Do("click ButtonMoreGames");
+            Assert.Contains("[PlayHaven] ContentRequest more_games", game.log);
+            Assert.DoesNotContain("ShowAd", game.log);
+        });
+    }
+
+    static int Ads(string log)
+    {
+        return Count(log, "[AdBuddiz] ShowAd:") + Count(log, "[UnityAds] show defaultVideoAndPictureZone");
+    }
+
+    [Fact]
+    public void AdPlacementsFollowSessionsPayingPlayersAndFrequency()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            MenuManager menu = GameManager.instance.m_menu;
+            menu.SetScreen("ScreenQuitApplication");
+            Assert.Equal(0, Ads(game.log));
+
+            PlayerData.m_currentSession = 3;
+            for (int i = 0; i < 6; i++)
+                menu.SetScreen("ScreenMainMenu");
+            Assert.Equal(2, Ads(game.log));
+
+            PlayerData.m_realMoneyPurchasesCount = 1;
+            for (int i = 0; i < 3; i++)
+                menu.SetScreen("ScreenMainMenu");
+            menu.SetScreen("ScreenQuitApplication");
+            Assert.Equal(2, Ads(game.log));
+
+            PlayerData.m_realMoneyPurchasesCount = 0;
+            menu.SetScreen("ScreenQuitApplication");
+            Assert.Equal(3, Ads(game.log));
+        });
+    }
+
+    [Fact]
+    public void LogRouterForwardsEachErrorOnceUntilTenOthersFollow()
+    {
+        Isolated.Run(static () =>
+        {
+            new LogRouter();
+            List<string> seen = new List<string>();
+            LogRouter.OnErrorLogEvent += (type, condition, stack) => seen.Add(condition);
+            LogRouter.OnExceptionLogEvent += (type, condition, stack) => seen.Add(type);
+            Debug.Log("a log");
+            Debug.LogWarning("a warning");
+            Debug.LogException(new System.InvalidOperationException("broken"));
+            for (int i = 0; i < 13; i++)
+                Debug.LogError(i < 2 || i == 12 ? "same" : "other " + i);
+            Assert.Equal(new[] { "Exception", "Error: same", "Error: other 2" }, seen.GetRange(0, 3));
+            Assert.Equal(13, seen.Count);
+            Assert.Equal("Error: same", seen[12]);
+        });
+    }
+
+    [Fact]
+    public void AchievementTrackerCountsKeepsBestStreaksAndMirrorsTheProfile()
+    {
+        Isolated.Run(static () =>
+        {
+            List<string> updates = new List<string>();
+            List<string> completed = new List<string>();
+            EventManager.OnAchievementUpdate += item => updates.Add(item.m_id.Substring(15) + " " + item.m_progress);
+            EventManager.OnAchievementComplete += item => completed.Add(item.m_id.Substring(15));
+            AchievementTracker tracker = PlayerData.m_achievements;
+
+            for (int i = 0; i < 6; i++)
+                EventManager.RaiseOnBattleOverStatsUpdated(null, 1, true, false);
+            EventManager.RaiseOnBattleOverStatsUpdated(null, 1, false, false);
+            Assert.Equal(5, updates.FindAll(u => u.StartsWith("WIN_BATTLE_5 ")).Count);
+            Assert.Equal(new[] { "WIN_BATTLE_5" }, completed);
+
+            updates.Clear();
+            EventManager.RaiseOnLevelManagerKillstreak(10, 0);
+            EventManager.RaiseOnLevelManagerKillstreak(5, 0);
+            for (int i = 0; i < 19; i++)
+                EventManager.RaiseOnEnemyDie(null);
+            Assert.Equal(new[] { "KILL_STREAK_20 10", "KILL_STREAK_40 10", "KILL_STREAK_80 10", "KILLS_TOTAL_1000 10" }, updates);
+
+            PlayerData.m_wallHealthLevel = 4;
+            EventManager.RaiseOnStoreItemTransactionComplete("WALL", "150", "GOLD", "0", false, "4");
+            Assert.Contains("WALL_UPGRADE_1", completed);
+            Assert.Contains("WALL_UPGRADE_2 4", updates);
+
+            MemoryStream stream = new MemoryStream();
+            tracker.Save(new BinaryWriter(stream));
+            tracker.Reset();
+            stream.Position = 0;
+            tracker.Load(new BinaryReader(stream), 8);
+            updates.Clear();
+            EventManager.RaiseOnAchievementsAuthenticated();
+            Assert.Equal(new[] { "WIN_BATTLE_5 5", "WALL_UPGRADE_1 4" }, updates);
+        });
+    }
+}
