@@ -109,17 +109,24 @@ public class SocialTests
     }
 
     [Fact]
-    public void AdsShowAtTheMainMenuAndPlayHavenRewardsAreCredited()
+    public void PlayHavenRewardsAreCreditedAndAnAdShowsAtTheFirstMainMenuOfTheThirdSession()
     {
-        Isolated.Run(static () =>
+        string data = Game.NewDataPath();
+        Isolated.Run(static data =>
         {
-            using Game game = Game.ToMainMenu();
+            using Game game = Game.ToMainMenu(data);
             Assert.Equal(10 + 5, PlayerData.m_currencyCrystals);
             Assert.Equal(300 + 50, PlayerData.m_currencyGold);
             game.Do("click ButtonMoreGames");
             Assert.Contains("[PlayHaven] ContentRequest more_games", game.log);
             Assert.DoesNotContain("ShowAd", game.log);
-        });
+            PlayerData.m_currentSession = 2;
+        }, data);
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            Assert.Contains("[AdBuddiz] ShowAd: local interstitial shown", game.log);
+        }, data);
     }
 
     static int Ads(string log)
