@@ -33,7 +33,7 @@ public class BattleTests
             Assert.Equal(BattleManager.BattleState.ACTIVE, Battle.State);
             Assert.Contains("Playing: music_game (loop) on MusicManager", screen);
             Assert.Contains("label LabelHealth: \"100\"", screen);
-            Assert.Contains("label LabelGold: \"300\"", screen);
+            Assert.Contains("label LabelGold: \"350\"", screen);
             Assert.DoesNotContain("Exception", game.log);
         });
     }

@@ -38,8 +38,8 @@ public class MapTests
             Assert.StartsWith("ScreenMap", screen);
             Assert.Contains("label TopBarLevelLabel: \"Lv. 1\"", screen);
             Assert.Contains("label TopBarXPLabel: \"0/100\"", screen);
-            Assert.Contains("label TopBarGoldLabel: \"300\"", screen);
-            Assert.Contains("label TopBarCrystalsLabel: \"10\"", screen);
+            Assert.Contains("label TopBarGoldLabel: \"350\"", screen);
+            Assert.Contains("label TopBarCrystalsLabel: \"15\"", screen);
             Assert.Contains("label TopBarLivesLabel: \"5\"", screen);
             Assert.Contains("button Button10", screen);
             Assert.DoesNotContain("button Button11", screen);
@@ -102,7 +102,7 @@ public class MapTests
             Assert.DoesNotContain("ButtonFight", screen);
             game.Do("click RechargeButton");
             Assert.Equal(5, PlayerData.m_currentLives);
-            Assert.Equal(5, PlayerData.m_currencyCrystals);
+            Assert.Equal(10, PlayerData.m_currencyCrystals);
             Assert.DoesNotContain("NoLivesTimer", game.Screen());
 
             PlayerData.m_currentLives = 0;
