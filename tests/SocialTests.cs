@@ -39,6 +39,23 @@ public class SocialTests
     }
 
     [Fact]
+    public void AFacebookLogInOnTheMapShowsTheFriendsBoardAndItsInvite()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            game.Do("click ButtonPlay\nwait 2\nclick Button1\nwait 1\nclick ButtonFacebookLogin\nwait 2");
+            string screen = game.Screen();
+            Assert.Contains("label FriendName: \"Alice\"", screen);
+            Assert.Contains("label FriendScore: \"900\"", screen);
+            Assert.Contains("FacebookUniqueLogin {Source=Map}", game.log);
+            game.Do("click InviteButton\nwait 0.5");
+            Assert.Contains("[Facebook] showDialog apprequests", game.log);
+            Assert.Contains("[Flurry] logEvent FacebookInviteFriends", game.log);
+        });
+    }
+
+    [Fact]
     public void TwitterLogInPaysItsBonusOnceAndAPostRaisesTheShare()
     {
         Isolated.Run(static () =>
@@ -126,6 +143,31 @@ public class SocialTests
         {
             using Game game = Game.ToMainMenu(data);
             Assert.Contains("[AdBuddiz] ShowAd: local interstitial shown", game.log);
+        }, data);
+    }
+
+    [Fact]
+    public void PausingSchedulesTheNotificationsAndTheOptionsToggleCancelsThem()
+    {
+        string data = Game.NewDataPath();
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            game.Do("pause\nresume\npause\nresume");
+            Assert.Equal(11, Count(game.log, "[Etcetera] cancelNotification"));
+            Assert.Equal(22, Count(game.log, "[Etcetera] scheduleNotification"));
+            Assert.Contains("scheduleNotification 12 in 7199 s: Lightning is ready!", game.log);
+            Assert.Equal(11, PlayerData.m_localNotificationsIds.Count);
+            game.Do("click ButtonOptions\nclick ButtonNotifications");
+            Assert.Contains("[Etcetera] cancelNotification 22", game.log);
+            Assert.Empty(PlayerData.m_localNotificationsIds);
+            game.Do("click ButtonNotifications");
+            Assert.Equal(11, PlayerData.m_localNotificationsIds.Count);
+        }, data);
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            Assert.Equal(11, PlayerData.m_localNotificationsIds.Count);
         }, data);
     }
 
