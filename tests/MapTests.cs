@@ -108,7 +108,7 @@ public class MapTests
             Assert.Equal(5, PlayerData.m_currentLives);
             Assert.Equal(10, PlayerData.m_currencyCrystals);
             Assert.DoesNotContain("NoLivesTimer", game.Screen());
-            Assert.Contains("label TopBarCrystalsLabel: \"5\"", game.Screen());
+            Assert.Contains("label TopBarCrystalsLabel: \"10\"", game.Screen());
 
             PlayerData.m_currentLives = 0;
             PlayerData.m_currencyCrystals = 4;
