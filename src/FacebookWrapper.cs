@@ -10,6 +10,9 @@ using Prime31;
 public class FacebookWrapper : MonoBehaviour
 {
 	private bool m_loggedIn = false;
+
+	//set by SimulateLogin, which opens no plugin session, and cleared by Logout
+	private bool m_simulatedLogin = false;
 	
 	//facebook app and the main url that it will use if it needs to pop up your browser to show a web dialog
 	private const string APPLICATION_ID = "YOUR_FACEBOOK_APP_ID";
@@ -166,6 +169,7 @@ public class FacebookWrapper : MonoBehaviour
 	public void SimulateLogin()
 	{
 		m_loggedIn = true;
+		m_simulatedLogin = true;
 		
 		FacebookFriendScore friend = new FacebookFriendScore();
 		friend.id = "1000000001";
@@ -205,6 +209,7 @@ public class FacebookWrapper : MonoBehaviour
 		FacebookAndroid.logout();
 		
 		m_loggedIn = false;
+		m_simulatedLogin = false;
 		((ScreenMainMenu)MenuManager.instance.GetScreen("ScreenMainMenu")).ShowFacebookButton(true);
 		((ScreenOptions)MenuManager.instance.GetScreen("ScreenOptions")).ShowFacebookButton(false);
 		
@@ -298,8 +303,9 @@ public class FacebookWrapper : MonoBehaviour
 	
 	public bool IsLoggedIn ()
 	{
-		// Refreshes the cached flag and token from the plugin on each call.
-		m_loggedIn = FacebookAndroid.isSessionValid();
+		// Refreshes the cached flag and token from the plugin on each call; a simulated login has no
+		// plugin session and stays logged in until Logout.
+		m_loggedIn = m_simulatedLogin || FacebookAndroid.isSessionValid();
 
 		if(m_loggedIn)
 			m_token = FacebookAndroid.getAccessToken();

@@ -56,6 +56,21 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheConsolesSimulatedFacebookLogInFillsTheMapBoardTheSameWay()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameManager.instance.m_facebook.SimulateLogin();
+            game.Do("click ButtonPlay\nwait 2\nclick Button1\nwait 1");
+            string screen = game.Screen();
+            Assert.Contains("label FriendName: \"Test Friend\"", screen);
+            Assert.Contains("label FriendScore: \"400\"", screen);
+            Assert.DoesNotContain("ConnectToFBLabel", screen);
+        });
+    }
+
+    [Fact]
     public void TwitterLogInPaysItsBonusOnceAndAPostRaisesTheShare()
     {
         Isolated.Run(static () =>
