@@ -106,7 +106,7 @@ public class BattleTests
             Assert.Equal(10, Battle.m_score);
             Assert.Equal(10, Battle.m_battleXp);
             Assert.Equal(5, Battle.m_dayGoldGain);
-            Assert.Contains("label LabelGold: \"305\"", game.Screen());
+            Assert.Contains("label LabelGold: \"355\"", game.Screen());
             Assert.True(Player.m_weapon_ballista.canShoot);
         });
     }
@@ -117,6 +117,7 @@ public class BattleTests
         Isolated.Run(static () =>
         {
             using Game game = ToBattle(1);
+            PlayerData.m_currencyCrystals = 10;
             game.Do("wait 6\nclick BuyLightningButton");
             WeaponLightning lightning = Player.m_weapon_lightning;
             Assert.Equal(100f, lightning.m_ammo);
@@ -193,7 +194,7 @@ public class BattleTests
 
             EventManager.RaiseOnEnemyPickup("gold");
             game.Do("wait 0.1");
-            Assert.Equal(310, PlayerData.m_currencyGold);
+            Assert.Equal(360, PlayerData.m_currencyGold);
             Assert.Contains("label Label: \"+10\"", game.Screen());
 
             float mana = Player.m_weapon_ground.ammo;
@@ -252,6 +253,7 @@ public class BattleTests
         Isolated.Run(static () =>
         {
             using Game game = ToBattle(2);
+            PlayerData.m_currencyCrystals = 10;
             Until(game, () => Battle.State == BattleManager.BattleState.REVIVE);
             string screen = game.Screen();
             Assert.Contains("label RevivePrice: \"5\"", screen);
@@ -321,7 +323,7 @@ public class BattleTests
             EventManager.RaiseOnPlayerProjectileHit(first.transform.position, 0.5f, 10f, DamageType.ARROW);
             game.Do("wait 0.1");
             Assert.Equal(1, Battle.m_killCount);
-            Assert.Equal(305, PlayerData.m_currencyGold);
+            Assert.Equal(355, PlayerData.m_currencyGold);
             Assert.Equal(10f, second.m_hitpoints);
             Assert.Contains("label Label: \"Critical!\"", game.Screen());
             game.Do("wait 1.5");
