@@ -359,9 +359,8 @@ public class FacebookFriendsView
             // Analytics: Facebook brag
             if (m_rank < FRIENDS_GOLD_INDEX)
             {
-                // m_rank is zero-based here, so the trophy key is built from the row index rather
-                // than from the 1-based rank.
-                string trophyNameID = string.Format("MAP_TROPHY_{0}_NAME", m_rank);
+                // m_rank is the zero-based row, so its trophy is m_rank + 1, as in TROPHIES.
+                string trophyNameID = string.Format("MAP_TROPHY_{0}_NAME", m_rank + 1);
                 string trophy = StringManager.Instance.GetString(trophyNameID);
 
                 EventManager.RaiseOnFacebookBrag(trophy, m_battleNumber);

@@ -70,6 +70,124 @@ public class SocialTests
         });
     }
 
+    /// <summary>Battle n from its start to its results: won as the Console's end-of-day does, or lost
+    /// with the wall broken and the revive declined.</summary>
+    static void PlayBattle(Game game, int battle, bool win, int score = 0)
+    {
+        GameManager.instance.EnterGameScene(battle);
+        game.Do("wait 3");
+        UnityEngine.Object.FindObjectOfType<BattleManager>().m_battleScore = score;
+        if (win)
+            EventManager.RaiseOnDebugForceEndDay();
+        else
+            EventManager.RaiseOnPlayerTakeDamage(1000);
+        game.Do(win ? "wait 16" : "wait 0.5\nclick ReviveButtonCancel\nwait 16");
+    }
+
+    [Fact]
+    public void AWinThatBeatsAFriendEarnsATrophyWhoseShareAndBragOpenTheirDialogs()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            game.Do("click ButtonGoogleLogin\nwait 0.5\nclick ButtonFacebookLogin\nwait 1");
+            PlayBattle(game, 1, true, 1000);
+            string screen = game.Screen();
+            Assert.Contains("label WonViewTitleLabel: \"You won the Silver Trophy!\"", screen);
+            Assert.Contains("label FriendScore: \"1,000\"", screen);
+            Assert.Contains("[SimpleDB] PutScores 1000000100 1 battles", game.log);
+            Assert.Contains("1000000100 1 1000", File.ReadAllText(Path.Combine(game.dataPath, "simpledb.txt")));
+            Assert.Contains("[PlayGameServices] incrementAchievement ACHIEVEMENT_ID_WIN_BATTLE_5 20", game.log);
+
+            game.Do("click WonViewButtonFacebookShare\nwait 0.5\nclick BragButton2\nwait 0.5");
+            Assert.Contains("caption=I won the Silver Trophy in battle 1!", game.log);
+            Assert.Contains("[PlayHaven] ContentRequest user_fbshare", game.log);
+            Assert.Contains("[Facebook] showDialog feed", game.log);
+            Assert.Contains("to=1000000102", game.log);
+            Assert.Contains("[Flurry] logEvent FacebookBrag {Trophy=Silver Trophy, Battle=1}", game.log);
+        });
+    }
+
+    [Fact]
+    public void AFacebookLogInOnTheResultsShowsTheirFriendsBoard()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayBattle(game, 1, false);
+            Assert.DoesNotContain("FriendName", game.Screen());
+            game.Do("click ButtonFacebookLoginGameOver\nwait 1");
+            Assert.Contains("label FriendName: \"Bruno\"", game.Screen());
+            Assert.Contains("FacebookUniqueLogin {Source=GameOver}", game.log);
+        });
+    }
+
+    [Fact]
+    public void TheScoreGoesToTheLeaderboardAtGameOverOnceSignedIn()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayBattle(game, 1, false);
+            Assert.DoesNotContain("submitScore", game.log);
+            game.Do("click ButtonContinue\nclick ButtonBack\nclick ButtonHome\nwait 1\nclick ButtonGoogleLogin\nwait 0.5");
+            PlayBattle(game, 1, false);
+            Assert.Contains("[PlayGameServices] submitScore RomansLeaderBoard 0", game.log);
+        });
+    }
+
+    [Fact]
+    public void ARateUsBattlesResultsAskForAReviewAndAYesOpensTheStorePage()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            bool? answer = null;
+            EventManager.OnReviewUs += agree => answer = agree;
+            PlayerData.m_currentBattle = 3;
+            PlayBattle(game, 3, true);
+            Assert.StartsWith("Enjoying the game?", EtceteraAndroid.PendingAlert);
+            game.Do("alert Rate now");
+            Assert.True(answer);
+            Assert.Contains("OpenURL market://details?id=com.example.game", game.log);
+            Assert.Contains("[Flurry] logEvent RateusOkClicked", game.log);
+        });
+    }
+
+    [Fact]
+    public void TheArmoryAfterEverySecondLossShowsAVideoWhoseRewardIsCredited()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_currentSession = 2;
+            PlayBattle(game, 1, false);
+            game.Do("click ButtonContinue\nclick ButtonBack");
+            int crystals = PlayerData.m_currencyCrystals;
+            PlayBattle(game, 1, false);
+            Assert.DoesNotContain("[UnityAds] show", game.log);
+            game.Do("click ButtonContinue\nwait 0.5");
+            Assert.StartsWith("ScreenArmory", game.Screen());
+            Assert.Contains("[UnityAds] -> video completed crystal_5", game.log);
+            Assert.Equal(crystals + 5, PlayerData.m_currencyCrystals);
+        });
+    }
+
+    [Fact]
+    public void TheArmorysOfferWallsOpenAndTheirBalancesAreCredited()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            int gold = PlayerData.m_currencyGold, crystals = PlayerData.m_currencyCrystals;
+            game.Do("click ButtonArmory\nclick TabCrystals\nclick ButtonOfferWallTrialpay\nwait 0.5\nclick ButtonOfferWallSupersonic\nwait 0.5");
+            Assert.Equal(crystals + 5, PlayerData.m_currencyCrystals);
+            Assert.Equal(gold + 100, PlayerData.m_currencyGold);
+            Assert.Contains("[Flurry] logEvent Free item Trialpay {BonusGold=0, BonusCrystals=5", game.log);
+            Assert.Contains("[Flurry] logEvent Free item Supersonic {BonusGold=100", game.log);
+        });
+    }
+
     [Fact]
     public void TwitterLogInPaysItsBonusOnceAndAPostRaisesTheShare()
     {
