@@ -224,7 +224,10 @@ public class SocialTests
             Assert.DoesNotContain("ButtonGoogleLogin", game.Screen());
             game.Do("click ButtonAchievements\nclick ButtonOptions\nclick ButtonCredits\nwait 0.5\nclick ButtonBack");
             Assert.Contains("[PlayGameServices] showAchievements", game.log);
-            Assert.Contains("[PlayGameServices] unlockAchievement ACHIEVEMENT_ID_VISIT_CREDITS", game.log);
+            Assert.Equal(1, Count(game.log, "unlockAchievement ACHIEVEMENT_ID_VISIT_CREDITS"));
+            PlayerData.CreateDefault();
+            game.Do("click ButtonOptions\nclick ButtonCredits\nwait 0.5\nclick ButtonBack");
+            Assert.Equal(2, Count(game.log, "unlockAchievement ACHIEVEMENT_ID_VISIT_CREDITS"));
         }, data);
         Isolated.Run(static data =>
         {
