@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -5,6 +6,20 @@ using Xunit;
 
 public class SocialTests
 {
+    /// <summary>The main menu of a development build (the developer tools on).</summary>
+    static Game DevelopmentBuild()
+    {
+        Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "1");
+        try
+        {
+            return Game.ToMainMenu();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", null);
+        }
+    }
+
     static int Count(string log, string text)
     {
         int count = 0;
@@ -60,9 +75,8 @@ public class SocialTests
     {
         Isolated.Run(static () =>
         {
-            using Game game = Game.ToMainMenu();
-            GameManager.instance.m_facebook.SimulateLogin();
-            game.Do("click ButtonPlay\nwait 2\nclick Button1\nwait 1");
+            using Game game = DevelopmentBuild();
+            game.Do("gui Tools\ngui Sim FB\nclick ButtonPlay\nwait 2\nclick Button1\nwait 1");
             string screen = game.Screen();
             Assert.Contains("label FriendName: \"Test Friend\"", screen);
             Assert.Contains("label FriendScore: \"400\"", screen);
