@@ -7,12 +7,12 @@ using Xunit;
 public class SocialTests
 {
     /// <summary>The main menu of a development build (the developer tools on).</summary>
-    static Game DevelopmentBuild()
+    static Game DevelopmentBuild(string dataPath = null)
     {
         Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "1");
         try
         {
-            return Game.ToMainMenu();
+            return Game.ToMainMenu(dataPath);
         }
         finally
         {
@@ -230,7 +230,7 @@ public class SocialTests
         string data = Game.NewDataPath();
         Isolated.Run(static data =>
         {
-            using Game game = Game.ToMainMenu(data);
+            using Game game = DevelopmentBuild(data);
             int gold = PlayerData.m_currencyGold;
             game.Do("click ButtonGoogleLogin\nwait 0.5");
             Assert.Equal(gold + 500, PlayerData.m_currencyGold);
@@ -239,8 +239,7 @@ public class SocialTests
             game.Do("click ButtonAchievements\nclick ButtonOptions\nclick ButtonCredits\nwait 0.5\nclick ButtonBack");
             Assert.Contains("[PlayGameServices] showAchievements", game.log);
             Assert.Equal(1, Count(game.log, "unlockAchievement ACHIEVEMENT_ID_VISIT_CREDITS"));
-            PlayerData.CreateDefault();
-            game.Do("click ButtonOptions\nclick ButtonCredits\nwait 0.5\nclick ButtonBack");
+            game.Do("click ButtonBack\nclick ButtonResetProfile\nclick ButtonOptions\nclick ButtonCredits\nwait 0.5\nclick ButtonBack");
             Assert.Equal(2, Count(game.log, "unlockAchievement ACHIEVEMENT_ID_VISIT_CREDITS"));
         }, data);
         Isolated.Run(static data =>
