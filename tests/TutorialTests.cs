@@ -142,8 +142,9 @@ public class TutorialTests
             GameManager.instance.EnterGameScene(3);
             game.Do("wait 5");
             Assert.DoesNotContain("TutorialMessageLabel", game.Screen());
+            int crystals = PlayerData.m_currencyCrystals;
             game.Do("click BuyLightningButton");
-            Assert.Equal(5, PlayerData.m_currencyCrystals);
+            Assert.Equal(crystals - 5, PlayerData.m_currencyCrystals);
         });
     }
 
