@@ -19,7 +19,7 @@ public class TutorialTests
     const string OkButton = "button+sprite TutorialButton";
 
     [Fact]
-    public void TheFirstBattleShowsTheTapLessonSlowedThenTheManaLessonStopsTimeAndInput()
+    public void TheFirstBattleShowsTheTapLessonSlowedThenAnOkLessonStopsTimeAndInput()
     {
         Isolated.Run(static () =>
         {
