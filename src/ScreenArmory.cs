@@ -212,10 +212,6 @@ public class ScreenArmory : MenuScreen
 		{
 			grid.Value.gameObject.SetActive(grid.Key == tab);
 		}
-		foreach (StoreItemVisual item in m_items[tab])
-		{
-			item.Refresh();
-		}
 		UpdateBalance();
 
 		EventManager.RaiseOnStoreTabOpened(TAB_NAMES[(int)tab], CheckAvailableItems(tab), TAB_NAMES[(int)m_tab], m_durationInTab);
@@ -334,16 +330,24 @@ public class ScreenArmory : MenuScreen
 	/// </summary>
 	public int CheckAvailableItems(Tabs tab)
 	{
-		int count = 0;
+		return Buyable(tab).Count;
+	}
+
+	/// <summary>
+	/// The rows of the tab, refreshed, that the player can buy now.
+	/// </summary>
+	private List<StoreItemVisual> Buyable(Tabs tab)
+	{
+		List<StoreItemVisual> items = new List<StoreItemVisual>();
 		foreach (StoreItemVisual item in GetItems(tab))
 		{
 			item.Refresh();
 			if (item.CheckIfCanBuy())
 			{
-				count++;
+				items.Add(item);
 			}
 		}
-		return count;
+		return items;
 	}
 
 	/// <summary>
@@ -365,15 +369,7 @@ public class ScreenArmory : MenuScreen
 	/// </summary>
 	public void BuyRandomItem()
 	{
-		List<StoreItemVisual> items = new List<StoreItemVisual>();
-		foreach (StoreItemVisual item in GetItems(Tabs.ALL))
-		{
-			item.Refresh();
-			if (item.CheckIfCanBuy())
-			{
-				items.Add(item);
-			}
-		}
+		List<StoreItemVisual> items = Buyable(Tabs.ALL);
 		if (items.Count > 0)
 		{
 			items[Random.Range(0, items.Count)].Buy();

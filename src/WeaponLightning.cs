@@ -44,7 +44,7 @@ public class WeaponLightning : MonoBehaviour
 
 	public void Fill()
 	{
-		SetAmmo(m_base_ammo);
+		m_ammo = m_base_ammo;
 	}
 
 	public bool IsFull()
@@ -82,7 +82,7 @@ public class WeaponLightning : MonoBehaviour
 		m_lastRealTime = Time.realtimeSinceStartup;
 		if (!m_firing && m_ammo < m_base_ammo && m_recharge_duration > 0f)
 		{
-			SetAmmo(Mathf.Min(m_base_ammo, m_ammo + realDelta * 100f / (m_recharge_duration * 60f)));
+			m_ammo = Mathf.Min(m_base_ammo, m_ammo + realDelta * 100f / (m_recharge_duration * 60f));
 			if (IsFull())
 			{
 				EventManager.RaiseOnLightningBarFull(m_ammo);
@@ -92,18 +92,15 @@ public class WeaponLightning : MonoBehaviour
 		if (m_firing)
 		{
 			float ammo = Mathf.Min(m_ammo, m_drain * Time.deltaTime);
-			SetAmmo(m_ammo - ammo);
+			m_ammo -= ammo;
 			EventManager.RaiseOnPlayerProjectileHit(m_point, m_radius, m_damage * Time.deltaTime, DamageType.LIGHTNING);
 			if (m_ammo <= 0f)
 			{
 				StopFire();
 			}
 		}
-	}
 
-	private void SetAmmo(float ammo)
-	{
-		m_ammo = ammo;
-		PlayerData.m_lightningAmmo = ammo;
+		// The profile keeps the ammo of every frame, whoever set it (triggers refill m_ammo directly).
+		PlayerData.m_lightningAmmo = m_ammo;
 	}
 }

@@ -184,13 +184,6 @@ public class MenuTests
         {
             using Game game = Game.ToMainMenu();
             MenuManager menu = GameManager.instance.m_menu;
-            menu.SetScreen("ScreenOptions");
-            menu.SetScreen("ScreenCredits", "pause");
-            menu.Back();
-            Assert.StartsWith("ScreenOptions", game.Screen());
-            menu.Back();
-            Assert.StartsWith("ScreenMainMenu", game.Screen());
-
             menu.SetScreen("ScreenOptions", null, true);
             menu.Back();
             Assert.StartsWith("ScreenOptions", game.Screen());

@@ -57,18 +57,10 @@ public class UIButtonMessage : MonoBehaviour
     public GameObject target;
     public string functionName = "OnClick";
     public Trigger trigger = Trigger.OnClick;
-    /// <summary>Also send to every object under the target.</summary>
-    public bool includeChildren;
 
     void OnClick()
     {
         if (trigger == Trigger.OnClick)
-            Send();
-    }
-
-    void OnDoubleClick()
-    {
-        if (trigger == Trigger.OnDoubleClick)
             Send();
     }
 
@@ -78,25 +70,11 @@ public class UIButtonMessage : MonoBehaviour
             Send();
     }
 
-    void OnHover(bool isOver)
-    {
-        if ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))
-            Send();
-    }
-
     void Send()
     {
         if (!enabled || string.IsNullOrEmpty(functionName))
             return;
         GameObject receiver = target != null ? target : gameObject;
-        if (includeChildren)
-        {
-            foreach (Transform t in receiver.GetComponentsInChildren<Transform>())
-                t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-        }
-        else
-        {
-            receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-        }
+        receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
     }
 }

@@ -161,8 +161,8 @@ public static class FacebookAndroid
     {
         m_friends.Clear();
 
-        string path = FindFriendsFile();
-        if (path == null)
+        string path = Path.Combine(UnityEngine.Engine.rootPath, "stubs", "Plugins", FRIENDS_FILE);
+        if (!File.Exists(path))
         {
             Log(FRIENDS_FILE + " not found: the local user has no friends");
             return;
@@ -180,30 +180,6 @@ public static class FacebookAndroid
             m_friends.Add(new KeyValuePair<string, string>(line.Substring(0, space), line.Substring(space + 1).Trim()));
         }
         Log("read " + m_friends.Count + " friends from " + path);
-    }
-
-    // The file is next to the built assembly when copied there; otherwise it is found in stubs/Plugins above the
-    // running program or the working directory.
-    private static string FindFriendsFile()
-    {
-        string[] starts = new string[] { AppContext.BaseDirectory, Environment.CurrentDirectory };
-        foreach (string start in starts)
-        {
-            if (string.IsNullOrEmpty(start))
-                continue;
-
-            string beside = Path.Combine(start, FRIENDS_FILE);
-            if (File.Exists(beside))
-                return beside;
-
-            for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-            {
-                string candidate = Path.Combine(dir.FullName, "stubs", "Plugins", FRIENDS_FILE);
-                if (File.Exists(candidate))
-                    return candidate;
-            }
-        }
-        return null;
     }
 
     internal static void Log(string message)

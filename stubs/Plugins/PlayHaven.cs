@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace PlayHaven
 {
     /// <summary>
-    /// A reward granted by a content unit. The offline stand-in never grants one.
+    /// A reward granted by a content unit; the stand-in grants one at its reward placements.
     /// </summary>
     public class Reward
     {

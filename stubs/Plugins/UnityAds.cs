@@ -13,7 +13,6 @@ public static class UnityAds
 
     private static bool m_campaignsAvailable;
 
-    private static Action m_campaignsFetchFailed;
     private static Action m_show;
     private static Action m_hide;
     private static Action m_videoStarted;
@@ -33,7 +32,6 @@ public static class UnityAds
     public static void setCampaignsFetchFailedDelegate(Action action)
     {
         Log("setCampaignsFetchFailedDelegate");
-        m_campaignsFetchFailed = action;
     }
 
     public static void setShowDelegate(Action action)

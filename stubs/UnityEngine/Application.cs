@@ -34,8 +34,6 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-        public static bool isEditor { get { return false; } }
-
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         /// <summary>The device language: UNITY_SYSTEM_LANGUAGE, else English.</summary>
@@ -116,8 +114,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { s_next.Add(key); }
 
         public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
-
-        public static bool GetKey(KeyCode key) { return s_down.Contains(key); }
 
         public static bool GetMouseButton(int button) { return false; }
 

@@ -78,14 +78,10 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public sealed class Coroutine
     {
-        internal IEnumerator m_routine;
         internal MonoBehaviour m_owner;
         internal bool m_done;
         internal object m_wait;

@@ -91,13 +91,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        public static void Run(float seconds)
-        {
-            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime));
-            for (int i = 0; i < frames && !quitRequested; i++)
-                Step();
-        }
-
         static bool Runs(MonoBehaviour mb)
         {
             return !mb.m_destroyed && mb.m_enabled && mb.m_gameObject.activeInHierarchy;
@@ -518,13 +511,6 @@ namespace UnityEngine
             if (!co.m_done)
                 s_coroutines.Add(co);
             return co;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine co in s_coroutines.ToArray())
-                if (co.m_owner == owner)
-                    Stop(co);
         }
 
         static void Stop(Coroutine co)

@@ -12,7 +12,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
-        public int cullingMask = -1;
 
         public static Camera main
         {
@@ -108,7 +107,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
 
         internal virtual bool Intersect(Ray ray, out float distance)
         {
@@ -227,7 +225,6 @@ namespace UnityEngine
             set { m_material = value; }
         }
 
-        public Material sharedMaterial { get { return material; } set { material = value; } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -388,9 +385,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool mute;
-        public float volume = 1f;
-        public float pitch = 1f;
         float m_until;
         float m_pausedLeft = -1f;
 
@@ -420,14 +414,6 @@ namespace UnityEngine
                 m_pausedLeft = m_until - Time.realtimeSinceStartup;
         }
 
-        public void UnPause()
-        {
-            if (m_pausedLeft >= 0f)
-                m_until = Time.realtimeSinceStartup + m_pausedLeft;
-            m_pausedLeft = -1f;
-        }
-
-        public void PlayOneShot(AudioClip oneShot) { }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }

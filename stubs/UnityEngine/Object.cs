@@ -18,8 +18,6 @@ namespace UnityEngine
             set { m_name = value; }
         }
 
-        public int GetInstanceID() { return m_instanceId; }
-
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
 
         public static implicit operator bool(Object o) { return !IsNull(o); }
