@@ -36,6 +36,8 @@ public class ScreenMainMenu : MenuScreen
     private Transform m_googleBonusArea;
     private UILabel m_googleBonusLabel;
 
+	private UIImageButton m_twitterLoginButton;
+
 	private UIImageButton m_achievementsButton;
 	private UIImageButton m_moreGamesButton;
 
@@ -98,6 +100,8 @@ public class ScreenMainMenu : MenuScreen
 		m_googleLoginButton = transform.FindChild("ButtonGoogleLogin",true).GetComponent<UIImageButton>();
         m_googleBonusArea = transform.FindChild("GoogleBonusArea", true);
         m_googleBonusLabel = m_googleBonusArea.GetComponentInChildren<UILabel>();
+
+		m_twitterLoginButton = transform.FindChild("ButtonTwitterLogin",true).GetComponent<UIImageButton>();
 		
         m_overlay = transform.FindChild("Overlay", true).GetComponent<UISprite>();
 		
@@ -143,6 +147,7 @@ public class ScreenMainMenu : MenuScreen
         {
             NGUITools.SetActive(m_facebookParent.gameObject, false);
             NGUITools.SetActive(m_googleParent.gameObject, false);
+            NGUITools.SetActive(m_twitterLoginButton.gameObject, false);
         }
         else
         {
@@ -153,6 +158,11 @@ public class ScreenMainMenu : MenuScreen
                 NGUITools.SetActive(m_facebookLoginButton.gameObject, !GameManager.instance.m_facebook.loggedIn );
                 NGUITools.SetActive(m_facebookBonusArea.gameObject, !GameManager.instance.m_facebook.loggedIn && !PlayerData.m_receivedFacebookBonus);
                 NGUITools.SetActive(m_facebookBonusLabel.gameObject, !GameManager.instance.m_facebook.loggedIn && !PlayerData.m_receivedFacebookBonus);
+            }
+
+            if (GameManager.instance.m_twitter != null)
+            {
+                NGUITools.SetActive(m_twitterLoginButton.gameObject, !GameManager.instance.m_twitter.IsLoggedIn());
             }
 
             if (PlayerData.m_socialNetworksEnabled)
@@ -348,6 +358,13 @@ public class ScreenMainMenu : MenuScreen
                         GameManager.instance.m_facebook.Login("MainMenu");
                     }
                 }
+                else if (button.name == "ButtonTwitterLogin")
+                {
+                    if (GameManager.instance.m_twitter != null)
+                    {
+                        GameManager.instance.m_twitter.Login();
+                    }
+                }
                 else if (button.name == "FacebookLoginMessageButton")
                 {
                     m_facebookMessageParent.gameObject.SetActive(false);
@@ -425,6 +442,7 @@ public class ScreenMainMenu : MenuScreen
 
     public void ShowTwitterButton(bool show)
     {
+        NGUITools.SetActive(m_twitterLoginButton.gameObject, show);
     }
 
     public void ShowGoogleButton(bool show)

@@ -15,6 +15,7 @@ public class ScreenOptions : MenuScreen
 	// Private additional Menu
 	//----------------------------------------------------------------------------------
 	private UIImageButton m_facebookLogout;
+	private UIImageButton m_twitterLogout;
 	private UIImageButton m_googleLogout;
 	private UIImageButton m_restoreButton;
 	
@@ -28,6 +29,7 @@ public class ScreenOptions : MenuScreen
 		m_musicButtonLabel = UnityEx.FindChild(transform, "LabelMusic", false).GetComponent<UILabel>();
 		m_notificationsLabel = UnityEx.FindChild(transform, "LabelNotifications", false).GetComponent<UILabel>();
 		m_facebookLogout = UnityEx.FindChild(transform, "ButtonFacebookLogout").GetComponent<UIImageButton>();
+		m_twitterLogout = UnityEx.FindChild(transform, "ButtonTwitterLogout").GetComponent<UIImageButton>();
 		m_googleLogout = UnityEx.FindChild(transform, "ButtonGoogleLogout").GetComponent<UIImageButton>();
 		m_restoreButton= UnityEx.FindChild(transform, "ButtonRestore").GetComponent<UIImageButton>();
 	}
@@ -50,6 +52,10 @@ public class ScreenOptions : MenuScreen
 		if (GameManager.instance.m_facebook)
 		{
 			NGUITools.SetActive(m_facebookLogout.gameObject, GameManager.instance.m_facebook.loggedIn);
+		}
+		if (GameManager.instance.m_twitter)
+		{
+			NGUITools.SetActive(m_twitterLogout.gameObject, GameManager.instance.m_twitter.IsLoggedIn());
 		}
 		NGUITools.SetActive(m_googleLogout.gameObject, PlayGameServices.isSignedIn());
 		NGUITools.SetActive(m_restoreButton.gameObject, false);
@@ -143,6 +149,13 @@ public class ScreenOptions : MenuScreen
 				GameManager.instance.m_facebook.Logout();
 			}
 		}
+		else if (button.name == "ButtonTwitterLogout")
+		{
+			if (GameManager.instance.m_twitter != null)
+			{
+				GameManager.instance.m_twitter.Logout();
+			}
+		}
 		else if (button.name == "ButtonGoogleLogout")
 		{
 			PlayGameServices.signOut();
@@ -177,6 +190,7 @@ public class ScreenOptions : MenuScreen
 	
 	public void ShowTwitterButton(bool show)
 	{
+		NGUITools.SetActive(m_twitterLogout.gameObject, show && PlayerData.m_socialNetworksEnabled);
 	}
 	
 	public void ShowGoogleButton(bool show)

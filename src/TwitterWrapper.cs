@@ -74,7 +74,7 @@ public class TwitterWrapper : MonoBehaviour
 	
     public bool IsLoggedIn ()
     {
-		return false;
+		return m_isLoggedIn;
 	}
 
 	private void OnLoginSuccededEvent(string userName)

@@ -108,11 +108,17 @@ public class MenuTests
             game.Do("key Escape\nclick ButtonMusic\nclick ButtonMusic");
             Assert.StartsWith("ScreenOptions", game.Screen());
             Assert.Contains("Playing: music_menu", game.Screen());
+            game.Do("click ButtonAbout");
+            Assert.StartsWith("ScreenAbout", game.Screen());
+            game.Do("click ButtonBack");
+            Assert.StartsWith("ScreenOptions", game.Screen());
             game.Do("key Escape");
             Assert.StartsWith("ScreenMainMenu", game.Screen());
 
             GameManager.instance.m_menu.SetScreen("ScreenPause", Constants.gamePauseState, false);
             game.Do("click ButtonOptions\nclick ButtonCredits\nclick ButtonBack");
+            Assert.StartsWith("ScreenOptions", game.Screen());
+            game.Do("click ButtonAbout\nkey Escape");
             Assert.StartsWith("ScreenOptions", game.Screen());
             game.Do("click ButtonBack");
             Assert.StartsWith("ScreenPause", game.Screen());

@@ -203,7 +203,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void TwitterLogInPaysItsBonusOnceAndAPostRaisesTheShare()
+    public void TwitterLogInFromTheMenuPaysItsBonusOnceOptionsLogsOutAndAPostRaisesTheShare()
     {
         Isolated.Run(static () =>
         {
@@ -211,12 +211,16 @@ public class SocialTests
             int gold = PlayerData.m_currencyGold;
             int shares = 0;
             EventManager.OnTwitterShare += () => shares++;
-            GameManager.instance.m_twitter.Login();
-            game.Do("wait 0.5");
-            GameManager.instance.m_twitter.Login();
-            game.Do("wait 0.5");
+            game.Do("click ButtonTwitterLogin\nwait 0.5");
             Assert.Equal(gold + 500, PlayerData.m_currencyGold);
             Assert.Equal("local_player", PlayerData.m_twitterUsername);
+            Assert.DoesNotContain("ButtonTwitterLogin", game.Screen());
+            game.Do("click ButtonOptions");
+            Assert.Contains("ButtonTwitterLogout", game.Screen());
+            game.Do("click ButtonTwitterLogout\nclick ButtonBack");
+            Assert.Contains("ButtonTwitterLogin", game.Screen());
+            game.Do("click ButtonTwitterLogin\nwait 0.5");
+            Assert.Equal(gold + 500, PlayerData.m_currencyGold);
             GameManager.instance.m_twitter.PostMessage("A battle won", string.Empty);
             game.Do("wait 0.5");
             Assert.Equal(1, shares);
