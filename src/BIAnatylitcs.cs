@@ -88,7 +88,7 @@ public class BIAnatylitcs : MonoBehaviour
 	}
 
     /// <summary>
-    /// Recorded whatever the value of b, so failed purchases are logged as REAL_TRANSACTION too.
+    /// Recorded only for a paid purchase (b true); a refused one is not a REAL_TRANSACTION.
     /// </summary>
     public void OnStoreCrystalsTransactionComplete( string id, 
 													string title, 
@@ -109,7 +109,8 @@ public class BIAnatylitcs : MonoBehaviour
 		parameters.Add("Current Version", Constants.VersionString());
 		parameters.Add("Gold", PlayerData.m_currencyGold.ToString());
 
-        LogEventWithParameters(Type.REAL_TRANSACTION, parameters);
+        if (b)
+            LogEventWithParameters(Type.REAL_TRANSACTION, parameters);
 	}
 	
 	public void OnStoreGoldTransactionComplete( string id, 
@@ -130,7 +131,8 @@ public class BIAnatylitcs : MonoBehaviour
 		parameters.Add("Current Version", Constants.VersionString());
 		parameters.Add("Gold", PlayerData.m_currencyGold.ToString());
         // Gold purchases are logged under REAL_TRANSACTION, the same type as crystal purchases.
-        LogEventWithParameters(Type.REAL_TRANSACTION, parameters);
+        if (b)
+            LogEventWithParameters(Type.REAL_TRANSACTION, parameters);
 	}
 	
 	public void OnStoreItemTransactionComplete( string id, 

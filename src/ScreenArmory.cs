@@ -146,6 +146,7 @@ public class ScreenArmory : MenuScreen
 
 		durationInStore += Time.deltaTime;
 		m_durationInTab += Time.deltaTime;
+		UpdateBalance();
 
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{

@@ -194,9 +194,9 @@ public class MenuTests
             menu.Back();
             Assert.StartsWith("ScreenOptions", game.Screen());
 
-            menu.SetScreen("ScreenAbout");
+            menu.SetScreen("ScreenUnknown");
             Assert.StartsWith("ScreenOptions", game.Screen());
-            Assert.Contains("no screen named ScreenAbout", game.log);
+            Assert.Contains("no screen named ScreenUnknown", game.log);
         });
     }
 }

@@ -54,6 +54,30 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheFacebookSessionIsKeptAcrossARestartUntilLogOut()
+    {
+        string data = Game.NewDataPath();
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            game.Do("click ButtonFacebookLogin\nwait 1");
+        }, data);
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            Assert.DoesNotContain("ButtonFacebookLogin", game.Screen());
+            game.Do("click ButtonPlay\nwait 2\nclick Button1\nwait 1");
+            Assert.Contains("label FriendName: \"Alice\"", game.Screen());
+            game.Do("key Escape\nclick ButtonHome\nwait 2\nclick ButtonOptions\nclick ButtonFacebookLogout");
+        }, data);
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            Assert.Contains("ButtonFacebookLogin", game.Screen());
+        }, data);
+    }
+
+    [Fact]
     public void AFacebookLogInOnTheMapShowsTheFriendsBoardAndItsInvite()
     {
         Isolated.Run(static () =>
@@ -194,7 +218,9 @@ public class SocialTests
         {
             using Game game = Game.ToMainMenu();
             int gold = PlayerData.m_currencyGold, crystals = PlayerData.m_currencyCrystals;
-            game.Do("click ButtonArmory\nclick TabCrystals\nclick ButtonOfferWallTrialpay\nwait 0.5\nclick ButtonOfferWallSupersonic\nwait 0.5");
+            game.Do("click ButtonArmory\nclick TabCrystals\nclick ButtonOfferWallTrialpay\nwait 0.5");
+            Assert.Contains("label CrystalsLabel: \"" + (crystals + 5) + "\"", game.Screen());
+            game.Do("click ButtonOfferWallSupersonic\nwait 0.5");
             Assert.Equal(crystals + 5, PlayerData.m_currencyCrystals);
             Assert.Equal(gold + 100, PlayerData.m_currencyGold);
             Assert.Contains("[Flurry] logEvent Free item Trialpay {BonusGold=0, BonusCrystals=5", game.log);

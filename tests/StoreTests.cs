@@ -333,6 +333,7 @@ public class StoreTests
             game.Do("wait 0.1");
             Assert.False(success);
             Assert.Equal(crystals, PlayerData.m_currencyCrystals);
+            Assert.DoesNotContain("[BI] REAL_TRANSACTION", game.log);
             Assert.True(store.IsReady());
 
             store.Purchase("crystals_pack_1");
@@ -341,6 +342,7 @@ public class StoreTests
             Assert.True(success);
             Assert.Equal(crystals + 50, PlayerData.m_currencyCrystals);
             Assert.Equal(1, PlayerData.m_realMoneyPurchasesCount);
+            Assert.Contains("[BI] REAL_TRANSACTION {", game.log);
         });
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the Prime31 Facebook (Android) plugin: offline, logs what it is asked and plays a local user.
 // Log-in succeeds on the next frame; the graph answers "me" with the local user and "/<app>/scores" with the local
 // user plus the friends listed in FacebookFriends.txt (beside this file); profile images are blank textures.
+// Like the SDK on a device, it keeps the session across launches (a file in the data folder) until logout.
 // Nothing dials out.
 using System;
 using System.Collections;
@@ -25,6 +26,7 @@ public static class FacebookAndroid
     internal const string USER_EMAIL = "local.player@example.com";
 
     private const string FRIENDS_FILE = "FacebookFriends.txt";
+    private const string SESSION_FILE = "facebook-session.txt";
 
     private static bool m_sessionValid;
     private static string m_accessToken = string.Empty;
@@ -43,6 +45,16 @@ public static class FacebookAndroid
     public static void init(bool printKeyHash)
     {
         Log("init " + printKeyHash);
+        if (File.Exists(SessionPath()))
+        {
+            Log("restoring the session of the last launch");
+            string[] session = File.ReadAllLines(SessionPath());
+            m_sessionValid = true;
+            m_accessToken = session[0];
+            m_permissions.Clear();
+            AddPermissions(session[1..]);
+            LoadFriends();
+        }
     }
 
     public static void loginWithReadPermissions(string[] permissions)
@@ -57,6 +69,7 @@ public static class FacebookAndroid
             m_permissions.Clear();
             AddPermissions(permissions);
             LoadFriends();
+            SaveSession();
             FacebookManager.RaiseSessionOpened();
         });
     }
@@ -70,6 +83,7 @@ public static class FacebookAndroid
             if (m_sessionValid)
             {
                 AddPermissions(permissions);
+                SaveSession();
                 FacebookManager.RaiseReauthorizationSucceeded();
             }
             else
@@ -86,6 +100,7 @@ public static class FacebookAndroid
         m_accessToken = string.Empty;
         m_permissions.Clear();
         m_friends.Clear();
+        File.Delete(SessionPath());
     }
 
     public static bool isSessionValid()
@@ -145,6 +160,21 @@ public static class FacebookAndroid
         foreach (object permission in m_permissions)
             names.Add(permission.ToString());
         return string.Join(",", names);
+    }
+
+    // The session file: the access token, then one permission a line.
+    private static string SessionPath()
+    {
+        return Path.Combine(UnityEngine.Application.persistentDataPath, SESSION_FILE);
+    }
+
+    private static void SaveSession()
+    {
+        List<string> lines = new List<string>();
+        lines.Add(m_accessToken);
+        foreach (object permission in m_permissions)
+            lines.Add(permission.ToString());
+        File.WriteAllLines(SessionPath(), lines);
     }
 
     private static void AddPermissions(string[] permissions)
