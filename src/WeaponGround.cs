@@ -45,11 +45,13 @@ public class WeaponGround : MonoBehaviour
 	private float m_fireBurnDamage;
 	private PermanentUpgradesProperties.UpgradeProperty m_fireTrapDuration;
 	private PermanentUpgradesProperties.UpgradeProperty m_fireBurnDuration;
+	private int m_fireUnlockLevel;
 
 	private float m_earthRadius;
 	private float m_earthDamage;
 	private PermanentUpgradesProperties.UpgradeProperty m_earthBoulders;
 	private PermanentUpgradesProperties.UpgradeProperty m_earthDuration;
+	private int m_earthUnlockLevel;
 
 	/// <summary>
 	/// A fire trap or a boulder on the field until m_endTime.
@@ -67,8 +69,9 @@ public class WeaponGround : MonoBehaviour
 
 	/// <summary>
 	/// Reads &lt;elementals cost="100" mana="200,..." recharge="3,..."&gt; with &lt;ice radius slow
-	/// slow_duration freeze_chance/&gt;, &lt;fire radius trap_duration burn_duration burn_damage/&gt;
-	/// and &lt;earth radius boulders duration damage/&gt;; the lists hold one value per upgrade level.
+	/// slow_duration freeze_chance/&gt;, &lt;fire radius trap_duration burn_duration burn_damage
+	/// unlock_level/&gt; and &lt;earth radius boulders duration damage unlock_level/&gt;; the lists hold
+	/// one value per upgrade level.
 	/// </summary>
 	public void FromXML(XElement elementals)
 	{
@@ -87,12 +90,14 @@ public class WeaponGround : MonoBehaviour
 		m_fireBurnDamage = XMLHelper.GetAttributeFloat(fire, "burn_damage", 5f);
 		m_fireTrapDuration = Level(fire, "trap_duration");
 		m_fireBurnDuration = Level(fire, "burn_duration");
+		m_fireUnlockLevel = XMLHelper.GetAttributeInt(fire, "unlock_level");
 
 		XElement earth = XMLHelper.GetElement("earth", elementals);
 		m_earthRadius = XMLHelper.GetAttributeFloat(earth, "radius", 3f);
 		m_earthDamage = XMLHelper.GetAttributeFloat(earth, "damage", 15f);
 		m_earthBoulders = Level(earth, "boulders");
 		m_earthDuration = Level(earth, "duration");
+		m_earthUnlockLevel = XMLHelper.GetAttributeInt(earth, "unlock_level");
 	}
 
 	private static PermanentUpgradesProperties.UpgradeProperty Level(XElement node, string name)
@@ -106,6 +111,7 @@ public class WeaponGround : MonoBehaviour
 		EventManager.OnDebugRefillMana += Fill;
 		EventManager.OnDebugUnlimitedMana += OnDebugUnlimitedMana;
 		EventManager.OnDebugChangeGroundWeapon += OnDebugChangeGroundWeapon;
+		EventManager.OnPlayerLevelUp += OnPlayerLevelUp;
 	}
 
 	private void OnDisable()
@@ -114,6 +120,17 @@ public class WeaponGround : MonoBehaviour
 		EventManager.OnDebugRefillMana -= Fill;
 		EventManager.OnDebugUnlimitedMana -= OnDebugUnlimitedMana;
 		EventManager.OnDebugChangeGroundWeapon -= OnDebugChangeGroundWeapon;
+		EventManager.OnPlayerLevelUp -= OnPlayerLevelUp;
+	}
+
+	/// <summary>
+	/// Fire and earth open for good once the player reaches their unlock_level.
+	/// </summary>
+	private void OnPlayerLevelUp()
+	{
+		PlayerData.m_fireUnlocked |= PlayerData.m_playerLevel >= m_fireUnlockLevel;
+		PlayerData.m_earthUnlocked |= PlayerData.m_playerLevel >= m_earthUnlockLevel;
+		PlayerData.Save();
 	}
 
 	/// <summary>

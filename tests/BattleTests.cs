@@ -182,6 +182,30 @@ public class BattleTests
     }
 
     [Fact]
+    public void ALevelUpToFireUnlockLevelInTheResultsOpensFireForTheNextBattle()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_playerLevel = 2;
+            PlayerData.m_playerTotalXp = 100;
+            GameObject.Find("Tutorials").SetActive(false);
+            GameManager.instance.EnterGameScene(1);
+            game.Do("wait 3");
+            Assert.DoesNotContain("FireElementalButton", game.Screen());
+            Battle.m_battleXp = 200;
+            EventManager.RaiseOnDebugForceEndDay();
+            game.Do("wait 6");
+            Assert.Equal(3, PlayerData.m_playerLevel);
+            Assert.False(PlayerData.m_earthUnlocked);
+
+            GameManager.instance.EnterGameScene(2);
+            game.Do("wait 3\nclick FireElementalButton");
+            Assert.Equal(GROUND_POWER_TYPE.FIRE, Player.m_weapon_ground.currentType);
+        });
+    }
+
+    [Fact]
     public void PickupsPayGoldHealTheWallFillManaAndShieldTheWall()
     {
         Isolated.Run(static () =>
