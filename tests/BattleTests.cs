@@ -186,11 +186,9 @@ public class BattleTests
     {
         Isolated.Run(static () =>
         {
-            using Game game = Game.ToMainMenu();
+            using Game game = ToBattle(1);
             PlayerData.m_playerLevel = 2;
             PlayerData.m_playerTotalXp = 100;
-            GameObject.Find("Tutorials").SetActive(false);
-            GameManager.instance.EnterGameScene(1);
             game.Do("wait 3");
             Assert.DoesNotContain("FireElementalButton", game.Screen());
             Battle.m_battleXp = 200;

@@ -49,11 +49,7 @@ public static class FacebookAndroid
         {
             Log("restoring the session of the last launch");
             string[] session = File.ReadAllLines(SessionPath());
-            m_sessionValid = true;
-            m_accessToken = session[0];
-            m_permissions.Clear();
-            AddPermissions(session[1..]);
-            LoadFriends();
+            OpenSession(session[0], session[1..]);
         }
     }
 
@@ -63,12 +59,8 @@ public static class FacebookAndroid
 
         UnityEngine.Engine.Post(() =>
         {
-            m_sessionValid = true;
             m_sessionCount++;
-            m_accessToken = "local-facebook-token-" + m_sessionCount;
-            m_permissions.Clear();
-            AddPermissions(permissions);
-            LoadFriends();
+            OpenSession("local-facebook-token-" + m_sessionCount, permissions);
             SaveSession();
             FacebookManager.RaiseSessionOpened();
         });
@@ -160,6 +152,15 @@ public static class FacebookAndroid
         foreach (object permission in m_permissions)
             names.Add(permission.ToString());
         return string.Join(",", names);
+    }
+
+    private static void OpenSession(string accessToken, string[] permissions)
+    {
+        m_sessionValid = true;
+        m_accessToken = accessToken;
+        m_permissions.Clear();
+        AddPermissions(permissions);
+        LoadFriends();
     }
 
     // The session file: the access token, then one permission a line.
