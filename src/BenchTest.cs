@@ -86,7 +86,7 @@ public class BenchTest : MonoBehaviour
 		foreach (MeshFilter m in mshf)
 		{
 			verts += m.mesh.vertexCount;
-            tris += m.mesh.triangles.Length;
+            tris += m.mesh.triangles.Length / 3;
 		}
 		
 		units++;

@@ -82,6 +82,7 @@ public class TutorialTriggerBase : MonoBehaviour
 			m_timer += m_dt;
 			if (m_timer >= m_delay) {
 				RaiseEvent();
+				m_state = State.DONE;
 			}
 		}
 

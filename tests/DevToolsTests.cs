@@ -146,6 +146,17 @@ public class DevToolsTests
     }
 
     [Fact]
+    public void SimulationQuitBeforeItsFirstDayStillWritesTheHeader()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = DebugMenu();
+            game.Do("click ButtonSimulation\nquit");
+            Assert.StartsWith("Day #,Iterations,", File.ReadAllText(Path.Combine(game.dataPath, "Simulation.csv")));
+        });
+    }
+
+    [Fact]
     public void BenchSceneShowsItsReadoutsAndItsButtonsAddUnits()
     {
         Isolated.Run(static () =>
@@ -158,6 +169,10 @@ public class DevToolsTests
             Assert.Contains("label: Units: 2", screen);
             Assert.Contains("label: Verts: 0", screen);
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<MeshFilter>().Length);
+            // A mesh of 6 vertices and 6 triangle indices is 2 triangles.
+            ((BenchTest)UnityEngine.Object.FindObjectOfType(typeof(BenchTest))).pref_lego.GetComponent<MeshFilter>().vertexCount = 6;
+            game.Do("gui Add Legionary");
+            Assert.Contains("label: Tris: 2\n", game.Screen());
         });
     }
 

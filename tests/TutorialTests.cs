@@ -199,6 +199,16 @@ public class TutorialTests
             Assert.Equal(2, fired);
             game.Do("wait 0.2");
             Assert.Equal(3, fired);
+
+            // A delayed trigger whose listener leaves it be fires once, not on every later frame.
+            TutorialTriggerTap delayed = new GameObject("Delayed").AddComponent<TutorialTriggerTap>();
+            int late = 0;
+            delayed.OnTriggerFired += t => late++;
+            delayed.m_delay = 0.5f;
+            delayed.Activate();
+            EventManager.RaiseOnInputOneVector(Vector3.zero);
+            game.Do("wait 1");
+            Assert.Equal(1, late);
         });
     }
 }
