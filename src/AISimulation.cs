@@ -27,8 +27,8 @@ public class AISimulation : MonoBehaviour
 	private Vector2 m_targetScreenPosition;			//where on the screen to aim
 
 	/// <summary>
-	/// Entries are created when a day starts and then read by the spawn and victory handlers. Those
-	/// handlers assume the key already exists.
+	/// Entries are created when a day starts and then read by the spawn and victory handlers. The
+	/// spawn handler assumes the key already exists.
 	/// </summary>
 	private Dictionary<int, DayStats> m_dayStats;				//day id (as it appears to our players) -> stats
 	public class DayStats
@@ -55,7 +55,7 @@ public class AISimulation : MonoBehaviour
 	// Getter / Setter (State control)
 	//---------------------------------------
 
-	public bool simulating { get { return m_state == State.ACTIVE; } set { SetState(State.ACTIVE); } }
+	public bool simulating { get { return m_state == State.ACTIVE; } set { SetState(value ? State.ACTIVE : State.DONE); } }
 	public int duration { get { return m_duration; } }
 	
 	//---------------------------------------
@@ -165,7 +165,7 @@ public class AISimulation : MonoBehaviour
 		{
             // When a battle is won, stats go to m_currentBattle - 1, the entry for the day just
             // played.
-            if(PlayerData.m_currentBattle - 2 < m_dayStats.Count)
+            if(m_dayStats.ContainsKey(PlayerData.m_currentBattle-1))
             {
 			    m_dayStats[PlayerData.m_currentBattle-1].gold += level.m_dayGoldGain;
                 m_dayStats[PlayerData.m_currentBattle-1].score += level.m_battleScore;
@@ -251,7 +251,7 @@ public class AISimulation : MonoBehaviour
 	private void SaveStats()
 	{
 		// The file is overwritten on every save with the full table.
-		StreamWriter fileWriter = new StreamWriter(Application.persistentDataPath + "/Simulation.csv", false);
+		using StreamWriter fileWriter = new StreamWriter(Application.persistentDataPath + "/Simulation.csv", false);
 		int maxBattle = 0;
 		int maxColumns = 0;
 
@@ -270,9 +270,10 @@ public class AISimulation : MonoBehaviour
 		// are written in their own key order, so a column lines up with its header only when that
 		// day has the same groups.
 		string groupsHeader = "Gold:";
-		int[] groupsCol = new int[m_dayStats[maxBattle].enemiesGroups.Count];
-		m_dayStats[maxBattle].enemiesGroups.Keys.CopyTo(groupsCol, 0);
-		for(int i = 0; i < m_dayStats[maxBattle].enemiesGroups.Count; ++i)
+		int[] groupsCol = new int[maxColumns];
+		if(maxColumns > 0)
+			m_dayStats[maxBattle].enemiesGroups.Keys.CopyTo(groupsCol, 0);
+		for(int i = 0; i < maxColumns; ++i)
 		{
 			groupsHeader += groupsHeader != "Gold:" ? ",Gold: " : string.Empty;
 			groupsHeader += groupsCol[i];
