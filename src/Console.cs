@@ -317,7 +317,7 @@ public class Console : MonoBehaviour
 					
 					// Time.timeScale --
 					if(GUI.Button(new Rect(0,200*m_guiYScale,80*m_guiXScale,30*m_guiYScale),"tScale-")) {
-						Time.timeScale -= 0.25f;
+						Time.timeScale = Mathf.Max(Time.timeScale - 0.25f, 0);
 					}
 					
 					// Grid

@@ -35,7 +35,7 @@ public class TutorialTriggerDisable : TutorialTriggerBase
 	}
 	
 	/// <summary>
-	/// With no delay this path never sets DONE, so the trigger stays ACTIVE.
+	/// With no delay this path fires at once and sets DONE, so it fires once until the next reset.
 	/// </summary>
 	private void OnDisableTutorials()
 	{
@@ -49,6 +49,7 @@ public class TutorialTriggerDisable : TutorialTriggerBase
 			else 
 			{
 				RaiseEvent();
+				m_state = State.DONE;
 			}
 		}
 	}

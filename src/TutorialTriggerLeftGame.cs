@@ -37,7 +37,7 @@ public class TutorialTriggerLeftGame : TutorialTriggerBase
 
 	public int m_battleIndex;
 	/// <summary>
-	/// With no delay this path never sets DONE, so the trigger stays ACTIVE.
+	/// With no delay this path fires at once and sets DONE, so it fires once until the next reset.
 	/// </summary>
 	private void OnPlayerDied()
 	{
@@ -47,6 +47,7 @@ public class TutorialTriggerLeftGame : TutorialTriggerBase
 				m_state = State.DELAY;
 			} else {
 				RaiseEvent();
+				m_state = State.DONE;
 			}
 		}
 	}
