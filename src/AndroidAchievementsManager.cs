@@ -9,6 +9,9 @@ public class AndroidAchievementsManager : BaseAchievementsManager
     private const string ANDROID_CLIENT_ID = "YOUR_ANDROID_CLIENT_ID";
 
     private List<GPGAchievementMetadata> m_androidAchievementsMetaData;
+
+    // Achievement id to the rounded percentage already sent to the service in this launch.
+    private Dictionary<string, int> m_sentPercents = new Dictionary<string, int>();
         
     private ScreenMainMenu m_mainMenu;
     private ScreenOptions m_options;
@@ -102,15 +105,18 @@ public class AndroidAchievementsManager : BaseAchievementsManager
             // Progress as a percentage of target, e.g. 3 of 4 gives 75.
             float progressInPercents = (float)item.m_progress / (float)item.m_target * 100.0f;
 
-            // Reaching the target unlocks; below it, the rounded percentage is sent as the
-            // increment amount.
+            // Reaching the target unlocks; below it, the rounded percentage gained since the last
+            // update is sent as the increment amount, so the service's total follows the progress.
             if (item.m_progress >= item.m_target)
             {
                 PlayGameServices.unlockAchievement(item.m_id, true);
             }
             else
             {
-                PlayGameServices.incrementAchievement(item.m_id, Mathf.RoundToInt(progressInPercents));
+                int sentPercent;
+                m_sentPercents.TryGetValue(item.m_id, out sentPercent);
+                PlayGameServices.incrementAchievement(item.m_id, Mathf.RoundToInt(progressInPercents) - sentPercent);
+                m_sentPercents[item.m_id] = Mathf.RoundToInt(progressInPercents);
             }
 
             if (GameManager.DEBUG_ENABLED)
@@ -120,6 +126,13 @@ public class AndroidAchievementsManager : BaseAchievementsManager
         }
     }
 
+    /// <summary>
+    /// A reset profile's progress starts again from zero, and so do the increments sent for it.
+    /// </summary>
+    public override void Reset()
+    {
+        m_sentPercents.Clear();
+    }
 
     /// <summary>
     /// Show UI

@@ -71,7 +71,7 @@ public class PlayHavenController : MonoBehaviour
         { (int)PLACEMENT_TAGS.LEVEL_END_LOSE_10, "levelend_lose10" },
         { (int)PLACEMENT_TAGS.LEVEL_END_NO_UPGRADE, "levelend_noupgrade" },
         { (int)PLACEMENT_TAGS.USER_LEVEL_5, "user_level5" },
-        { (int)PLACEMENT_TAGS.USER_LEVEL_10, "user_level0" },
+        { (int)PLACEMENT_TAGS.USER_LEVEL_10, "user_level10" },
         { (int)PLACEMENT_TAGS.USER_LEVEL_15, "user_level15" },
         { (int)PLACEMENT_TAGS.USER_LEVEL_20, "user_level20" },
         { (int)PLACEMENT_TAGS.USER_LEVEL_25, "user_level25" },
@@ -267,7 +267,7 @@ public class PlayHavenController : MonoBehaviour
     {
         // Reward placements fire on the 3rd, 5th, 7th, 9th and 11th win of a session, and on no
         // others.
-        switch (AnalyticsData.m_battlesWonInSession)
+        switch (isWon ? AnalyticsData.m_battlesWonInSession : 0)
         {
             case 3:
             case 5:
@@ -282,7 +282,7 @@ public class PlayHavenController : MonoBehaviour
                 break;
         }
         #region O Offers Completed - AppDisplayTag: win_last_battle
-        if (PlayerData.m_currentBattle >= 100)
+        if (isWon && PlayerData.m_currentBattle >= 100)
         {
             ContentRequest((int)PLACEMENT_TAGS.WIN_LAST_BATTLE);
         }

@@ -45,9 +45,6 @@ public class TwitterWrapper : MonoBehaviour
 		
 		TwitterManager.loginSucceededEvent += OnLoginSuccededEvent;
 		TwitterManager.loginFailedEvent += OnLoginFailed;
-
-		// Raised as soon as the dialog is shown, before the login result is known.
-		EventManager.RaiseOnTwitterAuth(true);
 	}
 	
 	public void PostMessage(string text, string imageUrl)
@@ -102,6 +99,7 @@ public class TwitterWrapper : MonoBehaviour
 		((ScreenOptions)MenuManager.instance.GetScreen("ScreenOptions")).ShowTwitterButton(true);
 		
 		m_isLoggedIn = true;
+		EventManager.RaiseOnTwitterAuth(true);
 	}
 	
 	

@@ -147,6 +147,44 @@ public class SocialTests
     }
 
     [Fact]
+    public void EachWinIncrementsTheBattleAchievementsByTheProgressGainedOnly()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            game.Do("click ButtonGoogleLogin\nwait 0.5");
+            PlayBattle(game, 1, true);
+            game.Do("click ButtonContinue\nclick ButtonBack");
+            PlayBattle(game, 2, true);
+            Assert.Equal(2, Count(game.log, "incrementAchievement ACHIEVEMENT_ID_WIN_BATTLE_5 20"));
+            Assert.Contains("incrementAchievement ACHIEVEMENT_ID_WIN_BATTLE_15 6", game.log);
+            PlayerData.CreateDefault();
+            PlayBattle(game, 1, true);
+            Assert.Equal(3, Count(game.log, "incrementAchievement ACHIEVEMENT_ID_WIN_BATTLE_5 20"));
+        });
+    }
+
+    [Fact]
+    public void PlayHavenAsksForTheLevelTenPlacementAndForNoRewardsOnALoss()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_playerLevel = 9;
+            PlayerData.m_playerTotalXp = ExperienceManager.GetXpForLevel(10);
+            PlayBattle(game, 1, true);
+            Assert.Equal(10, PlayerData.m_playerLevel);
+            Assert.Contains("[PlayHaven] ContentRequest user_level10 ", game.log);
+            game.Do("click ButtonContinue\nclick ButtonBack");
+            AnalyticsData.m_battlesWonInSession = 3;
+            int crystals = PlayerData.m_currencyCrystals;
+            PlayBattle(game, 2, false);
+            Assert.Equal(1, Count(game.log, "ContentRequest crystal_reward"));
+            Assert.Equal(crystals, PlayerData.m_currencyCrystals);
+        });
+    }
+
+    [Fact]
     public void AFacebookLogInOnTheResultsShowsTheirFriendsBoard()
     {
         Isolated.Run(static () =>
@@ -237,7 +275,12 @@ public class SocialTests
             int gold = PlayerData.m_currencyGold;
             int shares = 0;
             EventManager.OnTwitterShare += () => shares++;
-            game.Do("click ButtonTwitterLogin\nwait 0.5");
+            List<bool> auths = new List<bool>();
+            EventManager.OnTwitterAuth += auths.Add;
+            GameManager.instance.m_twitter.Login();
+            Assert.Empty(auths);
+            game.Do("wait 0.5");
+            Assert.Equal(new[] { true }, auths);
             Assert.Equal(gold + 500, PlayerData.m_currencyGold);
             Assert.Equal("local_player", PlayerData.m_twitterUsername);
             Assert.DoesNotContain("ButtonTwitterLogin", game.Screen());
