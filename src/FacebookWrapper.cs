@@ -222,12 +222,16 @@ public class FacebookWrapper : MonoBehaviour
 		SimpleDBManager.instance.ClearFriends();
 		
 		m_friends.Clear();
+		foreach (Texture2D avatar in m_friendsImages.Values)
+			Destroy(avatar);
 		m_friendsImages.Clear();
 		
+		Destroy(m_userTexture);
 		m_userTexture = null;
 		
 		// Reset so the next friend fetch packs a new atlas.
 		m_doneLoadingTextures = false;
+		Destroy(m_atlas);
 		m_atlas = null;
 
 		EventManager.RaiseOnFacebookAuth(false, "options");
@@ -417,6 +421,8 @@ public class FacebookWrapper : MonoBehaviour
 		{
 			// PackTextures can grow the atlas up to the 512 maximum and shrinks images that do not
 			// fit. At 45x45 each, roughly 11 per row fit, so about 121 avatars fit at full size.
+			// The atlas and material of an earlier load are released first.
+			Destroy(m_atlas);
 			m_atlas = new Texture2D (512, 512, TextureFormat.RGB24, false);
 		    Rect[] uvs = new Rect[m_friendsImages.Count]; // Holds the uv values of the friend's packed images
 
@@ -427,6 +433,7 @@ public class FacebookWrapper : MonoBehaviour
 					texturesPacked.Add(m_friendsImages[m_friends[i].id]);
 			
 			uvs = m_atlas.PackTextures (texturesPacked.ToArray(), 0, 512);
+		    Destroy(m_friendsMaterial);
 		    m_friendsMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 		    m_friendsMaterial.mainTexture = m_atlas;
 		    

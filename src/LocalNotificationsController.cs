@@ -86,9 +86,8 @@ public class LocalNotificationsController
 		{
 			return DateTime.Now.AddMinutes(1);
 		}
-		// Hours is the hour component only. Recharges of a day or more wrap around, which can
-		// trigger the minimum delay below.
-		int hours_to_recharge = notifyDate.Subtract(DateTime.Now).Hours;
+		// Whole hours to recharge, days included.
+		int hours_to_recharge = (int)notifyDate.Subtract(DateTime.Now).TotalHours;
 		if(hours_to_recharge < GameSettings.NOTIFICATIONS["lightning"].delay)
 		{
 			//lightning will be recharged in less then delay hours
