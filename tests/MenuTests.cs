@@ -53,6 +53,53 @@ public class MenuTests
     }
 
     [Fact]
+    public void AVersionTwoProfileLoadsAndSavesWhole()
+    {
+        string data = Game.NewDataPath();
+        Isolated.Run(static data =>
+        {
+            Game game = Game.ToMainMenu(data);
+            PlayerData.m_currentBattle = 7;
+            game.Dispose();
+            // The version 2 layout is the current one up to the birth date, with no purchase names
+            // when there are no purchases.
+            int tail = 4 + PlayerData.BATTLES_SIZE * 9 + 2 + 1 + PlayerData.m_lastScratchCardDate.Length + 4 + 1 + 4 + 1 + PlayerData.m_lastRechargeDate.Length;
+            byte[] bytes = File.ReadAllBytes(SaveFile(data));
+            Array.Resize(ref bytes, bytes.Length - tail);
+            BitConverter.GetBytes(2).CopyTo(bytes, 0);
+            File.WriteAllBytes(SaveFile(data), bytes);
+        }, data);
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            Assert.StartsWith("ScreenMainMenu", game.Screen());
+            Assert.Equal(5, PlayerData.m_currentLives);
+            game.Do("pause\nresume");
+            Assert.True(PlayerData.Load());
+            Assert.Equal(7, PlayerData.m_currentBattle);
+            Assert.Equal(8, BitConverter.ToInt32(File.ReadAllBytes(SaveFile(data)), 0));
+        }, data);
+    }
+
+    [Fact]
+    public void AFailedSaveKeepsTheLastProfile()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_currentBattle = 4;
+            PlayerData.Save();
+            PlayerData.m_twitterUsername = null;
+            Assert.ThrowsAny<Exception>(PlayerData.Save);
+            PlayerData.m_twitterUsername = "someone";
+            Assert.True(PlayerData.Load());
+            Assert.Equal(4, PlayerData.m_currentBattle);
+            Assert.Equal(string.Empty, PlayerData.m_twitterUsername);
+            PlayerData.Save();
+        });
+    }
+
+    [Fact]
     public void MainMenuButtonsLeadToTheirScreens()
     {
         Isolated.Run(static () =>
