@@ -28,10 +28,11 @@ public class GameManager : MonoBehaviour {
     #region Unity methods
     private void Awake() {
         try {
-            // Singleton: a second GameManager arriving with a reloaded scene destroys itself, so
-            // only the first survives across scenes via DontDestroyOnLoad.
+            // Singleton: a second GameManager arriving with a reloaded scene destroys itself and
+            // loads nothing, so only the first survives across scenes via DontDestroyOnLoad.
             if (instance) {
                 DestroyImmediate(gameObject);
+                return;
             } else {
                 DontDestroyOnLoad(gameObject);
                 instance = this;

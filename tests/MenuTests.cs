@@ -100,6 +100,21 @@ public class MenuTests
     }
 
     [Fact]
+    public void ASecondGameManagerLeavesTheFirstInCharge()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameManager first = GameManager.instance;
+            new GameObject("GameManager").AddComponent<GameManager>();
+            game.Do("wait 1");
+            Assert.Same(first, GameManager.instance);
+            Assert.DoesNotContain("GameManager: Error", game.log);
+            Assert.StartsWith("ScreenMainMenu", game.Screen());
+        });
+    }
+
+    [Fact]
     public void MainMenuButtonsLeadToTheirScreens()
     {
         Isolated.Run(static () =>
