@@ -177,7 +177,7 @@ public class ScreenMainMenu : MenuScreen
             // UPDATE TEXT
             m_facebookBonusLabel.text = string.Format("{0} {1} {2}",
                                                     StringManager.Instance.GetString("FACEBOOK_BONUS_FIRST"),
-                                                    (string.Format("{0:n0}", GameSettings.m_facebookBonus.ToString())),
+                                                    (string.Format("{0:n0}", GameSettings.m_facebookBonus)),
                                                     (GameSettings.m_facebookBonusIsGold) ? StringManager.Instance.GetString("FACEBOOK_BONUS_GOLD") : StringManager.Instance.GetString("FACEBOOK_BONUS_CRYSTALS"));
             // Localized after the text is assembled, so the finished string is what gets
             // localized.
@@ -185,7 +185,7 @@ public class ScreenMainMenu : MenuScreen
 
             m_googleBonusLabel.text = string.Format("{0} {1} {2}",
                                                     StringManager.Instance.GetString("FACEBOOK_BONUS_FIRST"),
-                                                    (string.Format("{0:n0}", GameSettings.m_googleBonus.ToString())),
+                                                    (string.Format("{0:n0}", GameSettings.m_googleBonus)),
                                                     StringManager.Instance.GetString("FACEBOOK_BONUS_SECOND"));
             I18NManager.instance.LocalizeLabel(m_googleBonusLabel);
 
@@ -214,7 +214,8 @@ public class ScreenMainMenu : MenuScreen
         // Promotion throttle. The counter rises on each Show that does not prompt. For example,
         // with frequency 3 the prompt appears on every fourth eligible Show, and then the counter
         // resets to 0.
-        if (PlayerData.m_currentSession >= GameSettings.m_facebookLoginPromotionMinSessions && !GameManager.instance.m_facebook.loggedIn
+        if (PlayerData.m_socialNetworksEnabled && GameManager.instance.m_facebook != null
+            && PlayerData.m_currentSession >= GameSettings.m_facebookLoginPromotionMinSessions && !GameManager.instance.m_facebook.loggedIn
             && GameSettings.m_facebookLoginPromotionCurrentIteration >= GameSettings.m_facebookLoginPromotionFrequency)
         {
             m_facebookMessageParent.gameObject.SetActive(true); 
@@ -379,9 +380,11 @@ public class ScreenMainMenu : MenuScreen
                 }
                 else if (button.name == "ButtonGoogleLogin")
                 {
-                    // Google login is started through the achievements Show call. Unlike the
-                    // achievements button, there is no null check here.
-                    GameManager.instance.m_achievements.Show();
+                    // Google login is started through the achievements Show call.
+                    if (GameManager.instance.m_achievements != null)
+                    {
+                        GameManager.instance.m_achievements.Show();
+                    }
                 }
                 else if (button.name == "ButtonDebug")
                 {

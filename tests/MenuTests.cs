@@ -134,6 +134,42 @@ public class MenuTests
     }
 
     [Fact]
+    public void TheFacebookLogInPromptShowsOnlyWithSocialNetworksAndFacebook()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_currentSession = GameSettings.m_facebookLoginPromotionMinSessions;
+            game.Do("click ButtonOptions\nclick ButtonBack");
+            Assert.Contains("FacebookLoginTitleAmount", game.Screen());
+
+            PlayerData.m_socialNetworksEnabled = false;
+            GameSettings.m_facebookLoginPromotionCurrentIteration = GameSettings.m_facebookLoginPromotionFrequency;
+            game.Do("click ButtonOptions\nclick ButtonBack");
+            Assert.DoesNotContain("FacebookLoginTitleAmount", game.Screen());
+
+            PlayerData.m_socialNetworksEnabled = true;
+            GameManager.instance.m_facebook = null;
+            GameSettings.m_facebookLoginPromotionCurrentIteration = GameSettings.m_facebookLoginPromotionFrequency;
+            game.Do("click ButtonOptions\nclick ButtonBack");
+            Assert.DoesNotContain("FacebookLoginTitleAmount", game.Screen());
+            Assert.DoesNotContain("NullReferenceException", game.log);
+        });
+    }
+
+    [Fact]
+    public void TheGoogleLogInButtonWithoutAchievementsDoesNothing()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameManager.instance.m_achievements = null;
+            game.Do("click ButtonGoogleLogin");
+            Assert.DoesNotContain("NullReferenceException", game.log);
+        });
+    }
+
+    [Fact]
     public void OptionsTogglesChangeTheProfileAndLastAcrossARestart()
     {
         string data = Game.NewDataPath();
