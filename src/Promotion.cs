@@ -220,6 +220,11 @@ public class Promotion : MonoBehaviour {
                  case "time_from_promotion":
                     go.AddComponent<TimeFromOtherPromotionCondition>();
                 	break;
+                default:
+                    // A condition type this version does not know is left out; the promotion
+                    // holds by its other conditions.
+                    Destroy(go);
+                    continue;
             }
             // The condition is parented under the promotion, so it goes with the promotion's
             // object.
@@ -232,10 +237,10 @@ public class Promotion : MonoBehaviour {
             condition.Init(conditionXml);
             m_addConditions.Add(condition);
         }
-        // This check runs before SetState(READY), so a condition that fires here makes Activate
-        // set DONE first, and READY then replaces it.
-        CheckConditions();
+        // The conditions are made ready before the first check, so a condition that fires here
+        // leaves the promotion DONE.
 		SetState(State.READY);
+        CheckConditions();
 	}
 
 	/// <summary>

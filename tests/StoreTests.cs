@@ -231,6 +231,19 @@ public class StoreTests
     }
 
     [Fact]
+    public void APromotionWithAConditionOfAnUnknownTypeHoldsByItsOthers()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            Promotion promotion = new GameObject("gold_gift").AddComponent<Promotion>();
+            promotion.Init(XElement.Parse("<promotion id=\"gold_gift\" type=\"REWARD\" segment_id=\"all\" start_date=\"2014-01-01\" end_date=\"2030-12-31\" priority=\"9\" max_per_day=\"1\" multiple_usage=\"false\" button_text_id=\"PROMOTION_BUTTON_REWARD\" image=\"x/gold_gift.png\" item_type=\"GOLD\" item_amount=\"50\">"
+                + "<conditions><condition type=\"days_from_install\" id=\"1\" days=\"3\"/><condition type=\"below_balance\" id=\"2\" balance=\"100000\" currency=\"gold\"/></conditions></promotion>"));
+            Assert.Equal("gold_gift", GameManager.instance.m_promotionsManager.GetPromotion().id);
+        });
+    }
+
+    [Fact]
     public void PreSaleHintsShowTheBattlesOffersAndOpenTheArmorysTabs()
     {
         Isolated.Run(static () =>
