@@ -230,10 +230,11 @@ public class ScreenGameOver : MenuScreen
             m_topBar.UpdateLives();
         }
 
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && m_state != State.TROPHY_WON_VIEW)
         {
             // Escape goes to the current promotion if there is one, otherwise to the store's
-            // Crystals tab. The overlay is shown fully opaque to cover the switch.
+            // Crystals tab. The overlay is shown fully opaque to cover the switch. In the trophy
+            // view Escape only closes the trophy, below.
             if (GameManager.instance.m_promotionsManager != null && GameManager.instance.m_promotionsManager.GetPromotion() != null)
             {
                 NGUITools.SetActive(m_overlay.gameObject, true);
@@ -354,11 +355,10 @@ public class ScreenGameOver : MenuScreen
             case State.BAR_FILLING:// Experience bar filling
                 {
                     m_levelBar.fillAmount = Easing.Apply(m_startFill, m_endFill, m_timer, m_barFillDuration, EasingType.LINEAR);
-                    // The bar maps fillAmount over the whole XP total of the next level
-                    // (difference plus the base), not over the span within this level. The text
-                    // shown is derived from that.
+                    // fillAmount is the share of the span within this level, so the XP shown is the
+                    // level's base plus that share of the span, out of the next level's total.
                     int differenceBetweenLevel = ExperienceManager.GetXpForLevel(m_currentLevel + 1) - ExperienceManager.GetXpForLevel(m_currentLevel);
-                    m_levelXpLabel.text = string.Format("{0}/{1}", (string.Format("{0:n0}", Mathf.Floor(m_levelBar.fillAmount * (differenceBetweenLevel + ExperienceManager.GetXpForLevel(m_currentLevel))))), (string.Format("{0:n0}", (differenceBetweenLevel + ExperienceManager.GetXpForLevel(m_currentLevel)))));
+                    m_levelXpLabel.text = string.Format("{0}/{1}", (string.Format("{0:n0}", Mathf.Floor(ExperienceManager.GetXpForLevel(m_currentLevel) + m_levelBar.fillAmount * differenceBetweenLevel))), (string.Format("{0:n0}", (differenceBetweenLevel + ExperienceManager.GetXpForLevel(m_currentLevel)))));
                     
                     if (m_timer >= m_barFillDuration)
                     {
@@ -447,7 +447,7 @@ public class ScreenGameOver : MenuScreen
                     m_rayTwo.alpha = Easing.Apply(RAY_MAX_ROTATION_FAST, 0.0f, m_timer, STATE_DURATION[((int)m_state)], EasingType.OUT_QUADRATIC);
                     m_rayOne.transform.localScale = Vector3.one * Easing.Apply(RAY_MAX_SCALE, RAY_MIN_SCALE, m_timer, STATE_DURATION[((int)m_state)], EasingType.OUT_QUADRATIC);
                     m_rayTwo.transform.localScale = Vector3.one * Easing.Apply(RAY_MAX_SCALE, RAY_MIN_SCALE, m_timer, STATE_DURATION[((int)m_state)], EasingType.OUT_QUADRATIC);
-                    float rotation = Easing.Apply(RAY_MAX_ROTATION_SLOW, RAY_MAX_ROTATION_SLOW, m_timer, STATE_DURATION[((int)m_state)], EasingType.LINEAR);
+                    float rotation = Easing.Apply(RAY_MAX_ROTATION_FAST, RAY_MAX_ROTATION_SLOW, m_timer, STATE_DURATION[((int)m_state)], EasingType.LINEAR);
                     float rotationSlow = Easing.Apply(RAY_MAX_ROTATION_SLOW, RAY_MIN_ROTATION_SLOW, m_timer, STATE_DURATION[((int)m_state)], EasingType.LINEAR);
                     m_rayOne.transform.Rotate(new Vector3(0, 0, rotation));
                     m_rayTwo.transform.Rotate(new Vector3(0, 0, -rotationSlow));
@@ -709,8 +709,8 @@ public class ScreenGameOver : MenuScreen
                 }
             case State.TROPHY_WON_VIEW:
                 {
-                    // In the trophy view, Escape closes the trophy, and the shared Escape handling
-                    // above also switches screens in the same frame.
+                    // In the trophy view, Escape closes the trophy; the shared Escape handling
+                    // above leaves this state alone.
                     if (Input.GetKeyDown(KeyCode.Escape))
                     {
                         m_trophyWonView.Hide();
@@ -1079,7 +1079,7 @@ public class ScreenGameOver : MenuScreen
                     // level is no longer below PlayerData.m_playerLevel.
                     m_currentLevel++;
                     m_oldXp = ExperienceManager.GetXpForLevel(m_currentLevel);
-                    m_levelXpLabel.text = string.Format("{0}/{1}", ( string.Format("{0:n0}", 0)), ( string.Format("{0:n0}", (ExperienceManager.GetXpForLevel(m_currentLevel + 1)))));
+                    m_levelXpLabel.text = string.Format("{0}/{1}", ( string.Format("{0:n0}", m_oldXp)), ( string.Format("{0:n0}", (ExperienceManager.GetXpForLevel(m_currentLevel + 1)))));
                     break;
                 }
             case State.LEVEL_UP_BAR_GLOW_DISAPPEAR_DELAY:
@@ -1292,8 +1292,8 @@ public class ScreenGameOver : MenuScreen
                     // when this is the first rank ever, and the rank is at most 3 with at least
                     // one friend at that battle. The new rank is stored in the battle history so
                     // the same rank does not trigger again.
-                    if ((m_battle.m_previousRank > rank) ||
-                        (m_battle.m_previousRank == -1 && rank > -1))
+                    if (rank > -1 && ((m_battle.m_previousRank > rank) ||
+                        (m_battle.m_previousRank == -1)))
                     {
                         if (rank <= 3)
                         {
@@ -1335,8 +1335,9 @@ public class ScreenGameOver : MenuScreen
                 this.m_facebookConnectLabel.gameObject.SetActive(false);
                 this.m_facebookLoadingLabel.gameObject.SetActive(false);
                 int lastBattle = m_battle.m_isLost ? m_battle.m_currentBattle : m_battle.m_currentBattle - 1;
-                // The invite button shows while fewer than three friends have played this battle.
-                this.m_inviteButton.gameObject.SetActive(GameManager.instance.m_facebook.GetFriendsAtBattle(lastBattle).Count < MAX_FRIENDS_INVITE);
+                // The invite button shows while fewer than three friends have played this battle;
+                // none at all gives null.
+                this.m_inviteButton.gameObject.SetActive(GameManager.instance.m_facebook.GetFriendsAtBattle(lastBattle) == null || GameManager.instance.m_facebook.GetFriendsAtBattle(lastBattle).Count < MAX_FRIENDS_INVITE);
                 this.m_facebookFriendsView.Clean();
                 this.m_facebookFriendsView.Show(lastBattle, m_battle.m_highScore);
                 this.AttachButtons();

@@ -161,6 +161,19 @@ public class SocialTests
     }
 
     [Fact]
+    public void AFacebookLogInOnTheResultsOfABattleNoFriendPlayedOffersTheInvite()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            File.WriteAllText(Path.Combine(game.dataPath, "simpledb.txt"), "1000000101 1 1500\n");
+            PlayBattle(game, 3, false);
+            game.Do("click ButtonFacebookLoginGameOver\nwait 1");
+            Assert.Contains("GameOverInviteButton", game.Screen());
+        });
+    }
+
+    [Fact]
     public void TheScoreGoesToTheLeaderboardAtGameOverOnceSignedIn()
     {
         Isolated.Run(static () =>

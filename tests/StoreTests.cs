@@ -61,6 +61,32 @@ public class StoreTests
     }
 
     [Fact]
+    public void TheResultsXpCountsUpFromTheLevelsBase()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameObject.Find("Tutorials").SetActive(false);
+            PlayerData.m_playerLevel = 2;
+            PlayerData.m_playerTotalXp = 100;
+            GameManager.instance.EnterGameScene(1);
+            game.Do("wait 3");
+            UnityEngine.Object.FindObjectOfType<BattleManager>().m_battleXp = 150;
+            EventManager.RaiseOnDebugForceEndDay();
+            var shown = new System.Collections.Generic.List<int>();
+            for (int i = 0; i < 300 && !shown.Contains(250); i++)
+            {
+                game.Do("wait 0.1");
+                var xp = System.Text.RegularExpressions.Regex.Match(game.Screen(), "LevelXPLabel: \"(\\d+)/300\"");
+                if (xp.Success)
+                    shown.Add(int.Parse(xp.Groups[1].Value));
+            }
+            Assert.All(shown, xp => Assert.InRange(xp, 100, 250));
+            Assert.Contains(shown, xp => xp > 100 && xp < 250);
+        });
+    }
+
+    [Fact]
     public void ArmoryOpensOnItsTabAndBuysAnUpgrade()
     {
         Isolated.Run(static () =>
