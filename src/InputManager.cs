@@ -144,6 +144,13 @@ public class InputManager : MonoBehaviour
 		FingerGestures.OnFingerLongPress -= HandleTetriary;
 	}
 
+	void OnDestroy()
+	{
+		// The filter installed in Start reads this object's NGUI camera, so it goes with it.
+		if (FingerGestures.GlobalTouchFilter == FingerGesturesGlobalFilter)
+			FingerGestures.GlobalTouchFilter = null;
+	}
+
 	/// <summary>Handling tap</summary>
 	public void HandlePrimary(int fingerId, Vector2 position) {
 		if(Camera.main != null) {

@@ -115,6 +115,20 @@ public class MenuTests
     }
 
     [Fact]
+    public void TheTouchFilterGoesWithItsInputManager()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            InputManager input = UnityEngine.Object.FindObjectOfType<InputManager>();
+            Assert.NotNull(FingerGestures.GlobalTouchFilter);
+            UnityEngine.Object.Destroy(input);
+            game.Do("wait 0.1");
+            Assert.Null(FingerGestures.GlobalTouchFilter);
+        });
+    }
+
+    [Fact]
     public void MainMenuButtonsLeadToTheirScreens()
     {
         Isolated.Run(static () =>
