@@ -194,9 +194,8 @@ public class GameManager : MonoBehaviour {
         string directory = Application.dataPath + "/Screenshots";
         if (!Directory.Exists(directory))
             Directory.CreateDirectory(directory);
-        // The timestamp uses the 12-hour "hh", so morning and afternoon captures at the same clock
-        // time share a name.
-        string filename = string.Format("{0}/Romans_{1}_{2}.png", directory, Constants.VersionString(), DateTime.Now.ToString("yyyyMMddhhmmss"));
+        // The timestamp uses the 24-hour "HH", so morning and afternoon captures get their own names.
+        string filename = string.Format("{0}/Romans_{1}_{2}.png", directory, Constants.VersionString(), DateTime.Now.ToString("yyyyMMddHHmmss"));
         Application.CaptureScreenshot(filename);
 
         Debug.Log(string.Format("Saved screenshot to '{0}'...", filename));

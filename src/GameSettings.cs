@@ -168,8 +168,9 @@ public class GameSettings {
 					m_facebookBonusIsGold = true;
 				}
 				
-				// int.Parse throws on a non-numeric amount, unlike the TryParse used elsewhere.
-				m_facebookBonus = int.Parse(splitted[0]);
+				// A non-numeric amount falls back to the default, as the other bonuses do.
+				if(!int.TryParse(splitted[0], out m_facebookBonus))
+					m_facebookBonus = 500;
 			} 
 		}
 		else
@@ -233,8 +234,6 @@ public class GameSettings {
 
 		//ARENA LOCK
 		node = XMLHelper.GetElement("game/arenas/change_days",doc);
-		// A missing node leaves m_arenaChangingDays at its earlier value, 0 on first load, not the
-		// default.
 		if(node != null)
 		{
 			int val;
@@ -242,6 +241,10 @@ public class GameSettings {
 				m_arenaChangingDays = val;
 			else
 				m_arenaChangingDays = DEFAULT_CHANGING_DAYS;
+		}
+		else
+		{
+			m_arenaChangingDays = DEFAULT_CHANGING_DAYS;
 		}
 		
 		//BATTLE LENGTH
