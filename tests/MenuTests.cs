@@ -269,6 +269,13 @@ public class MenuTests
             game.Do("resume");
             Assert.Equal(1, PlayerData.m_currentSession);
             Assert.Equal(minutes, PlayerData.m_averageSessionDuration, 2);
+
+            game.Do("wait 30");
+            float second = GameManager.instance.m_sessionTime / 60f;
+            game.Do("pause");
+            GameManager.instance.m_pauseTime = DateTime.Now.AddMinutes(-5);
+            game.Do("resume");
+            Assert.Equal((minutes + second) / 2, PlayerData.m_averageSessionDuration, 2);
         });
     }
 
