@@ -28,10 +28,11 @@ public class GameManager : MonoBehaviour {
     #region Unity methods
     private void Awake() {
         try {
-            // Singleton: a second GameManager arriving with a reloaded scene destroys itself, so
-            // only the first survives across scenes via DontDestroyOnLoad.
+            // Singleton: a second GameManager arriving with a reloaded scene destroys itself and
+            // loads nothing, so only the first survives across scenes via DontDestroyOnLoad.
             if (instance) {
                 DestroyImmediate(gameObject);
+                return;
             } else {
                 DontDestroyOnLoad(gameObject);
                 instance = this;
@@ -193,9 +194,8 @@ public class GameManager : MonoBehaviour {
         string directory = Application.dataPath + "/Screenshots";
         if (!Directory.Exists(directory))
             Directory.CreateDirectory(directory);
-        // The timestamp uses the 12-hour "hh", so morning and afternoon captures at the same clock
-        // time share a name.
-        string filename = string.Format("{0}/Romans_{1}_{2}.png", directory, Constants.VersionString(), DateTime.Now.ToString("yyyyMMddhhmmss"));
+        // The timestamp uses the 24-hour "HH", so morning and afternoon captures get their own names.
+        string filename = string.Format("{0}/Romans_{1}_{2}.png", directory, Constants.VersionString(), DateTime.Now.ToString("yyyyMMddHHmmss"));
         Application.CaptureScreenshot(filename);
 
         Debug.Log(string.Format("Saved screenshot to '{0}'...", filename));

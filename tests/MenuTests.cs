@@ -53,6 +53,82 @@ public class MenuTests
     }
 
     [Fact]
+    public void AVersionTwoProfileLoadsAndSavesWhole()
+    {
+        string data = Game.NewDataPath();
+        Isolated.Run(static data =>
+        {
+            Game game = Game.ToMainMenu(data);
+            PlayerData.m_currentBattle = 7;
+            game.Dispose();
+            // The version 2 layout is the current one up to the birth date, with no purchase names
+            // when there are no purchases.
+            int tail = 4 + PlayerData.BATTLES_SIZE * 9 + 2 + 1 + PlayerData.m_lastScratchCardDate.Length + 4 + 1 + 4 + 1 + PlayerData.m_lastRechargeDate.Length;
+            byte[] bytes = File.ReadAllBytes(SaveFile(data));
+            Array.Resize(ref bytes, bytes.Length - tail);
+            BitConverter.GetBytes(2).CopyTo(bytes, 0);
+            File.WriteAllBytes(SaveFile(data), bytes);
+        }, data);
+        Isolated.Run(static data =>
+        {
+            using Game game = Game.ToMainMenu(data);
+            Assert.StartsWith("ScreenMainMenu", game.Screen());
+            Assert.Equal(5, PlayerData.m_currentLives);
+            game.Do("pause\nresume");
+            Assert.True(PlayerData.Load());
+            Assert.Equal(7, PlayerData.m_currentBattle);
+            Assert.Equal(8, BitConverter.ToInt32(File.ReadAllBytes(SaveFile(data)), 0));
+        }, data);
+    }
+
+    [Fact]
+    public void AFailedSaveKeepsTheLastProfile()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_currentBattle = 4;
+            PlayerData.Save();
+            PlayerData.m_twitterUsername = null;
+            Assert.ThrowsAny<Exception>(PlayerData.Save);
+            PlayerData.m_twitterUsername = "someone";
+            Assert.True(PlayerData.Load());
+            Assert.Equal(4, PlayerData.m_currentBattle);
+            Assert.Equal(string.Empty, PlayerData.m_twitterUsername);
+            PlayerData.Save();
+        });
+    }
+
+    [Fact]
+    public void ASecondGameManagerLeavesTheFirstInCharge()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameManager first = GameManager.instance;
+            new GameObject("GameManager").AddComponent<GameManager>();
+            game.Do("wait 1");
+            Assert.Same(first, GameManager.instance);
+            Assert.DoesNotContain("GameManager: Error", game.log);
+            Assert.StartsWith("ScreenMainMenu", game.Screen());
+        });
+    }
+
+    [Fact]
+    public void TheTouchFilterGoesWithItsInputManager()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            InputManager input = UnityEngine.Object.FindObjectOfType<InputManager>();
+            Assert.NotNull(FingerGestures.GlobalTouchFilter);
+            UnityEngine.Object.Destroy(input);
+            game.Do("wait 0.1");
+            Assert.Null(FingerGestures.GlobalTouchFilter);
+        });
+    }
+
+    [Fact]
     public void MainMenuButtonsLeadToTheirScreens()
     {
         Isolated.Run(static () =>
@@ -68,6 +144,42 @@ public class MenuTests
             Assert.StartsWith("ScreenQuitApplication", game.Screen());
             game.Do("click ButtonResume");
             Assert.StartsWith("ScreenMainMenu", game.Screen());
+        });
+    }
+
+    [Fact]
+    public void TheFacebookLogInPromptShowsOnlyWithSocialNetworksAndFacebook()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            PlayerData.m_currentSession = GameSettings.m_facebookLoginPromotionMinSessions;
+            game.Do("click ButtonOptions\nclick ButtonBack");
+            Assert.Contains("FacebookLoginTitleAmount", game.Screen());
+
+            PlayerData.m_socialNetworksEnabled = false;
+            GameSettings.m_facebookLoginPromotionCurrentIteration = GameSettings.m_facebookLoginPromotionFrequency;
+            game.Do("click ButtonOptions\nclick ButtonBack");
+            Assert.DoesNotContain("FacebookLoginTitleAmount", game.Screen());
+
+            PlayerData.m_socialNetworksEnabled = true;
+            GameManager.instance.m_facebook = null;
+            GameSettings.m_facebookLoginPromotionCurrentIteration = GameSettings.m_facebookLoginPromotionFrequency;
+            game.Do("click ButtonOptions\nclick ButtonBack");
+            Assert.DoesNotContain("FacebookLoginTitleAmount", game.Screen());
+            Assert.DoesNotContain("NullReferenceException", game.log);
+        });
+    }
+
+    [Fact]
+    public void TheGoogleLogInButtonWithoutAchievementsDoesNothing()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameManager.instance.m_achievements = null;
+            game.Do("click ButtonGoogleLogin");
+            Assert.DoesNotContain("NullReferenceException", game.log);
         });
     }
 
@@ -157,6 +269,13 @@ public class MenuTests
             game.Do("resume");
             Assert.Equal(1, PlayerData.m_currentSession);
             Assert.Equal(minutes, PlayerData.m_averageSessionDuration, 2);
+
+            game.Do("wait 30");
+            float second = GameManager.instance.m_sessionTime / 60f;
+            game.Do("pause");
+            GameManager.instance.m_pauseTime = DateTime.Now.AddMinutes(-5);
+            game.Do("resume");
+            Assert.Equal((minutes + second) / 2, PlayerData.m_averageSessionDuration, 2);
         });
     }
 

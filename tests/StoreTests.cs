@@ -61,6 +61,32 @@ public class StoreTests
     }
 
     [Fact]
+    public void TheResultsXpCountsUpFromTheLevelsBase()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            GameObject.Find("Tutorials").SetActive(false);
+            PlayerData.m_playerLevel = 2;
+            PlayerData.m_playerTotalXp = 100;
+            GameManager.instance.EnterGameScene(1);
+            game.Do("wait 3");
+            UnityEngine.Object.FindObjectOfType<BattleManager>().m_battleXp = 150;
+            EventManager.RaiseOnDebugForceEndDay();
+            var shown = new System.Collections.Generic.List<int>();
+            for (int i = 0; i < 300 && !shown.Contains(250); i++)
+            {
+                game.Do("wait 0.1");
+                var xp = System.Text.RegularExpressions.Regex.Match(game.Screen(), "LevelXPLabel: \"(\\d+)/300\"");
+                if (xp.Success)
+                    shown.Add(int.Parse(xp.Groups[1].Value));
+            }
+            Assert.All(shown, xp => Assert.InRange(xp, 100, 250));
+            Assert.Contains(shown, xp => xp > 100 && xp < 250);
+        });
+    }
+
+    [Fact]
     public void ArmoryOpensOnItsTabAndBuysAnUpgrade()
     {
         Isolated.Run(static () =>
@@ -227,6 +253,19 @@ public class StoreTests
             menu.SetScreen("ScreenPromotion", string.Empty, true);
             game.Do("click PromotionButtonAccept");
             Assert.Contains("[Application] OpenURL market://details?id=com.example.game", game.log);
+        });
+    }
+
+    [Fact]
+    public void APromotionWithAConditionOfAnUnknownTypeHoldsByItsOthers()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            Promotion promotion = new GameObject("gold_gift").AddComponent<Promotion>();
+            promotion.Init(XElement.Parse("<promotion id=\"gold_gift\" type=\"REWARD\" segment_id=\"all\" start_date=\"2014-01-01\" end_date=\"2030-12-31\" priority=\"9\" max_per_day=\"1\" multiple_usage=\"false\" button_text_id=\"PROMOTION_BUTTON_REWARD\" image=\"x/gold_gift.png\" item_type=\"GOLD\" item_amount=\"50\">"
+                + "<conditions><condition type=\"days_from_install\" id=\"1\" days=\"3\"/><condition type=\"below_balance\" id=\"2\" balance=\"100000\" currency=\"gold\"/></conditions></promotion>"));
+            Assert.Equal("gold_gift", GameManager.instance.m_promotionsManager.GetPromotion().id);
         });
     }
 
