@@ -536,115 +536,111 @@ public static class PlayerData
 	}
 
 	/// <summary>
-	/// Writes the whole profile to a side file, then copies it over the profile, so a write that
+	/// Writes the whole profile to a side file, then moves it over the profile, so a write that
 	/// fails part way leaves the last whole profile in place. Any change to the order or types here
 	/// must be matched in Load, or old saves will be misread.
 	/// </summary>
 	public static void Save ()
 	{
 		string filepath = UnityEngine.Application.persistentDataPath + data_filename;
-		System.IO.FileStream fp = System.IO.File.Open (filepath + ".tmp", System.IO.FileMode.Create);
+		using System.IO.FileStream fp = System.IO.File.Open (filepath + ".tmp", System.IO.FileMode.Create);
 		System.IO.BinaryWriter writer = new System.IO.BinaryWriter (fp);
-		try
-		{
-			writer.Seek (0, System.IO.SeekOrigin.Begin);
-			// FORMAT_VERSION is written first, and Load branches on it. When the layout changes, raise
-			// this value and add a matching version branch in Load.
-			writer.Write (FORMAT_VERSION);
-
-			writer.Write (m_totalScore);
-			writer.Write (score_killstreak);
-			writer.Write (m_mostDayReached);
-			writer.Write (m_currencyGold);
-			writer.Write (m_currencyCrystals);
-			writer.Write ((decimal)m_lightningAmmo);
-			writer.Write (sound);
-			writer.Write (music);
-			writer.Write (m_showStory);
-			writer.Write (m_showOnceWaves.Count);
-			foreach (int showOnceWave in m_showOnceWaves)
-			{
-				writer.Write (showOnceWave);
-			}
-
-			m_achievements.Save (writer);
-			SavePermanentUpgrades (writer);
-
-			writer.Write (m_currentBattle);
-			writer.Write (m_totalBattles);
-			writer.Write (m_userID);
-			writer.Write (m_facebookEmail);
-			writer.Write (m_facebookFirstName);
-			writer.Write (m_facebookLastName);
-			writer.Write (m_facebookID);
-			writer.Write (m_receivedFacebookBonus);
-			writer.Write (m_twitterUsername);
-			writer.Write (m_receivedTwitterBonus);
-			writer.Write (m_playerTotalXp);
-			writer.Write (m_playerLevel);
-
-			writer.Write (m_currentSession);
-			writer.Write (m_promotionsHistory.Count);
-			foreach (System.Collections.Generic.KeyValuePair<string, PromotionHistory> promoPair in m_promotionsHistory)
-			{
-				writer.Write (promoPair.Key);
-				writer.Write (promoPair.Value.count);
-				writer.Write (promoPair.Value.date);
-			}
-
-			// The stored count field is written here, not the length of the list. The two must agree,
-			// or Load will read the wrong number of strings and every field after them will be
-			// shifted.
-			writer.Write (m_playerSegmentsCount);
-			foreach (string seg in m_playerSegment)
-			{
-				writer.Write (seg);
-			}
-
-			// The same rule applies here: m_localNotificationsCount must equal the number of ids in
-			// the list.
-			writer.Write (m_localNotificationsCount);
-			foreach (int localNotifications in m_localNotificationsIds)
-			{
-				writer.Write (localNotifications);
-			}
-
-			writer.Write ((decimal)m_averageSessionDuration);
-			writer.Write (m_installDate);
-			writer.Write (m_installVersion);
-			writer.Write (m_dataVersion);
 		
-			// The last-opening date written is the current local time, not m_lastOpeningDate. So every
-			// save also records when it happened.
-			writer.Write (System.DateTime.Now.ToString ("yyyy-MM-d HH:mm"));
-			writer.Write (m_realMoneyPurchasesCount);
-			writer.Write ((decimal)m_realMoneyPurchasesAmount);
-			writer.Write (m_coinDoublerEnabled);
-			writer.Write (m_birthDate);
-			// The constant is written as the count, so m_battlesHistory must hold exactly BATTLES_SIZE
-			// entries. Load, UpgradeToVer4 and ResetPersistent all keep it at that length.
-			writer.Write (BATTLES_SIZE);
-			foreach (BattleHistory b in m_battlesHistory)
-			{
-				writer.Write (b.unlocked);
-				writer.Write (b.bestScore);
-				writer.Write (b.facebookRank);
-			}
+		writer.Seek (0, System.IO.SeekOrigin.Begin);
+		// FORMAT_VERSION is written first, and Load branches on it. When the layout changes, raise
+		// this value and add a matching version branch in Load.
+		writer.Write (FORMAT_VERSION);
 
-			writer.Write (m_notificationsEnabled);
-			writer.Write (m_receivedGoogleBonus);
-			writer.Write (m_lastScratchCardDate);
-			writer.Write (m_bonusDays);
-			writer.Write (m_secondOpening);
-			writer.Write (m_currentLives);
-			writer.Write (m_lastRechargeDate);
-		}
-		finally
+		writer.Write (m_totalScore);
+		writer.Write (score_killstreak);
+		writer.Write (m_mostDayReached);
+		writer.Write (m_currencyGold);
+		writer.Write (m_currencyCrystals);
+		writer.Write ((decimal)m_lightningAmmo);
+		writer.Write (sound);
+		writer.Write (music);
+		writer.Write (m_showStory);
+		writer.Write (m_showOnceWaves.Count);
+		foreach (int showOnceWave in m_showOnceWaves)
 		{
-			writer.Close ();
-			fp.Close ();
+			writer.Write (showOnceWave);
 		}
-		System.IO.File.Copy (filepath + ".tmp", filepath, true);
+
+		m_achievements.Save (writer);
+		SavePermanentUpgrades (writer);
+
+		writer.Write (m_currentBattle);
+		writer.Write (m_totalBattles);
+		writer.Write (m_userID);
+		writer.Write (m_facebookEmail);
+		writer.Write (m_facebookFirstName);
+		writer.Write (m_facebookLastName);
+		writer.Write (m_facebookID);
+		writer.Write (m_receivedFacebookBonus);
+		writer.Write (m_twitterUsername);
+		writer.Write (m_receivedTwitterBonus);
+		writer.Write (m_playerTotalXp);
+		writer.Write (m_playerLevel);
+
+		writer.Write (m_currentSession);
+		writer.Write (m_promotionsHistory.Count);
+		foreach (System.Collections.Generic.KeyValuePair<string, PromotionHistory> promoPair in m_promotionsHistory)
+		{
+			writer.Write (promoPair.Key);
+			writer.Write (promoPair.Value.count);
+			writer.Write (promoPair.Value.date);
+		}
+
+		// The stored count field is written here, not the length of the list. The two must agree,
+		// or Load will read the wrong number of strings and every field after them will be
+		// shifted.
+		writer.Write (m_playerSegmentsCount);
+		foreach (string seg in m_playerSegment)
+		{
+			writer.Write (seg);
+		}
+
+		// The same rule applies here: m_localNotificationsCount must equal the number of ids in
+		// the list.
+		writer.Write (m_localNotificationsCount);
+		foreach (int localNotifications in m_localNotificationsIds)
+		{
+			writer.Write (localNotifications);
+		}
+
+		writer.Write ((decimal)m_averageSessionDuration);
+		writer.Write (m_installDate);
+		writer.Write (m_installVersion);
+		writer.Write (m_dataVersion);
+		
+		// The last-opening date written is the current local time, not m_lastOpeningDate. So every
+		// save also records when it happened.
+		writer.Write (System.DateTime.Now.ToString ("yyyy-MM-d HH:mm"));
+		writer.Write (m_realMoneyPurchasesCount);
+		writer.Write ((decimal)m_realMoneyPurchasesAmount);
+		writer.Write (m_coinDoublerEnabled);
+		writer.Write (m_birthDate);
+		// The constant is written as the count, so m_battlesHistory must hold exactly BATTLES_SIZE
+		// entries. Load, UpgradeToVer4 and ResetPersistent all keep it at that length.
+		writer.Write (BATTLES_SIZE);
+		foreach (BattleHistory b in m_battlesHistory)
+		{
+			writer.Write (b.unlocked);
+			writer.Write (b.bestScore);
+			writer.Write (b.facebookRank);
+		}
+
+		writer.Write (m_notificationsEnabled);
+		writer.Write (m_receivedGoogleBonus);
+		writer.Write (m_lastScratchCardDate);
+		writer.Write (m_bonusDays);
+		writer.Write (m_secondOpening);
+		writer.Write (m_currentLives);
+		writer.Write (m_lastRechargeDate);
+
+		writer.Close ();
+		fp.Close ();
+		System.IO.File.Move (filepath + ".tmp", filepath, true);
 	}
 
 	public static void ResetTemporary ()
