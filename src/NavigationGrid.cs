@@ -39,7 +39,8 @@ static public class NavigationGrid
     static public float m_plane_ground_y;
     /// <summary>
     /// Scratch map shared by the searches: -1 marks an anchor where a block of the current size
-    /// would overlap something, 0 a free anchor, and 1 a visited cell in the nearest-free search.
+    /// would overlap something or leave the grid, 0 a free anchor, and 1 a visited cell in the
+    /// nearest-free search.
     /// Path search later overwrites it with distances, so every caller refills it before reading
     /// it.
     /// </summary>
@@ -299,6 +300,10 @@ static public class NavigationGrid
         // that.
         if (IsGridEmpty(pos, size))
             return true;
+        // A single cell is tested on the grid alone, so the map still holds the marks of earlier
+        // searches and paths; it is cleared for the visited marks below.
+        if (size.x <= 1 && size.y <= 1)
+            ClearBFSMap();
         m_bfs_nodes = new Queue<Grid2>();
         m_bfs_nodes.Enqueue(pos);
         while (m_bfs_nodes.Count > 0)
@@ -335,6 +340,10 @@ static public class NavigationGrid
     {
         if (IsGridEmpty(pos, size))
             return true;
+        // A single cell is tested on the grid alone, so the map still holds the marks of earlier
+        // searches and paths; it is cleared for the visited marks below.
+        if (size.x <= 1 && size.y <= 1)
+            ClearBFSMap();
         m_bfs_nodes = new Queue<Grid2>();
         m_bfs_nodes.Enqueue(pos);
         while (m_bfs_nodes.Count > 0)
@@ -547,10 +556,10 @@ static public class NavigationGrid
         if (m_bfs_nodes.Count > 0)
         {
             int randomIndex = UnityEngine.Random.Range(0, m_bfs_nodes.Count);
-            // The tie branch dequeues only randomIndex times. When the index is 0, step keeps its
-            // current value.
+            // Dequeues randomIndex + 1 times, as above, so it lands on the chosen candidate.
             for (int i = 0; i < randomIndex; ++i)
                 step = m_bfs_nodes.Dequeue();
+            step = m_bfs_nodes.Dequeue();
             return true;
         }
 
@@ -696,10 +705,11 @@ static public class NavigationGrid
 
     static private void DiluteBFSMap(Grid2 kernel)
     {
-        // Only anchors where the full kernel fits are visited. A cell written to 0 here can later
-        // be overwritten with -1 by an occupied cell further along.
-        for (int i = 0; i < m_grid_size.x - kernel.x + 1; ++i)
-            for (int j = 0; j < m_grid_size.y - kernel.y + 1; ++j)
+        // Every cell is visited, the last kernel - 1 columns and rows too. An anchor whose kernel
+        // does not fit in the grid is -1. A cell written here can later be overwritten with -1 by
+        // an occupied cell further along.
+        for (int i = 0; i < m_grid_size.x; ++i)
+            for (int j = 0; j < m_grid_size.y; ++j)
                 if (m_grid[i, j])
                 {
                     // An occupied cell (i, j) blocks every anchor up to kernel - 1 cells below and
@@ -709,7 +719,7 @@ static public class NavigationGrid
                             m_bfs_map[i - k, j - r] = -1;
                 }
                 else
-                    m_bfs_map[i, j] = 0;
+                    m_bfs_map[i, j] = (short)(i + kernel.x > m_grid_size.x || j + kernel.y > m_grid_size.y ? -1 : 0);
     }
 
     static private void AnnotateBFSMap(Grid2 origin)
@@ -718,7 +728,6 @@ static public class NavigationGrid
             for (int j = 0; j < m_grid_size.y; ++j)
             {
                 // Blocked anchors become the highest distance, so path steps never choose them.
-                // Untouched anchors near the high edges keep their old values.
                 if (m_bfs_map[i, j] == -1)
                     m_bfs_map[i, j] = Int16.MaxValue;
                 if (m_bfs_map[i, j] == 0)

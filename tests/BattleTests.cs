@@ -368,6 +368,30 @@ public class BattleTests
     }
 
     [Fact]
+    public void TheGridKeepsBlocksInsideAndApartAndItsSearchesAndPathsStepToFreeCells()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            Grid2 one = new Grid2(1, 1), wide = new Grid2(2, 1);
+            NavigationGrid.InitializeGrid(new Grid2(7, 7), new Vector3(-3f, 0f, 6f), new Vector3(3f, 0f, 6f), new Vector3(-3f, 0f, 0f), new Vector3(3f, 0f, 0f), 0f, 0f);
+            NavigationGrid.OccupyGrid(new Grid2(6, 0), one);
+            Assert.False(NavigationGrid.IsGridEmpty(new Grid2(5, 0), wide));
+            Grid2 cell = new Grid2(6, 3);
+            Assert.True(NavigationGrid.GetNearestFree(ref cell, wide));
+            Assert.Equal(new Grid2(5, 3), cell);
+
+            Queue<Grid2> path;
+            Assert.True(NavigationGrid.GetPath(new Grid2(2, 3), new Grid2(0, 1), out path, one));
+            Assert.Equal(new[] { new Grid2(1, 3), new Grid2(0, 3) }, path.ToArray());
+            NavigationGrid.OccupyGrid(new Grid2(0, 1), one);
+            cell = new Grid2(0, 1);
+            Assert.True(NavigationGrid.GetNearestFree(ref cell, one));
+            Assert.Equal(new Grid2(1, 1), cell);
+        });
+    }
+
+    [Fact]
     public void WavesAreChosenByDifficultyMandatoryOnceWaitingForRoomAndExclusive()
     {
         Isolated.Run(static () =>
