@@ -506,7 +506,8 @@ public class ScreenMap : MenuScreen
 	
 	private void OnSimpleDBGotFriends()
 	{
-		if (m_loginIntent)
+		// Only a popup still open is reopened: after Fight or Close the map goes on as it was.
+		if (m_loginIntent && (m_state == State.PRESALE_VIEW || m_state == State.TROPHY_LOST_VIEW || m_state == State.TROPHY_WON_VIEW))
 		{
 			if (GameManager.DEBUG_ENABLED) Debug.Log("ScreenMap :: Received friends data");
 			m_loginIntent = false;

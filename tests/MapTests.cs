@@ -91,6 +91,21 @@ public class MapTests
         });
     }
 
+    [Theory]
+    [InlineData("ButtonClose", "ScreenMap")]
+    [InlineData("ButtonFight", "ScreenGame")]
+    public void CloseOrFightDuringThePopupsFacebookLogInHoldsWhenTheFriendsArrive(string button, string screen)
+    {
+        Isolated.Run(static args =>
+        {
+            using Game game = ToMap();
+            game.Do("click Button1\nclick ButtonFacebookLogin\nclick " + args.Item1 + "\nwait 2");
+            Assert.Contains("[SimpleDB] -> scores of 3 players", game.log);
+            Assert.StartsWith(args.Item2, game.Screen());
+            Assert.DoesNotContain("ButtonFight", game.Screen());
+        }, (button, screen));
+    }
+
     [Fact]
     public void WithoutLivesANodeShowsTheNoLivesPopupWhoseRechargePaysCrystals()
     {
