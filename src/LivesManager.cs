@@ -12,6 +12,7 @@ public class LivesManager: MonoBehaviour {
 
 	public void Awake(){
         SetTime();
+		m_lastUpdate = Time.realtimeSinceStartup;
 	}
 
     private void SetTime() {
@@ -35,7 +36,7 @@ public class LivesManager: MonoBehaviour {
 
 	public void Update () {
 		// Real time is used so refill continues while Time.timeScale is 0. The first frame's delta
-		// counts from startup, because m_lastUpdate starts at 0.
+		// counts from Awake.
 		m_dt = Time.realtimeSinceStartup - m_lastUpdate;
 		m_lastUpdate = Time.realtimeSinceStartup;
 
@@ -44,9 +45,10 @@ public class LivesManager: MonoBehaviour {
 			if (m_timer >= GameSettings.m_rechargeDuration * 60) {
 				EventManager.RaiseOnLivesRecharge();
 				PlayerData.m_currentLives ++;
-				PlayerData.m_lastRechargeDate = DateTime.UtcNow.ToString("yyyy-MM-d HH:mm");
-				// The timer restarts from the new recharge date, which has minute precision, so
-				// any partial-minute surplus is dropped.
+				// Below the maximum, the new recharge date keeps the time elapsed past this life, so
+				// a long absence grants a life per recharge duration on the next frames. The timer
+				// restarts from that date, which has minute precision.
+				PlayerData.m_lastRechargeDate = DateTime.UtcNow.AddSeconds(PlayerData.m_currentLives < GameSettings.m_maxLives ? GameSettings.m_rechargeDuration * 60 - m_timer : 0).ToString("yyyy-MM-d HH:mm");
 				SetTime();
 			}
 		}

@@ -225,6 +225,12 @@ public class MapTests
             game.Do("wait 1");
             Assert.Equal(GameSettings.m_maxLives, PlayerData.m_currentLives);
             Assert.DoesNotContain("TopBarLivesTimerLabel", game.Screen());
+
+            PlayerData.m_currentLives = 1;
+            LivesManager.m_timer = 2 * duration + 100;
+            game.Do("wait 0.5");
+            Assert.Equal(3, PlayerData.m_currentLives);
+            Assert.InRange(LivesManager.m_timer, 100, 221);
         });
     }
 
