@@ -831,6 +831,8 @@ public class ScreenGame : MenuScreen
                         // can't abort the revive in between.
                         SetState(State.IDLE);
                         m_reviveView.m_parent.gameObject.SetActive(false);
+                        // The revive is over, so a later shop is the lightning's and closes back to play.
+                        m_isRevive = false;
 
                         PlayerData.m_currencyCrystals -= price;
                         m_session.Revive();
@@ -1021,11 +1023,12 @@ public class ScreenGame : MenuScreen
 	
 	public void OnStoreCrystalsTransactionComplete(string id, string title, string price, string currency, bool result, string message, string source)
 	{
-		// After a successful crystal purchase, lightning is refilled at once if the new balance
-		// covers it, and the crystal label is updated whatever the outcome.
+		// After a successful crystal purchase from the lightning's shop, a lightning bar that is not
+		// full is refilled at once if the new balance covers it, and the crystal label is updated
+		// whatever the outcome. A purchase from the revive's shop keeps its crystals for the revive.
 		if (result)
 		{
-			if (PlayerData.DoTransaction(PriceData.GetPrice("fill_lightning",0)))
+			if (!m_isRevive && !m_session.m_player.m_weapon_lightning.IsFull() && PlayerData.DoTransaction(PriceData.GetPrice("fill_lightning",0)))
 			{
 				m_session.m_player.m_weapon_lightning.Fill();
                 SoundManager.PlaySound(GameManager.instance.audio, SOUND_ID_LIGHTNING_RECHARGE, false, false, 0f);

@@ -292,10 +292,20 @@ public class BattleTests
             Assert.Equal(BattleManager.BattleState.ACTIVE, Battle.State);
             game.Do("wait 0.1");
             Assert.DoesNotContain(Battle.m_spawner.m_enemies, e => e.m_hitpoints < e.m_base_hitpoints);
+            PlayerData.m_currencyCrystals = 0;
+            Player.m_weapon_lightning.m_ammo = 50f;
+            game.Do("click BuyLightningButton\nclick CrystalsPurchaseButtonClose");
+            Assert.DoesNotContain("ReviveCounter", game.Screen());
+            Assert.Equal(1f, Time.timeScale);
+            PlayerData.m_currencyCrystals = 5;
 
             Until(game, () => Battle.State == BattleManager.BattleState.REVIVE);
             Assert.Contains("label RevivePrice: \"10\"", game.Screen());
-            game.Do("click ReviveButton\nclick CrystalsPurchaseButtonClose");
+            game.Do("click ReviveButton\nwait 0.1");
+            GameManager.instance.m_storeManager.Purchase("crystals_pack_1");
+            GoogleIAB.CompletePurchaseForTest("crystals_pack_1");
+            game.Do("wait 0.1\nclick CrystalsPurchaseButtonClose");
+            Assert.Equal(55, PlayerData.m_currencyCrystals);
             Assert.Contains("label ReviveCounter: \"10\"", game.Screen());
             game.Do("wait 10.1");
             Assert.Equal(BattleManager.BattleState.IDLE_BEFORE_END_LOSE, Battle.State);
