@@ -29,12 +29,12 @@ public class BattlePreSaleManager : MonoBehaviour
 	{
 		try 
 		{
+			// Created before the file is read, so a failed file lookup leaves it empty and
+			// GetProperties gives the default.
+			m_properties = new Dictionary<int,BattlePreSaleProperties>();
 			XDocument doc = FileManager.m_instance.GetFile(PATH);
 			XElement mapElement = XMLHelper.GetElement("map_presale/battles", doc);
 
-			// Created inside the try, so a failed file lookup leaves it null and GetProperties
-			// will throw.
-			m_properties = new Dictionary<int,BattlePreSaleProperties>();
 			IEnumerable<XElement> batltesElements = XMLHelper.GetElements("battle", mapElement);
 			
 			foreach(XElement current in batltesElements)

@@ -91,6 +91,20 @@ public class MapTests
         });
     }
 
+    [Fact]
+    public void ThePreSaleOfferIsTheDefaultOneWhenItsFileCannotBeRead()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            FileManager files = FileManager.m_instance;
+            FileManager.m_instance = null;
+            BattlePreSaleManager presale = new GameObject("PreSale").AddComponent<BattlePreSaleManager>();
+            FileManager.m_instance = files;
+            Assert.Equal("upgrades_button_fire", presale.GetProperties(1).elementalIcon);
+        });
+    }
+
     [Theory]
     [InlineData("ButtonClose", "ScreenMap")]
     [InlineData("ButtonFight", "ScreenGame")]
