@@ -167,8 +167,11 @@ public class BasePickupOSF : BaseOSF
 			else if (Time.time > this.m_sequence_start_time + 0.23f)
 			{
 				// After the 0.23 s pop to 110 percent, the icon settles from 110 to 90 percent of
-				// its start scale. This indexes "Icon" without a ContainsKey check.
-				this.m_osf_components["Icon"].Scale(this.m_osf_components["Icon"].m_start_scale * 1.1f, this.m_osf_components["Icon"].m_start_scale * 0.9f, 0.1f, 0f, EasingType.LINEAR, 1, false, false);
+				// its start scale.
+				if (this.m_osf_components.ContainsKey("Icon"))
+				{
+					this.m_osf_components["Icon"].Scale(this.m_osf_components["Icon"].m_start_scale * 1.1f, this.m_osf_components["Icon"].m_start_scale * 0.9f, 0.1f, 0f, EasingType.LINEAR, 1, false, false);
+				}
 				this.m_state = BasePickupOSF.PickupOSFState.ENTER_LATE;
 			}
 		}
@@ -211,8 +214,10 @@ public class BasePickupOSF : BaseOSF
 
 	protected virtual void ShowIdle()
 	{
-		// Indexes "Vignette" directly, so an effect without that child throws here.
-		this.m_osf_components["Vignette"].Fade(0.5f, 0f, 0.4f, 0f, EasingType.LINEAR, 1, false, false);
+		if (this.m_osf_components.ContainsKey("Vignette"))
+		{
+			this.m_osf_components["Vignette"].Fade(0.5f, 0f, 0.4f, 0f, EasingType.LINEAR, 1, false, false);
+		}
 		this.m_state = BasePickupOSF.PickupOSFState.IDLE;
 	}
 

@@ -237,6 +237,24 @@ public class BattleTests
     }
 
     [Fact]
+    public void APickupEffectWithoutAVignetteRunsItsShowToTheEnd()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            BasePickupOSF effect = new GameObject("OSFPickupPlain").AddComponent<BasePickupOSF>();
+            GameObject icon = new GameObject("Icon");
+            icon.transform.parent = effect.transform;
+            icon.AddComponent<UISprite>();
+            icon.AddComponent<UIAnimator>();
+            game.Do("wait 0.1");
+            effect.Show();
+            game.Do("wait 3");
+            Assert.Equal(BasePickupOSF.PickupOSFSequence.NONE, effect.m_sequence);
+        });
+    }
+
+    [Fact]
     public void TappingEveryEnemyWinsTheBattleAfterTheFinalWave()
     {
         Isolated.Run(static () =>
