@@ -24,11 +24,11 @@ public class BehaviourDieExplode : BehaviourDie
 	}
 	public override BaseBehaviour Clone(EnemyEntity instance)
 	{
-		// m_damage_time is not copied, so clones keep 0 whatever damage_wait_time was loaded.
 		BehaviourDieExplode clone = new BehaviourDieExplode();
 		clone.CopyBaseMembers(this);
 		clone.m_damage = this.m_damage;
 		clone.m_radius = this.m_radius;
+		clone.m_damage_time = this.m_damage_time;
 		clone.me = instance;
 		return clone;
 	}

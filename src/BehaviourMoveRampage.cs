@@ -37,9 +37,9 @@ public class BehaviourMoveRampage : BaseBehaviour
     public override void OnStateEnter()
     {
         base.OnStateEnter();
-        // The entity's base speed is scaled on entry; per-node speed from XML replaces it per
-        // step.
-        me.m_speed = me.m_base_speed * Constants.xzMoveCompensation;
+        // The entity walks at its base speed, compensated per step below for sideways and diagonal
+        // steps; per-node speed from XML replaces it per step.
+        me.m_speed = me.m_base_speed;
         m_is_blocked = false;
         switch (m_target.type) {
         case MoveTargetType.UNDEFINED:

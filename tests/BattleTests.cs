@@ -301,7 +301,7 @@ public class BattleTests
             Assert.Contains("label RevivePrice: \"5\"", screen);
             Assert.Contains("label ReviveCounter: \"10\"", screen);
             Assert.Equal(0f, Time.timeScale);
-            game.Do("wait 3");
+            game.Do("wait 3.1");
             Assert.Contains("label ReviveCounter: \"7\"", game.Screen());
 
             game.Do("click ReviveButton");
@@ -387,11 +387,19 @@ public class BattleTests
             Assert.Equal(1, Battle.m_killCount);
             Assert.Equal(90, Player.m_player_wall.m_currentHealth);
 
+            PropertiesManager.LoadEnemyProperties("bomber");
+            PropertiesManager.GetEnemyProperties("bomber").m_death.FromXML(XElement.Parse("<die_explode damage=\"20\" radius=\"4\" damage_wait_time=\"0.7\"/>"));
             Battle.m_spawner.SpawnWaveByID("4");
             Until(game, () => Battle.m_spawner.m_enemies.Exists(e => e.name.StartsWith("Bomber")));
-            Battle.m_spawner.m_enemies.Find(e => e.name.StartsWith("Bomber")).TakeDamage(10f, DamageType.ARROW);
+            EnemyEntity bomber = Battle.m_spawner.m_enemies.Find(e => e.name.StartsWith("Bomber"));
+            float z = bomber.transform.position.z;
+            game.Do("wait 1");
+            Assert.True(bomber.transform.position.z < z);
+            Assert.Equal(bomber.m_base_speed, bomber.m_speed);
+            bomber.TakeDamage(10f, DamageType.ARROW);
             game.Do("wait 1.5");
             Assert.Contains(DamageType.BOMB_EXPLOSION, hits);
+            Assert.Equal(0.7f, bomber.m_damage_time);
         });
     }
 
