@@ -12,8 +12,7 @@ public class BattleStartOsf : Osf
 	}
 	
 	/// <summary>
-	/// Indexed by (int)State for the fades, but every end-of-state check reads index 2 (SHOWING,
-	/// 1.0s).
+	/// Indexed by (int)State, for the fades and the end of each state.
 	/// </summary>
 	private static readonly float[] STATE_DURATION = new float[]
 	{
@@ -76,10 +75,8 @@ public class BattleStartOsf : Osf
 				m_battleStartFront.alpha = Easing.Apply( 0.0f, 1.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
 				m_battleStartBack.alpha = Easing.Apply( 0.0f, 1.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
 											
-				// Because index 2 is used, FADE_IN and SHOWING each last 1.0s. FADE_OUT also runs
-				// 1.0s, but its fade uses 0.5s, so it sits clear for the last half second before
-				// Hide.
-				if( m_timer >= STATE_DURATION[ 2 ] )
+				// FADE_IN and SHOWING each last 1.0s, and FADE_OUT 0.5s.
+				if( m_timer >= STATE_DURATION[ (int)m_state ] )
 				{
 					SetState( State.SHOWING );
 				}
@@ -102,7 +99,7 @@ public class BattleStartOsf : Osf
 				m_battleStartFront.alpha = Easing.Apply( 1.0f, 0.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
 				m_battleStartBack.alpha = Easing.Apply( 1.0f, 0.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
 
-				if( m_timer >= STATE_DURATION[ 2 ] )
+				if( m_timer >= STATE_DURATION[ (int)m_state ] )
 				{  
 					Hide();
 				}

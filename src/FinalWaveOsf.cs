@@ -15,8 +15,7 @@ public class FinalWaveOsf : Osf
 	private float m_timer;
 	
 	/// <summary>
-	/// Indexed by (int)State for the fades, but the end-of-state checks all read index 2 (SHOWING,
-	/// 1.0s).
+	/// Indexed by (int)State, for the fades and the end of each state.
 	/// </summary>
 	private static readonly float[] STATE_DURATION = new float[]
 	{
@@ -67,9 +66,7 @@ public class FinalWaveOsf : Osf
 			{
 				m_labelFront.alpha = Easing.Apply( 0.0f, 1.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
 				m_labelBack.alpha = Easing.Apply( 0.0f, 1.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
-				// Because index 2 is checked, FADE_IN lasts 1.0s even though alpha reaches 1 at
-				// 0.5s.
-				if( m_timer >= STATE_DURATION[ 2 ] )
+				if( m_timer >= STATE_DURATION[ (int)m_state ] )
 				{
 					SetState( State.SHOWING );
 				}
@@ -89,9 +86,7 @@ public class FinalWaveOsf : Osf
 			{
 				m_labelFront.alpha = Easing.Apply( 1.0f, 0.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
 				m_labelBack.alpha = Easing.Apply( 1.0f, 0.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
-				// The fade reaches 0 at 0.5s, but Hide runs only at 1.0s, so the labels stay clear
-				// for the remaining half second.
-				if( m_timer >= STATE_DURATION[ 2 ] )
+				if( m_timer >= STATE_DURATION[ (int)m_state ] )
 				{
 					Hide();
 				}
