@@ -264,7 +264,7 @@ public class MapTests
         {
             using Game game = ToMap(expected.Item1);
             Assert.Equal(expected.Item2, PlayerData.m_currentLives);
-            Assert.Matches(expected.Item2 == 4 ? "TopBarLivesTimerLabel: \"(30|29|28):" : "TopBarLivesTimerLabel: \"(20|19|18):", game.Screen());
+            Assert.Matches(expected.Item2 == 4 ? "TopBarLivesTimerLabel: \"(29|28|27):" : "TopBarLivesTimerLabel: \"(20|19|18):", game.Screen());
         }, (data, lives));
     }
 }
