@@ -237,6 +237,24 @@ public class BattleTests
     }
 
     [Fact]
+    public void APickupEffectWithoutAVignetteRunsItsShowToTheEnd()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            BasePickupOSF effect = new GameObject("OSFPickupPlain").AddComponent<BasePickupOSF>();
+            GameObject icon = new GameObject("Icon");
+            icon.transform.parent = effect.transform;
+            icon.AddComponent<UISprite>();
+            icon.AddComponent<UIAnimator>();
+            game.Do("wait 0.1");
+            effect.Show();
+            game.Do("wait 3");
+            Assert.Equal(BasePickupOSF.PickupOSFSequence.NONE, effect.m_sequence);
+        });
+    }
+
+    [Fact]
     public void TappingEveryEnemyWinsTheBattleAfterTheFinalWave()
     {
         Isolated.Run(static () =>
@@ -283,7 +301,7 @@ public class BattleTests
             Assert.Contains("label RevivePrice: \"5\"", screen);
             Assert.Contains("label ReviveCounter: \"10\"", screen);
             Assert.Equal(0f, Time.timeScale);
-            game.Do("wait 3");
+            game.Do("wait 3.1");
             Assert.Contains("label ReviveCounter: \"7\"", game.Screen());
 
             game.Do("click ReviveButton");
@@ -292,10 +310,20 @@ public class BattleTests
             Assert.Equal(BattleManager.BattleState.ACTIVE, Battle.State);
             game.Do("wait 0.1");
             Assert.DoesNotContain(Battle.m_spawner.m_enemies, e => e.m_hitpoints < e.m_base_hitpoints);
+            PlayerData.m_currencyCrystals = 0;
+            Player.m_weapon_lightning.m_ammo = 50f;
+            game.Do("click BuyLightningButton\nclick CrystalsPurchaseButtonClose");
+            Assert.DoesNotContain("ReviveCounter", game.Screen());
+            Assert.Equal(1f, Time.timeScale);
+            PlayerData.m_currencyCrystals = 5;
 
             Until(game, () => Battle.State == BattleManager.BattleState.REVIVE);
             Assert.Contains("label RevivePrice: \"10\"", game.Screen());
-            game.Do("click ReviveButton\nclick CrystalsPurchaseButtonClose");
+            game.Do("click ReviveButton\nwait 0.1");
+            GameManager.instance.m_storeManager.Purchase("crystals_pack_1");
+            GoogleIAB.CompletePurchaseForTest("crystals_pack_1");
+            game.Do("wait 0.1\nclick CrystalsPurchaseButtonClose");
+            Assert.Equal(55, PlayerData.m_currencyCrystals);
             Assert.Contains("label ReviveCounter: \"10\"", game.Screen());
             game.Do("wait 10.1");
             Assert.Equal(BattleManager.BattleState.IDLE_BEFORE_END_LOSE, Battle.State);
@@ -359,11 +387,43 @@ public class BattleTests
             Assert.Equal(1, Battle.m_killCount);
             Assert.Equal(90, Player.m_player_wall.m_currentHealth);
 
+            PropertiesManager.LoadEnemyProperties("bomber");
+            PropertiesManager.GetEnemyProperties("bomber").m_death.FromXML(XElement.Parse("<die_explode damage=\"20\" radius=\"4\" damage_wait_time=\"0.7\"/>"));
             Battle.m_spawner.SpawnWaveByID("4");
             Until(game, () => Battle.m_spawner.m_enemies.Exists(e => e.name.StartsWith("Bomber")));
-            Battle.m_spawner.m_enemies.Find(e => e.name.StartsWith("Bomber")).TakeDamage(10f, DamageType.ARROW);
+            EnemyEntity bomber = Battle.m_spawner.m_enemies.Find(e => e.name.StartsWith("Bomber"));
+            float z = bomber.transform.position.z;
+            game.Do("wait 1");
+            Assert.True(bomber.transform.position.z < z);
+            Assert.Equal(bomber.m_base_speed, bomber.m_speed);
+            bomber.TakeDamage(10f, DamageType.ARROW);
             game.Do("wait 1.5");
             Assert.Contains(DamageType.BOMB_EXPLOSION, hits);
+            Assert.Equal(0.7f, bomber.m_damage_time);
+        });
+    }
+
+    [Fact]
+    public void TheGridKeepsBlocksInsideAndApartAndItsSearchesAndPathsStepToFreeCells()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            Grid2 one = new Grid2(1, 1), wide = new Grid2(2, 1);
+            NavigationGrid.InitializeGrid(new Grid2(7, 7), new Vector3(-3f, 0f, 6f), new Vector3(3f, 0f, 6f), new Vector3(-3f, 0f, 0f), new Vector3(3f, 0f, 0f), 0f, 0f);
+            NavigationGrid.OccupyGrid(new Grid2(6, 0), one);
+            Assert.False(NavigationGrid.IsGridEmpty(new Grid2(5, 0), wide));
+            Grid2 cell = new Grid2(6, 3);
+            Assert.True(NavigationGrid.GetNearestFree(ref cell, wide));
+            Assert.Equal(new Grid2(5, 3), cell);
+
+            Queue<Grid2> path;
+            Assert.True(NavigationGrid.GetPath(new Grid2(2, 3), new Grid2(0, 1), out path, one));
+            Assert.Equal(new[] { new Grid2(1, 3), new Grid2(0, 3) }, path.ToArray());
+            NavigationGrid.OccupyGrid(new Grid2(0, 1), one);
+            cell = new Grid2(0, 1);
+            Assert.True(NavigationGrid.GetNearestFree(ref cell, one));
+            Assert.Equal(new Grid2(1, 1), cell);
         });
     }
 

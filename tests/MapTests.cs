@@ -92,6 +92,35 @@ public class MapTests
     }
 
     [Fact]
+    public void ThePreSaleOfferIsTheDefaultOneWhenItsFileCannotBeRead()
+    {
+        Isolated.Run(static () =>
+        {
+            using Game game = Game.ToMainMenu();
+            FileManager files = FileManager.m_instance;
+            FileManager.m_instance = null;
+            BattlePreSaleManager presale = new GameObject("PreSale").AddComponent<BattlePreSaleManager>();
+            FileManager.m_instance = files;
+            Assert.Equal("upgrades_button_fire", presale.GetProperties(1).elementalIcon);
+        });
+    }
+
+    [Theory]
+    [InlineData("ButtonClose", "ScreenMap")]
+    [InlineData("ButtonFight", "ScreenGame")]
+    public void CloseOrFightDuringThePopupsFacebookLogInHoldsWhenTheFriendsArrive(string button, string screen)
+    {
+        Isolated.Run(static args =>
+        {
+            using Game game = ToMap();
+            game.Do("click Button1\nclick ButtonFacebookLogin\nclick " + args.Item1 + "\nwait 2");
+            Assert.Contains("[SimpleDB] -> scores of 3 players", game.log);
+            Assert.StartsWith(args.Item2, game.Screen());
+            Assert.DoesNotContain("ButtonFight", game.Screen());
+        }, (button, screen));
+    }
+
+    [Fact]
     public void WithoutLivesANodeShowsTheNoLivesPopupWhoseRechargePaysCrystals()
     {
         Isolated.Run(static () =>
@@ -210,6 +239,12 @@ public class MapTests
             game.Do("wait 1");
             Assert.Equal(GameSettings.m_maxLives, PlayerData.m_currentLives);
             Assert.DoesNotContain("TopBarLivesTimerLabel", game.Screen());
+
+            PlayerData.m_currentLives = 1;
+            LivesManager.m_timer = 2 * duration + 100;
+            game.Do("wait 0.5");
+            Assert.Equal(3, PlayerData.m_currentLives);
+            Assert.InRange(LivesManager.m_timer, 100, 221);
         });
     }
 
@@ -229,7 +264,7 @@ public class MapTests
         {
             using Game game = ToMap(expected.Item1);
             Assert.Equal(expected.Item2, PlayerData.m_currentLives);
-            Assert.Matches(expected.Item2 == 4 ? "TopBarLivesTimerLabel: \"(30|29|28):" : "TopBarLivesTimerLabel: \"(20|19|18):", game.Screen());
+            Assert.Matches(expected.Item2 == 4 ? "TopBarLivesTimerLabel: \"(29|28|27):" : "TopBarLivesTimerLabel: \"(20|19|18):", game.Screen());
         }, (data, lives));
     }
 }
