@@ -43,7 +43,7 @@ public class ExperienceManager {
 			{
 				// Integer truncation keeps a small prev from growing. For example, with prev 5 and
 				// factor 10 the result is 5.5, which truncates to 5.
-				prev = (int)(prev + ((float)prev * (float)m_properties.endlessFactor) / 100.0f);
+				prev = (int)(prev + ((float)prev * m_properties.endlessFactor) / 100.0f);
 				count += prev;
 			}
 			
@@ -73,7 +73,7 @@ public class ExperienceManager {
 			}
 			else
 			{
-				prev = (int)(prev + ((float)prev * (float)m_properties.endlessFactor) / 100.0f);
+				prev = (int)(prev + ((float)prev * m_properties.endlessFactor) / 100.0f);
 				count += prev;
 			}
 		}

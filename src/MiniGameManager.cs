@@ -98,7 +98,7 @@ public class MiniGameManager : MonoBehaviour
 		
 		// Adds seconds since app start to the time service value, so time spent in the session
 		// counts.
-		nowDate = nowDate.AddSeconds((float)Time.realtimeSinceStartup);
+		nowDate = nowDate.AddSeconds(Time.realtimeSinceStartup);
 		
 		if((PlayerData.m_secondOpening || (nowDate.Subtract(lastDate).TotalHours >= m_deltaBetweenGames) ) && !m_rewardClaiemdThisSession)
 		{	
@@ -132,7 +132,7 @@ public class MiniGameManager : MonoBehaviour
 			PlayerData.m_lastScratchCardDate = lastDate.ToString("yyyy-MM-d HH:mm");
 		}
 		
-		nowDate = nowDate.AddSeconds((float)Time.realtimeSinceStartup);
+		nowDate = nowDate.AddSeconds(Time.realtimeSinceStartup);
 		
 		// A streak continues only when the gap is strictly between one and two delays; with 24
 		// that is between 24 and 48 hours.
