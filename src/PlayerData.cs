@@ -709,7 +709,7 @@ public static class PlayerData
 		// that parses these strings needs the same format.
 		m_installDate = System.DateTime.Now.ToString ("yyyy-MM-d");
         m_installVersion = Constants.VersionString ();
-		m_dataVersion = 21.ToString ();
+		m_dataVersion = Constants.DATA_VERSION.ToString ();
         
         m_lastOpeningDate = System.DateTime.Now.ToString ("yyyy-MM-d HH:mm");
         m_realMoneyPurchasesCount = 0;

@@ -317,15 +317,15 @@ public class ScreenGameOver : MenuScreen
                     // Alternates between red and white every 0.2 s, flipping direction when
                     // m_hearthGlowTimer wraps. For example, 1.2 s of state time gives six
                     // half-pulses.
-                    m_topBar.m_livesCount.color = Easing.Apply(m_fadingIn ? Color.white : Color.red, m_fadingIn ? Color.red : Color.white, m_hearthGlowTimer, 0.2f, m_fadingIn ? EasingType.IN_OUT_CUBIC : EasingType.IN_OUT_CUBIC);
-                    m_livesHearthRed.alpha = Easing.Apply(m_fadingIn ? 0 : 1, m_fadingIn ? 1 : 0, m_hearthGlowTimer, 0.2f, m_fadingIn ? EasingType.IN_OUT_CUBIC : EasingType.IN_OUT_CUBIC);
+                    m_topBar.m_livesCount.color = Easing.Apply(m_fadingIn ? Color.white : Color.red, m_fadingIn ? Color.red : Color.white, m_hearthGlowTimer, RED_HEARTH_PULSE_DURATION, m_fadingIn ? EasingType.IN_OUT_CUBIC : EasingType.IN_OUT_CUBIC);
+                    m_livesHearthRed.alpha = Easing.Apply(m_fadingIn ? 0 : 1, m_fadingIn ? 1 : 0, m_hearthGlowTimer, RED_HEARTH_PULSE_DURATION, m_fadingIn ? EasingType.IN_OUT_CUBIC : EasingType.IN_OUT_CUBIC);
                     // Until the heart animation starts, the count shows one more than the stored
                     // lives, so the lost life is still visible. After that, Update lets the top
                     // bar show the real value.
                     m_topBar.m_livesCount.text = (PlayerData.m_currentLives + 1).ToString();
                     m_hearthGlowTimer += Time.deltaTime;
 
-                    if (m_hearthGlowTimer >= 0.2f)
+                    if (m_hearthGlowTimer >= RED_HEARTH_PULSE_DURATION)
                     {
                         m_hearthGlowTimer = 0.0f;
                         m_fadingIn = !m_fadingIn;
