@@ -16,7 +16,7 @@ public class ScreenPause : MenuScreen
 		// ReturnToGame sets it back to 1.
 		Time.timeScale = 0.0f;
 		
-		if (param == "pause")
+		if (param == Constants.gamePauseState)
 		{
 			EventManager.RaiseOnGamePaused(true);
 		}
@@ -70,7 +70,7 @@ public class ScreenPause : MenuScreen
 	{
 		// Time is restored before going back, so the game screen resumes at normal speed.
 		Time.timeScale = 1.0f;
-		m_menuManager.Back("pause", false);
+		m_menuManager.Back(Constants.gamePauseState, false);
 		
 		EventManager.RaiseOnGamePaused(false);
 	}
