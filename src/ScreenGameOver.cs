@@ -576,7 +576,7 @@ public class ScreenGameOver : MenuScreen
                         }
 
                         // This is a special list used exclusively for removing items while iterating over the list.
-                        List<AnimatingCoin> m_coinsToRemove = new List<AnimatingCoin>();
+                        List<AnimatingCoin> coinsToRemove = new List<AnimatingCoin>();
 
                         // Update the positions of the coins.
                         foreach (AnimatingCoin animatingCoin in m_activeCoins)
@@ -586,7 +586,7 @@ public class ScreenGameOver : MenuScreen
                                 animatingCoin.coin.transform.localPosition = m_goldCoin.transform.localPosition;
                                 NGUITools.SetActive(animatingCoin.coin.gameObject, false);
 
-                                m_coinsToRemove.Add(animatingCoin);
+                                coinsToRemove.Add(animatingCoin);
                             }
                             else
                             {
@@ -601,7 +601,7 @@ public class ScreenGameOver : MenuScreen
                             }
                         }
 
-                        foreach (AnimatingCoin anim_coin in m_coinsToRemove)
+                        foreach (AnimatingCoin anim_coin in coinsToRemove)
                         {
                             m_activeCoins.Remove(anim_coin);
                         }
@@ -642,7 +642,7 @@ public class ScreenGameOver : MenuScreen
                             m_coinsTimer = 0.0f;
                         }
 
-                        List<AnimatingCoin> m_coinsToRemove = new List<AnimatingCoin>();
+                        List<AnimatingCoin> coinsToRemove = new List<AnimatingCoin>();
 
                         // Update the positions of the coins.
                         foreach (AnimatingCoin animatingCoin in m_activeCoins)
@@ -652,7 +652,7 @@ public class ScreenGameOver : MenuScreen
                                 animatingCoin.coin.transform.localPosition = m_crystal.transform.localPosition;
                                 NGUITools.SetActive(animatingCoin.coin.gameObject, false);
                                 
-                                m_coinsToRemove.Add(animatingCoin);
+                                coinsToRemove.Add(animatingCoin);
                             }
                             else
                             {
@@ -666,7 +666,7 @@ public class ScreenGameOver : MenuScreen
                             }
                         }
 
-                        foreach (AnimatingCoin anim_coin in m_coinsToRemove)
+                        foreach (AnimatingCoin anim_coin in coinsToRemove)
                         {
                             m_activeCoins.Remove(anim_coin);
                         }
