@@ -303,7 +303,7 @@ public class ScreenMainMenu : MenuScreen
             m_moreGamesButton.transform.localPosition = MORE_GAMES_LOC[0];
 			// The returned count is not used. The call is kept for whatever CheckAvailableItems
 			// does itself.
-			int value = m_armory.CheckAvailableItems(ScreenArmory.Tabs.ALL);
+			m_armory.CheckAvailableItems(ScreenArmory.Tabs.ALL);
 			GameManager.instance.m_music.Play(MusicManager.Track.MENU);
 			break;
 		case State.TRANSITION_TO_GAME:
