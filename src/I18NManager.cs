@@ -17,8 +17,6 @@ public class I18NManager : MonoBehaviour
 	public UIFont m_systemFont;
 	private List<UILabel> m_localized = new List<UILabel>();
 
-	static private Dictionary<string, int>	ex;
-	
 	private static string[] CHARS_TO_REMOVE =
 	{
 		"©"
