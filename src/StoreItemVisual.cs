@@ -118,27 +118,27 @@ public class StoreItemVisual : MonoBehaviour
 	private void SetState(StoreItemVisual.State state, StoreItemVisualProperties visual)
 	{
 		this.m_state = state;
-		string text = string.Empty;
-		string text2 = string.Empty;
+		string padding = string.Empty;
+		string priceText = string.Empty;
 		switch (this.m_state)
 		{
 		case State.AVAILABLE:
 			// Thousands grouping, e.g. 12500 becomes "12,500" under an English culture.
-			text2 = string.Format("{0:n0}", visual.m_properties.price);
+			priceText = string.Format("{0:n0}", visual.m_properties.price);
 			// Leading spaces one longer than the price text, e.g. "12,500" gets seven spaces,
 			// leaving room on the left for the currency sprite.
-			text = text.PadRight(text2.Length + 1, ' ');
+			padding = padding.PadRight(priceText.Length + 1, ' ');
 			if (visual.m_properties.currencyType == CurrencyType.CRYSTALS)
 			{
 				this.m_currencyImage.enabled = true;
 				this.m_currencyImage.spriteName = "crystal_small";
-				this.m_itemPriceLabel.text = text + text2;
+				this.m_itemPriceLabel.text = padding + priceText;
 			}
 			else if (visual.m_properties.currencyType == CurrencyType.GOLD)
 			{
 				this.m_currencyImage.enabled = true;
 				this.m_currencyImage.spriteName = "Gold_coin";
-				this.m_itemPriceLabel.text = text + text2;
+				this.m_itemPriceLabel.text = padding + priceText;
 			}
 			else if (visual.m_properties.currencyType == CurrencyType.FREE)
 			{
@@ -174,19 +174,19 @@ public class StoreItemVisual : MonoBehaviour
 			this.m_buttonLabel.text = StringManager.Instance.GetString(visual.m_properties.buttonText);
 			break;
 		case State.NOT_AVAILABLE:
-			text2 = string.Format("{0:n0}", visual.m_properties.price);
-			text = text.PadRight(text2.Length + 1, ' ');
+			priceText = string.Format("{0:n0}", visual.m_properties.price);
+			padding = padding.PadRight(priceText.Length + 1, ' ');
 			if (visual.m_properties.currencyType == CurrencyType.CRYSTALS)
 			{
 				this.m_currencyImage.enabled = true;
 				this.m_currencyImage.spriteName = "crystal_small";
-				this.m_itemPriceLabel.text = text + text2;
+				this.m_itemPriceLabel.text = padding + priceText;
 			}
 			else if (visual.m_properties.currencyType == CurrencyType.GOLD)
 			{
 				this.m_currencyImage.enabled = true;
 				this.m_currencyImage.spriteName = "Gold_coin";
-				this.m_itemPriceLabel.text = text + text2;
+				this.m_itemPriceLabel.text = padding + priceText;
 			}
 			else if (visual.m_properties.currencyType == CurrencyType.FREE)
 			{
