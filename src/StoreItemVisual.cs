@@ -66,8 +66,8 @@ public class StoreItemVisual : MonoBehaviour
 	{
 		this.m_currencyImage = UnityEx.FindChild(base.transform, "ItemCurrencyImage", false).GetComponent<UISprite>();
 		// Four pips, matching LEVELS; the child objects are named ItemLevel1 to ItemLevel4.
-		this.m_levelImages = new UISprite[4];
-		for (int i = 0; i < 4; i++)
+		this.m_levelImages = new UISprite[LEVELS];
+		for (int i = 0; i < LEVELS; i++)
 		{
 			this.m_levelImages[i] = UnityEx.FindChild(base.transform, "ItemLevel" + (i + 1).ToString(), false).GetComponent<UISprite>();
 		}
@@ -261,7 +261,7 @@ public class StoreItemVisual : MonoBehaviour
 		// layout is built.
 		if (visual.m_type == StoreItemType.CRYSTAL_PACK || visual.m_type == StoreItemType.GOLD_PACK || visual.m_type == StoreItemType.COIN_DOUBLER || visual.m_type == StoreItemType.OFFER_WALL_TRIALPAY || visual.m_type == StoreItemType.OFFER_WALL_SUPERSONIC)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < LEVELS; i++)
 			{
 				this.m_levelImages[i].enabled = false;
 			}
@@ -409,7 +409,7 @@ public class StoreItemVisual : MonoBehaviour
 	/// </summary>
 	public void SetUpgradeLevels()
 	{
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < LEVELS; i++)
 		{
 			if (i == 3)
 			{
@@ -423,7 +423,7 @@ public class StoreItemVisual : MonoBehaviour
 		}
 		if (this.m_state == State.MAXED)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < LEVELS; i++)
 			{
 				this.m_levelImages[i].spriteName = "spell_level";
 				this.m_levelImages[i].MakePixelPerfect();
@@ -433,7 +433,7 @@ public class StoreItemVisual : MonoBehaviour
 		{
 			// Fills currentLevel modulo 4 pips, e.g. level 6 fills 2; a level that is a multiple
 			// of 4 fills none unless the item is maxed.
-			for (int i = 0; i < this.m_storeItemLogical.currentLevel % 4; i++)
+			for (int i = 0; i < this.m_storeItemLogical.currentLevel % LEVELS; i++)
 			{
 				this.m_levelImages[i].spriteName = "spell_level";
 				this.m_levelImages[i].MakePixelPerfect();
