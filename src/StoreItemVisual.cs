@@ -310,14 +310,14 @@ public class StoreItemVisual : MonoBehaviour
 				// store transaction events instead.
 				if (this.m_storeItemLogical.type != StoreItemType.CRYSTAL_PACK && this.m_storeItemLogical.type != StoreItemType.GOLD_PACK && this.m_storeItemLogical.type != StoreItemType.COIN_DOUBLER)
 				{
-					SoundManager.PlaySound(GameManager.instance.audio, "BUY_UPGRADE", false);
+					SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false);
 				}
 				// Redraws so a new level, price or maxed state shows at once.
 				this.Refresh();
 				return true;
 			}
 			// Called with an empty sound id on failure.
-			SoundManager.PlaySound(GameManager.instance.audio, string.Empty, false);
+			SoundManager.PlaySound(GameManager.instance.audio, FAILURE_SOUND_ID, false);
 			if (GameManager.DEBUG_ENABLED)
 			{
 				UnityEngine.Debug.Log("Couldn't buy the item");
@@ -335,12 +335,12 @@ public class StoreItemVisual : MonoBehaviour
 	{
 		if (this.m_storeItemLogical.Buy())
 		{
-			SoundManager.PlaySound(GameManager.instance.audio, "BUY_UPGRADE", false);
+			SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false);
 			this.Refresh();
 		}
 		else
 		{
-			SoundManager.PlaySound(GameManager.instance.audio, string.Empty, false);
+			SoundManager.PlaySound(GameManager.instance.audio, FAILURE_SOUND_ID, false);
 			if (GameManager.DEBUG_ENABLED)
 			{
 				UnityEngine.Debug.Log("Couldn't buy the item");
@@ -460,7 +460,7 @@ public class StoreItemVisual : MonoBehaviour
 	{
 		if (success)
 		{
-			SoundManager.PlaySound(GameManager.instance.audio, "BUY_UPGRADE", false);
+			SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false);
 		}
 	}
 
@@ -468,7 +468,7 @@ public class StoreItemVisual : MonoBehaviour
 	{
 		if (success)
 		{
-			SoundManager.PlaySound(GameManager.instance.audio, "BUY_UPGRADE", false);
+			SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false);
 		}
 	}
 }
