@@ -359,14 +359,14 @@ public class StoreItemVisual : MonoBehaviour
 			this.m_itemPriceLabel.text = productInfo.currencySymbol + string.Format("{0:n0}", productInfo.price);
 			// The title and description get the built key strings, not strings looked up from
 			// StringManager.
-			this.m_itemDescriptionLabel.text = string.Format("CRYSTAL_PACK_{0}_DESCRIPTION", productInfo.productIdentifier.ToString());
-			this.m_itemTitleLabel.text = string.Format("CRYSTAL_PACK_{0}_TITLE", productInfo.productIdentifier.ToString());
+			this.m_itemDescriptionLabel.text = string.Format("CRYSTAL_PACK_{0}_DESCRIPTION", productInfo.productIdentifier);
+			this.m_itemTitleLabel.text = string.Format("CRYSTAL_PACK_{0}_TITLE", productInfo.productIdentifier);
 		}
 		else
 		{
 			this.m_itemPriceLabel.text = productInfo.currencySymbol + string.Format("{0:n0}", productInfo.price);
-			this.m_itemDescriptionLabel.text = string.Format("GOLD_PACK_{0}_DESCRIPTION", productInfo.productIdentifier.ToString());
-			this.m_itemTitleLabel.text = string.Format("GOLD_PACK_{0}_TITLE", productInfo.productIdentifier.ToString());
+			this.m_itemDescriptionLabel.text = string.Format("GOLD_PACK_{0}_DESCRIPTION", productInfo.productIdentifier);
+			this.m_itemTitleLabel.text = string.Format("GOLD_PACK_{0}_TITLE", productInfo.productIdentifier);
 		}
 	}
 
