@@ -28,8 +28,8 @@ public class PriceTag
     // E.g: C:100000
     public PriceTag(string s)
     {
-        string[] a = s.Split(new char[] { ':' });
-        if (a.Length < 2)
+        string[] parts = s.Split(new char[] { ':' });
+        if (parts.Length < 2)
         {
             if (GameManager.DEBUG_ENABLED)
             {
@@ -37,7 +37,7 @@ public class PriceTag
             }
             return;
         }
-        switch (a[0])
+        switch (parts[0])
         {
             case "C":
             case "c":
@@ -56,7 +56,7 @@ public class PriceTag
         }
 
         // TryParse writes 0 into m_cost on failure, so a bad cost string reads as free.
-        if (!int.TryParse(a[1], out m_cost))
+        if (!int.TryParse(parts[1], out m_cost))
         {
             if (GameManager.DEBUG_ENABLED)
             {
@@ -71,8 +71,8 @@ public class PriceTag
     /// </summary>
     public bool FromString(string s)
     {
-        string[] a = s.Split(new char[] { ':' });
-        if (a.Length < 2)
+        string[] parts = s.Split(new char[] { ':' });
+        if (parts.Length < 2)
         {
             if (GameManager.DEBUG_ENABLED)
             {
@@ -80,7 +80,7 @@ public class PriceTag
             }
             return false;
         }
-        switch (a[0])
+        switch (parts[0])
         {
             case "C":
             case "c":
@@ -98,7 +98,7 @@ public class PriceTag
                 return false;
         }
 
-        if (!int.TryParse(a[1], out m_cost))
+        if (!int.TryParse(parts[1], out m_cost))
         {
             if (GameManager.DEBUG_ENABLED)
             {
@@ -141,7 +141,7 @@ public static class PriceData
                 continue;
             }
 
-            List<PriceTag> l = new List<PriceTag>();
+            List<PriceTag> tiers = new List<PriceTag>();
             // Each element holds a comma list of tiers, e.g. "G:100,G:250,C:5" gives tier 0 = 100
             // gold, tier 1 = 250 gold, tier 2 = 5 crystals.
             string[] prices = element.Value.Split(new char[]{','});
@@ -151,15 +151,15 @@ public static class PriceData
                 // Bad entries are left out, which moves every later entry down one tier index.
                 if (tag.FromString(price))
                 {
-                    l.Add(tag);
+                    tiers.Add(tag);
                 }
             }
 
             // An element with no valid entries gets no key, so GetPrice reports it as an unknown
             // id.
-            if (l.Count > 0)
+            if (tiers.Count > 0)
             {
-                m_price_table[element.Name.LocalName] = l;
+                m_price_table[element.Name.LocalName] = tiers;
             }
         }
     }
