@@ -165,8 +165,8 @@ public class Promotion : MonoBehaviour {
 
 		// The last part of the image URL is the cache key, so "x/y/banner.png" is stored as
 		// "banner.png".
-		string[] separator = m_imageUrl.Split('/');
-		m_imageLocalPath = separator[separator.Length - 1];
+		string[] urlParts = m_imageUrl.Split('/');
+		m_imageLocalPath = urlParts[urlParts.Length - 1];
 
 		m_texture = LocalImagesManager.m_instance.GetImage(m_imageLocalPath, PlayerData.m_dataVersion);
 		// Only a cache miss for the current data version starts the download.
