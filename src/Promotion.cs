@@ -252,8 +252,7 @@ public class Promotion : MonoBehaviour {
 		{
 			foreach (BasePromotionCondition condition in m_addConditions)
 			{
-				bool check = condition.CheckCondition();
-				if (check) {
+				if (condition.CheckCondition()) {
 					break;
 				}
 			}
