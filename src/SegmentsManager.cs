@@ -90,8 +90,8 @@ public class SegmentsManager : MonoBehaviour {
 	}
 
 	public void Init() {
-		XDocument nodes = FileManager.m_instance.GetFile("Player/Segmentation");
-		IEnumerable<XElement> xmlSegments = XMLHelper.GetElements("segments/segment", nodes);
+		XDocument doc = FileManager.m_instance.GetFile("Player/Segmentation");
+		IEnumerable<XElement> xmlSegments = XMLHelper.GetElements("segments/segment", doc);
 
 		foreach (XElement element in xmlSegments) {
 			Segment segment = new Segment(element);
