@@ -66,8 +66,8 @@ public class StoreItemVisual : MonoBehaviour
 	{
 		this.m_currencyImage = UnityEx.FindChild(base.transform, "ItemCurrencyImage", false).GetComponent<UISprite>();
 		// Four pips, matching LEVELS; the child objects are named ItemLevel1 to ItemLevel4.
-		this.m_levelImages = new UISprite[4];
-		for (int i = 0; i < 4; i++)
+		this.m_levelImages = new UISprite[LEVELS];
+		for (int i = 0; i < LEVELS; i++)
 		{
 			this.m_levelImages[i] = UnityEx.FindChild(base.transform, "ItemLevel" + (i + 1).ToString(), false).GetComponent<UISprite>();
 		}
@@ -118,27 +118,27 @@ public class StoreItemVisual : MonoBehaviour
 	private void SetState(StoreItemVisual.State state, StoreItemVisualProperties visual)
 	{
 		this.m_state = state;
-		string text = string.Empty;
-		string text2 = string.Empty;
+		string padding = string.Empty;
+		string priceText = string.Empty;
 		switch (this.m_state)
 		{
 		case State.AVAILABLE:
 			// Thousands grouping, e.g. 12500 becomes "12,500" under an English culture.
-			text2 = string.Format("{0:n0}", visual.m_properties.price);
+			priceText = string.Format("{0:n0}", visual.m_properties.price);
 			// Leading spaces one longer than the price text, e.g. "12,500" gets seven spaces,
 			// leaving room on the left for the currency sprite.
-			text = text.PadRight(text2.Length + 1, ' ');
+			padding = padding.PadRight(priceText.Length + 1, ' ');
 			if (visual.m_properties.currencyType == CurrencyType.CRYSTALS)
 			{
 				this.m_currencyImage.enabled = true;
 				this.m_currencyImage.spriteName = "crystal_small";
-				this.m_itemPriceLabel.text = text + text2;
+				this.m_itemPriceLabel.text = padding + priceText;
 			}
 			else if (visual.m_properties.currencyType == CurrencyType.GOLD)
 			{
 				this.m_currencyImage.enabled = true;
 				this.m_currencyImage.spriteName = "Gold_coin";
-				this.m_itemPriceLabel.text = text + text2;
+				this.m_itemPriceLabel.text = padding + priceText;
 			}
 			else if (visual.m_properties.currencyType == CurrencyType.FREE)
 			{
@@ -174,19 +174,19 @@ public class StoreItemVisual : MonoBehaviour
 			this.m_buttonLabel.text = StringManager.Instance.GetString(visual.m_properties.buttonText);
 			break;
 		case State.NOT_AVAILABLE:
-			text2 = string.Format("{0:n0}", visual.m_properties.price);
-			text = text.PadRight(text2.Length + 1, ' ');
+			priceText = string.Format("{0:n0}", visual.m_properties.price);
+			padding = padding.PadRight(priceText.Length + 1, ' ');
 			if (visual.m_properties.currencyType == CurrencyType.CRYSTALS)
 			{
 				this.m_currencyImage.enabled = true;
 				this.m_currencyImage.spriteName = "crystal_small";
-				this.m_itemPriceLabel.text = text + text2;
+				this.m_itemPriceLabel.text = padding + priceText;
 			}
 			else if (visual.m_properties.currencyType == CurrencyType.GOLD)
 			{
 				this.m_currencyImage.enabled = true;
 				this.m_currencyImage.spriteName = "Gold_coin";
-				this.m_itemPriceLabel.text = text + text2;
+				this.m_itemPriceLabel.text = padding + priceText;
 			}
 			else if (visual.m_properties.currencyType == CurrencyType.FREE)
 			{
@@ -261,7 +261,7 @@ public class StoreItemVisual : MonoBehaviour
 		// layout is built.
 		if (visual.m_type == StoreItemType.CRYSTAL_PACK || visual.m_type == StoreItemType.GOLD_PACK || visual.m_type == StoreItemType.COIN_DOUBLER || visual.m_type == StoreItemType.OFFER_WALL_TRIALPAY || visual.m_type == StoreItemType.OFFER_WALL_SUPERSONIC)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < LEVELS; i++)
 			{
 				this.m_levelImages[i].enabled = false;
 			}
@@ -310,14 +310,14 @@ public class StoreItemVisual : MonoBehaviour
 				// store transaction events instead.
 				if (this.m_storeItemLogical.type != StoreItemType.CRYSTAL_PACK && this.m_storeItemLogical.type != StoreItemType.GOLD_PACK && this.m_storeItemLogical.type != StoreItemType.COIN_DOUBLER)
 				{
-					SoundManager.PlaySound(GameManager.instance.audio, "BUY_UPGRADE", false);
+					SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false);
 				}
 				// Redraws so a new level, price or maxed state shows at once.
 				this.Refresh();
 				return true;
 			}
 			// Called with an empty sound id on failure.
-			SoundManager.PlaySound(GameManager.instance.audio, string.Empty, false);
+			SoundManager.PlaySound(GameManager.instance.audio, FAILURE_SOUND_ID, false);
 			if (GameManager.DEBUG_ENABLED)
 			{
 				UnityEngine.Debug.Log("Couldn't buy the item");
@@ -335,12 +335,12 @@ public class StoreItemVisual : MonoBehaviour
 	{
 		if (this.m_storeItemLogical.Buy())
 		{
-			SoundManager.PlaySound(GameManager.instance.audio, "BUY_UPGRADE", false);
+			SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false);
 			this.Refresh();
 		}
 		else
 		{
-			SoundManager.PlaySound(GameManager.instance.audio, string.Empty, false);
+			SoundManager.PlaySound(GameManager.instance.audio, FAILURE_SOUND_ID, false);
 			if (GameManager.DEBUG_ENABLED)
 			{
 				UnityEngine.Debug.Log("Couldn't buy the item");
@@ -359,14 +359,14 @@ public class StoreItemVisual : MonoBehaviour
 			this.m_itemPriceLabel.text = productInfo.currencySymbol + string.Format("{0:n0}", productInfo.price);
 			// The title and description get the built key strings, not strings looked up from
 			// StringManager.
-			this.m_itemDescriptionLabel.text = string.Format("CRYSTAL_PACK_{0}_DESCRIPTION", productInfo.productIdentifier.ToString());
-			this.m_itemTitleLabel.text = string.Format("CRYSTAL_PACK_{0}_TITLE", productInfo.productIdentifier.ToString());
+			this.m_itemDescriptionLabel.text = string.Format("CRYSTAL_PACK_{0}_DESCRIPTION", productInfo.productIdentifier);
+			this.m_itemTitleLabel.text = string.Format("CRYSTAL_PACK_{0}_TITLE", productInfo.productIdentifier);
 		}
 		else
 		{
 			this.m_itemPriceLabel.text = productInfo.currencySymbol + string.Format("{0:n0}", productInfo.price);
-			this.m_itemDescriptionLabel.text = string.Format("GOLD_PACK_{0}_DESCRIPTION", productInfo.productIdentifier.ToString());
-			this.m_itemTitleLabel.text = string.Format("GOLD_PACK_{0}_TITLE", productInfo.productIdentifier.ToString());
+			this.m_itemDescriptionLabel.text = string.Format("GOLD_PACK_{0}_DESCRIPTION", productInfo.productIdentifier);
+			this.m_itemTitleLabel.text = string.Format("GOLD_PACK_{0}_TITLE", productInfo.productIdentifier);
 		}
 	}
 
@@ -409,7 +409,7 @@ public class StoreItemVisual : MonoBehaviour
 	/// </summary>
 	public void SetUpgradeLevels()
 	{
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < LEVELS; i++)
 		{
 			if (i == 3)
 			{
@@ -423,7 +423,7 @@ public class StoreItemVisual : MonoBehaviour
 		}
 		if (this.m_state == State.MAXED)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < LEVELS; i++)
 			{
 				this.m_levelImages[i].spriteName = "spell_level";
 				this.m_levelImages[i].MakePixelPerfect();
@@ -433,7 +433,7 @@ public class StoreItemVisual : MonoBehaviour
 		{
 			// Fills currentLevel modulo 4 pips, e.g. level 6 fills 2; a level that is a multiple
 			// of 4 fills none unless the item is maxed.
-			for (int i = 0; i < this.m_storeItemLogical.currentLevel % 4; i++)
+			for (int i = 0; i < this.m_storeItemLogical.currentLevel % LEVELS; i++)
 			{
 				this.m_levelImages[i].spriteName = "spell_level";
 				this.m_levelImages[i].MakePixelPerfect();
@@ -460,7 +460,7 @@ public class StoreItemVisual : MonoBehaviour
 	{
 		if (success)
 		{
-			SoundManager.PlaySound(GameManager.instance.audio, "BUY_UPGRADE", false);
+			SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false);
 		}
 	}
 
@@ -468,7 +468,7 @@ public class StoreItemVisual : MonoBehaviour
 	{
 		if (success)
 		{
-			SoundManager.PlaySound(GameManager.instance.audio, "BUY_UPGRADE", false);
+			SoundManager.PlaySound(GameManager.instance.audio, SUCCESS_SOUND_ID, false);
 		}
 	}
 }
