@@ -85,7 +85,7 @@ public class BattleStartOsf : Osf
 			
 		case State.SHOWING:
 			{
-				if( m_timer >= STATE_DURATION[ 2 ] )
+				if( m_timer >= STATE_DURATION[ (int)State.SHOWING ] )
 				{
 					SetState( State.FADE_OUT );
 				}

@@ -75,7 +75,7 @@ public class FinalWaveOsf : Osf
 			
 		case State.SHOWING:
 			{
-				if( m_timer >= STATE_DURATION[ 2 ] )
+				if( m_timer >= STATE_DURATION[ (int)State.SHOWING ] )
 				{
 					SetState( State.FADE_OUT );
 				}
