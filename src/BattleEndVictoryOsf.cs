@@ -82,7 +82,7 @@ public class BattleEndVictoryOsf : Osf
 				m_beamOne.alpha = Easing.Apply( 0.0f, 1.0f, m_timer, STATE_DURATION[ (int)m_state ], EasingType.LINEAR );
 				// The rotation is one degree per frame, not per second, so spin speed follows the
 				// frame rate.
-				m_beamOne.transform.Rotate( new Vector3( 0, 0, 1f ) );
+				m_beamOne.transform.Rotate( new Vector3( 0, 0, ROTATION_SPEED ) );
 			
 				if( m_timer >= STATE_DURATION[ (int)m_state ] )
 				{
@@ -93,7 +93,7 @@ public class BattleEndVictoryOsf : Osf
 					
 		case State.RAYS_SPIN:
 			{
-				m_beamOne.transform.Rotate( new Vector3( 0, 0, 1f ));
+				m_beamOne.transform.Rotate( new Vector3( 0, 0, ROTATION_SPEED ));
 			}
 			break;
 			

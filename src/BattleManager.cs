@@ -507,7 +507,7 @@ public class BattleManager : MonoBehaviour
     {
         // Progress only advances when the finished battle is the furthest one reached, and never
         // past 100. Replaying an older battle only updates its history entry.
-        if ( m_currentBattle < 100 && m_currentBattle >= PlayerData.m_currentBattle )
+        if ( m_currentBattle < PlayerData.BATTLES_SIZE && m_currentBattle >= PlayerData.m_currentBattle )
         {
             PlayerData.m_currentBattle ++;
             m_battleIncremented = true;

@@ -95,7 +95,7 @@ public class BehaviourChargeRampage : BaseBehaviour
 			// units past its last cell.
 			this.m_extraMoveDuration += Time.deltaTime * this.me.m_speed;
 			this.me.transform.position = this.me.transform.position + new Vector3(0f, 0f, -Time.deltaTime * this.me.m_speed);
-			if (this.m_extraMoveDuration > 10f)
+			if (this.m_extraMoveDuration > EXTRA_MOVE_DIST)
 			{
 				// Damage and the wall event fire only once, because SetInactive ends this
 				// behaviour.
