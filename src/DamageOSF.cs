@@ -5,10 +5,6 @@ public class DamageOSF: BaseOSF
 	//Fade to start
 	public const float ALPHA_START = 1f;
 	public const float ALPHA_END = 0f;
-	/// <summary>
-	/// ALPHA_START, ALPHA_END and ALPHA_EASING are not used by Show, which passes literal values
-	/// instead.
-	/// </summary>
 	public const float ALPHA_TIME = 0.3f;
 	public const EasingType ALPHA_EASING = EasingType.LINEAR;
 	
@@ -44,7 +40,7 @@ public class DamageOSF: BaseOSF
 		//Begin the effect to fade out
 		if (m_osf_components != null && m_osf_components.ContainsKey("Vignette"))
 		{
-			m_osf_components["Vignette"].Fade(1.0f, 0.0f, ALPHA_TIME, 0, EasingType.LINEAR, 1, false, false);
+			m_osf_components["Vignette"].Fade(ALPHA_START, ALPHA_END, ALPHA_TIME, 0, ALPHA_EASING, 1, false, false);
 		}
 	}
 }
