@@ -148,23 +148,23 @@ public class BasePickupOSF : BaseOSF
 					{
 						if (state == BasePickupOSF.PickupOSFState.EXIT)
 						{
-							if (Time.time > this.m_sequence_start_time + 2.5f)
+							if (Time.time > this.m_sequence_start_time + SHOW_EXIT_TIME)
 							{
 								this.ShowFinish();
 							}
 						}
 					}
-					else if (Time.time > this.m_sequence_start_time + 1.5f)
+					else if (Time.time > this.m_sequence_start_time + SHOW_IDLE_TIME)
 					{
 						this.ShowExit();
 					}
 				}
-				else if (Time.time > this.m_sequence_start_time + 0.23f + 0.1f)
+				else if (Time.time > this.m_sequence_start_time + SHOW_ENTER_TIME + 0.1f)
 				{
 					this.ShowIdle();
 				}
 			}
-			else if (Time.time > this.m_sequence_start_time + 0.23f)
+			else if (Time.time > this.m_sequence_start_time + SHOW_ENTER_TIME)
 			{
 				// After the 0.23 s pop to 110 percent, the icon settles from 110 to 90 percent of
 				// its start scale.
@@ -182,19 +182,19 @@ public class BasePickupOSF : BaseOSF
 		if (this.m_osf_components.ContainsKey("Icon"))
 		{
 			// Icon grows from zero to 110 percent while fading in over 0.2 s.
-			this.m_osf_components["Icon"].Scale(Vector3.zero, this.m_osf_components["Icon"].m_start_scale * 1.1f, 0.23f, 0f, EasingType.LINEAR, 1, false, false);
-			this.m_osf_components["Icon"].Fade(0f, 1f, 0.2f, 0f, EasingType.LINEAR, 1, false, false);
+			this.m_osf_components["Icon"].Scale(Vector3.zero, this.m_osf_components["Icon"].m_start_scale * 1.1f, ALL_SHOW_SCALE_TIME, 0f, ALL_SHOW_SCALE_EASING, 1, false, false);
+			this.m_osf_components["Icon"].Fade(ICON_SHOW_ALPHA_START, ICON_SHOW_ALPHA_END, ICON_SHOW_ALPHA_TIME, 0f, ICON_SHOW_ALPHA_EASING, 1, false, false);
 		}
 		if (this.m_osf_components.ContainsKey("Backdrop"))
 		{
-			this.m_osf_components["Backdrop"].Scale(Vector3.zero, this.m_osf_components["Backdrop"].m_start_scale * 0.8f, 0.23f, 0f, EasingType.LINEAR, 1, false, false);
+			this.m_osf_components["Backdrop"].Scale(Vector3.zero, this.m_osf_components["Backdrop"].m_start_scale * 0.8f, ALL_SHOW_SCALE_TIME, 0f, ALL_SHOW_SCALE_EASING, 1, false, false);
 			this.m_osf_components["Backdrop"].Fade(0f, 1f, 0.2f, 0f, EasingType.LINEAR, 1, false, false);
 		}
 		if (this.m_osf_components.ContainsKey("Rays"))
 		{
 			this.m_osf_components["Rays"].Scale(this.m_osf_components["Rays"].m_start_scale * 0.6f, this.m_osf_components["Rays"].m_start_scale * 1.2f, 2f, 0f, EasingType.LINEAR, 1, false, false);
 			this.m_osf_components["Rays"].Fade(0f, 0.5f, 0.2f, 0f, EasingType.LINEAR, 1, false, false);
-			this.m_osf_components["Rays"].Rotate(0f, -90f, 3.4f, 0f, EasingType.LINEAR, 1, false, false);
+			this.m_osf_components["Rays"].Rotate(RAYS_SHOW_ROTATE_START, RAYS_SHOW_ROTATE_END, RAYS_SHOW_ROTATE_TIME, 0f, RAYS_SHOW_ROTATE_EASING, RAYS_SHOW_ROTATE_LOOPS, false, false);
 		}
 		if (this.m_osf_components.ContainsKey("Rays2"))
 		{
@@ -207,7 +207,7 @@ public class BasePickupOSF : BaseOSF
 		if (this.m_osf_components.ContainsKey("Vignette"))
 		{
 			// The vignette fade starts 0.1 s late and reaches half opacity.
-			this.m_osf_components["Vignette"].Fade(0f, 0.5f, 0.2f, 0.1f, EasingType.LINEAR, 1, false, false);
+			this.m_osf_components["Vignette"].Fade(VIGNETTE_SHOW_ALPHA_START, VIGNETTE_SHOW_ALPA_END, VIGNETTE_SHOW_ALPHA_TIME, VIGNETTE_SHOW_ALPHA_DELAY, VIGNETTE_SHOW_ALPHA_EASING, 1, false, false);
 		}
 		this.m_state = BasePickupOSF.PickupOSFState.ENTER;
 	}
@@ -227,22 +227,22 @@ public class BasePickupOSF : BaseOSF
 		{
 			// The icon fade is delayed 0.1 s; its shrink starts at 90 percent, where the settle
 			// ended.
-			this.m_osf_components["Icon"].Fade(1f, 0f, 0.25f, 0.1f, EasingType.LINEAR, 1, false, false);
+			this.m_osf_components["Icon"].Fade(1f, 0f, ALL_HIDE_ALPHA_TIME, ICON_HIDE_ALPHA_DELAY, ALL_HIDE_ALPHA_EASING, 1, false, false);
 			this.m_osf_components["Icon"].Scale(this.m_osf_components["Icon"].m_start_scale * 0.9f, this.m_osf_components["Icon"].m_start_scale * 0.5f, 0.5f, 0f, EasingType.LINEAR, 1, false, false);
 		}
 		if (this.m_osf_components.ContainsKey("Backdrop"))
 		{
-			this.m_osf_components["Backdrop"].Fade(1f, 0f, 0.25f, 0f, EasingType.LINEAR, 1, false, false);
+			this.m_osf_components["Backdrop"].Fade(1f, 0f, ALL_HIDE_ALPHA_TIME, 0f, ALL_HIDE_ALPHA_EASING, 1, false, false);
 			// The backdrop shrinks from its current scale, not a fixed start value.
 			this.m_osf_components["Backdrop"].Scale(this.m_osf_components["Backdrop"].transform.localScale, this.m_osf_components["Backdrop"].transform.localScale * 0.5f, 0.5f, 0f, EasingType.LINEAR, 1, false, false);
 		}
 		if (this.m_osf_components.ContainsKey("Rays"))
 		{
-			this.m_osf_components["Rays"].Fade(0.5f, 0f, 0.25f, 0f, EasingType.LINEAR, 1, false, false);
+			this.m_osf_components["Rays"].Fade(0.5f, 0f, ALL_HIDE_ALPHA_TIME, 0f, ALL_HIDE_ALPHA_EASING, 1, false, false);
 		}
 		if (this.m_osf_components.ContainsKey("Rays2"))
 		{
-			this.m_osf_components["Rays2"].Fade(0.5f, 0f, 0.25f, 0f, EasingType.LINEAR, 1, false, false);
+			this.m_osf_components["Rays2"].Fade(0.5f, 0f, ALL_HIDE_ALPHA_TIME, 0f, ALL_HIDE_ALPHA_EASING, 1, false, false);
 		}
 		this.m_state = BasePickupOSF.PickupOSFState.EXIT;
 	}
