@@ -43,7 +43,7 @@ public class BehaviourChargeRampage : BaseBehaviour
 	/// </summary>
 	public BehaviourChargeRampage()
 	{
-		this.m_vfxNames.Add("rampage");
+		this.m_vfxNames.Add(EFFECT_NAME);
 	}
 	public override void OnStateEnter()
 	{
@@ -74,7 +74,7 @@ public class BehaviourChargeRampage : BaseBehaviour
 		// The "shoot" animation is used as the enrage clip, and RAMPAGE leaves only once it stops
 		// playing.
 		case BehaviourChargeRampage.State.RAMPAGE:
-			this.ActivateEffects("rampage");
+			this.ActivateEffects(EFFECT_NAME);
 			this.me.m_animation.CrossFade("shoot");
 			SoundManager.StopSound(this.me.audio);
 			SoundManager.PlaySound(this.me.audio, this.me.m_soundEnrage, false, false, 0f);
@@ -117,9 +117,9 @@ public class BehaviourChargeRampage : BaseBehaviour
 				this.me.m_speed = this.me.m_base_speed * Constants.zMoveCompensation;
 				// An active ice slow keeps its own speed, so it has to be recomputed from the new
 				// base speed or the boost would be lost.
-				if (this.me.m_active_buffs != null && this.me.m_active_buffs.ContainsKey("BUFF_ICE_EFFECT"))
+				if (this.me.m_active_buffs != null && this.me.m_active_buffs.ContainsKey(BuffIceEffect.KEY))
 				{
-					ICPBuff iceBuff = this.me.m_active_buffs["BUFF_ICE_EFFECT"];
+					ICPBuff iceBuff = this.me.m_active_buffs[BuffIceEffect.KEY];
 					((BuffIceEffect)iceBuff).RecalculateSpeed();
 				}
 				this.SetState(BehaviourChargeRampage.State.RAMPAGE);
@@ -293,7 +293,7 @@ public class BehaviourChargeRampage : BaseBehaviour
 			{
 				SoundManager.StopSound(this.me.audio);
 				SoundManager.PlaySound(this.me.audio, this.me.m_soundRun, false, false, 0f);
-				this.DeactivateEffects("rampage");
+				this.DeactivateEffects(EFFECT_NAME);
 				this.SetState(BehaviourChargeRampage.State.RUNNING);
 			}
 			break;
@@ -301,11 +301,11 @@ public class BehaviourChargeRampage : BaseBehaviour
 	}
 	public override void OnStateDestroy()
 	{
-		this.DeactivateEffects("rampage");
+		this.DeactivateEffects(EFFECT_NAME);
 	}
 	public override void OnStateExit()
 	{
-		this.DeactivateEffects("rampage");
+		this.DeactivateEffects(EFFECT_NAME);
 		base.OnStateExit();
 	}
 	/// <summary>

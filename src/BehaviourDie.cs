@@ -33,10 +33,10 @@ public class BehaviourDie : BaseBehaviour
 	public BehaviourDie.DeathType m_deathType;
 	public BehaviourDie()
 	{
-		this.m_vfxNames.Add("earth_death");
-		this.m_vfxNames.Add("fire_death");
-		this.m_vfxNames.Add("ice_death");
-		this.m_vfxNames.Add("die");
+		this.m_vfxNames.Add(EFFECT_DEATH_EARTH);
+		this.m_vfxNames.Add(EFFECT_DEATH_FIRE);
+		this.m_vfxNames.Add(EFFECT_DEATH_ICE);
+		this.m_vfxNames.Add(EFFECT_DEATH);
 	}
 	public override void OnStateEnter()
 	{
@@ -117,22 +117,22 @@ public class BehaviourDie : BaseBehaviour
 				{
 					if (this.m_deathType == BehaviourDie.DeathType.REGULAR)
 					{
-						this.ActivateEffects("die");
+						this.ActivateEffects(EFFECT_DEATH);
 					}
 				}
 				else
 				{
-					this.ActivateEffects("ice_death");
+					this.ActivateEffects(EFFECT_DEATH_ICE);
 				}
 			}
 			else
 			{
-				this.ActivateEffects("fire_death");
+				this.ActivateEffects(EFFECT_DEATH_FIRE);
 			}
 		}
 		else
 		{
-			this.ActivateEffects("earth_death");
+			this.ActivateEffects(EFFECT_DEATH_EARTH);
 		}
 		SoundManager.PlaySound(this.me.audio, this.me.m_sound_die, false, false, 0f);
 		SoundManager.PlayStatic(this.me.m_sound_death_chatter, Vector3.zero);
@@ -162,10 +162,10 @@ public class BehaviourDie : BaseBehaviour
 	}
 	public override void OnStateExit()
 	{
-		this.DeactivateEffects("earth_death");
-		this.DeactivateEffects("fire_death");
-		this.DeactivateEffects("ice_death");
-		this.DeactivateEffects("die");
+		this.DeactivateEffects(EFFECT_DEATH_EARTH);
+		this.DeactivateEffects(EFFECT_DEATH_FIRE);
+		this.DeactivateEffects(EFFECT_DEATH_ICE);
+		this.DeactivateEffects(EFFECT_DEATH);
 		base.OnStateExit();
 		// Enemies that died by reaching the wall already raised the wall event, so they don't also
 		// count as killed.
@@ -178,10 +178,10 @@ public class BehaviourDie : BaseBehaviour
 	}
 	public override void OnStateDestroy()
 	{
-		this.DeactivateEffects("earth_death");
-		this.DeactivateEffects("fire_death");
-		this.DeactivateEffects("ice_death");
-		this.DeactivateEffects("die");
+		this.DeactivateEffects(EFFECT_DEATH_EARTH);
+		this.DeactivateEffects(EFFECT_DEATH_FIRE);
+		this.DeactivateEffects(EFFECT_DEATH_ICE);
+		this.DeactivateEffects(EFFECT_DEATH);
 		base.OnStateDestroy();
 		this.me.m_is_invincible = false;
 		this.me.SetInactive();
