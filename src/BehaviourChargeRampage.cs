@@ -172,16 +172,16 @@ public class BehaviourChargeRampage : BaseBehaviour
 				}
 				grid.x = this.me.m_position.x - 1;
 				grid.y = this.me.m_position.y;
-				Grid2 grid2 = new Grid2(this.me.m_position.x - 1, this.me.m_position.y + 1);
-				if (NavigationGrid.IsValid(grid, this.me.m_size) && NavigationGrid.IsGridEmptyExclusive(grid, this.me.m_size, this.me.m_position) && NavigationGrid.IsGridEmptyExclusive(grid2, this.me.m_size, this.me.m_position))
+				Grid2 diagonal = new Grid2(this.me.m_position.x - 1, this.me.m_position.y + 1);
+				if (NavigationGrid.IsValid(grid, this.me.m_size) && NavigationGrid.IsGridEmptyExclusive(grid, this.me.m_size, this.me.m_position) && NavigationGrid.IsGridEmptyExclusive(diagonal, this.me.m_size, this.me.m_position))
 				{
 					this.m_move_waypoints.Enqueue(grid);
 					return;
 				}
 				grid.x = this.me.m_position.x + 1;
 				grid.y = this.me.m_position.y;
-				grid2 = new Grid2(this.me.m_position.x + 1, this.me.m_position.y + 1);
-				if (NavigationGrid.IsValid(grid, this.me.m_size) && NavigationGrid.IsGridEmptyExclusive(grid, this.me.m_size, this.me.m_position) && NavigationGrid.IsGridEmptyExclusive(grid2, this.me.m_size, this.me.m_position))
+				diagonal = new Grid2(this.me.m_position.x + 1, this.me.m_position.y + 1);
+				if (NavigationGrid.IsValid(grid, this.me.m_size) && NavigationGrid.IsGridEmptyExclusive(grid, this.me.m_size, this.me.m_position) && NavigationGrid.IsGridEmptyExclusive(diagonal, this.me.m_size, this.me.m_position))
 				{
 					this.m_move_waypoints.Enqueue(grid);
 					return;
@@ -225,8 +225,8 @@ public class BehaviourChargeRampage : BaseBehaviour
 						// With no plan, the default move is one row forward in y.
 						this.m_move_waypoints.Enqueue(new Grid2(this.me.m_position.x, this.me.m_position.y + 1));
 					}
-					Grid2 grid3 = this.m_move_waypoints.Peek();
-					if (!NavigationGrid.IsGridEmptyExclusive(grid3, this.me.m_size, this.me.m_position))
+					Grid2 next = this.m_move_waypoints.Peek();
+					if (!NavigationGrid.IsGridEmptyExclusive(next, this.me.m_size, this.me.m_position))
 					{
 						this.m_is_blocked = true;
 						this.m_block_retries = 0;
@@ -234,33 +234,33 @@ public class BehaviourChargeRampage : BaseBehaviour
 						this.me.m_animation.CrossFade("idle");
 						return;
 					}
-					Grid2 grid4 = this.m_move_waypoints.Dequeue();
+					Grid2 target = this.m_move_waypoints.Dequeue();
 					this.m_current_origin3d = NavigationGrid.GetLocator(this.me.m_position, this.me.m_size);
-					this.m_current_target3d = NavigationGrid.GetLocator(grid4, this.me.m_size);
-					float magnitude2 = (this.m_current_target3d - this.m_current_origin3d).magnitude;
+					this.m_current_target3d = NavigationGrid.GetLocator(target, this.me.m_size);
+					float magnitude = (this.m_current_target3d - this.m_current_origin3d).magnitude;
 					this.m_step_start_time = Time.time;
-					this.m_step_total_time = magnitude2 / this.me.m_speed;
+					this.m_step_total_time = magnitude / this.me.m_speed;
 					// The target cell is claimed as the step starts, so other enemies see it as
 					// taken for the whole step.
 					NavigationGrid.FreeGrid(this.me.m_position, this.me.m_size);
-					NavigationGrid.OccupyGrid(grid4, this.me.m_size);
+					NavigationGrid.OccupyGrid(target, this.me.m_size);
 					// The speed factor depends on direction. Straight-ahead steps use base speed,
 					// sideways steps use zMoveCompensation, and diagonals use xzMoveCompensation.
 					// The duration above was computed with the previous speed.
-					if (grid4.x == this.me.m_position.x)
+					if (target.x == this.me.m_position.x)
 					{
 						this.me.m_speed = this.me.m_base_speed;
 					}
-					if (grid4.y == this.me.m_position.y)
+					if (target.y == this.me.m_position.y)
 					{
 						this.me.m_speed = this.me.m_base_speed * Constants.zMoveCompensation;
 					}
-					if (grid4.y != this.me.m_position.y && grid4.x != this.me.m_position.x)
+					if (target.y != this.me.m_position.y && target.x != this.me.m_position.x)
 					{
 						this.me.m_speed = this.me.m_base_speed * Constants.xzMoveCompensation;
 					}
 					this.me.m_move_interrupted = false;
-					this.me.m_position = grid4;
+					this.me.m_position = target;
 					this.m_is_moving = true;
 					return;
 				}
