@@ -166,12 +166,12 @@ public class BehaviourMoveRampage : BaseBehaviour
                 
                 if (m_target.type == MoveTargetType.UNDEFINED) {
                     NavigationGrid.GetNearestFree( ref m_actual_target, me.m_size );
-                    Queue<Grid2> session;
+                    Queue<Grid2> path;
                     // A full search is tried first; if it finds nothing, a random column (0 up to
                     // grid width minus one, as the int overload excludes the max) is picked to
                     // break the deadlock.
-                    if (NavigationGrid.GetPath(me.m_position, m_actual_target, out session, me.m_size)) {
-                        m_waypoints = session;
+                    if (NavigationGrid.GetPath(me.m_position, m_actual_target, out path, me.m_size)) {
+                        m_waypoints = path;
                     } else {
                         m_actual_target.x = UnityEngine.Random.Range( 0, NavigationGrid.m_grid_size.x );
                         NavigationGrid.GetPathNaive(
@@ -197,9 +197,9 @@ public class BehaviourMoveRampage : BaseBehaviour
                 
                 default:
                     NavigationGrid.GetNearestFree( ref m_actual_target, me.m_size );
-                    Queue<Grid2> session;
-                    if (NavigationGrid.GetPath(me.m_position, m_actual_target, out session, me.m_size)) {
-                        m_waypoints = session;
+                    Queue<Grid2> path;
+                    if (NavigationGrid.GetPath(me.m_position, m_actual_target, out path, me.m_size)) {
+                        m_waypoints = path;
                     } else {
                         me.m_animation.CrossFade("idle");
                     }
