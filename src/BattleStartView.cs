@@ -18,7 +18,7 @@ public class BattleStartView
 
     private Transform m_presaleParent;
     private UILabel m_upgradeMessageLabel;
-    private UILabel m_buttonNumberLabel;
+    private UILabel m_battleNumberLabel;
 
     private UISprite m_presaleCastleImage;
     private UISprite m_presaleElementalImage;
@@ -73,7 +73,7 @@ public class BattleStartView
 
         m_presaleParent = parent.FindTransform("BattleStartView", false);
         m_upgradeMessageLabel = parent.FindTransform("UpgradeMessageLabel", false).GetComponent<UILabel>();
-        m_buttonNumberLabel = parent.FindTransform("BattleNumberLabel", false).GetComponent<UILabel>();
+        m_battleNumberLabel = parent.FindTransform("BattleNumberLabel", false).GetComponent<UILabel>();
 
         m_presaleCastleImage = parent.FindTransform("ButtonPreSaleCastle", false).GetComponent<UIButton>().GetComponentInChildren<UISprite>();
         m_presaleElementalImage = parent.FindTransform("ButtonPreSaleElemental", false).GetComponent<UIButton>().GetComponentInChildren<UISprite>();
@@ -117,7 +117,7 @@ public class BattleStartView
         BattlePreSaleProperties properties = m_battlePreSaleManager.GetProperties(battleNumber);
 
         m_upgradeMessageLabel.text = StringManager.Instance.GetString(properties.titleId);
-        m_buttonNumberLabel.text = string.Format("{0} {1}", StringManager.Instance.GetString(BATTLE_LABEL_ID), battleNumber);
+        m_battleNumberLabel.text = string.Format("{0} {1}", StringManager.Instance.GetString(BATTLE_LABEL_ID), battleNumber);
 
         m_presaleCastleImage.spriteName = properties.castleIcon;
         m_presaleElementalImage.spriteName = properties.elementalIcon;
