@@ -180,18 +180,18 @@ public class ScreenGame : MenuScreen
 		
 		/// Ice
 		Transform child = UnityEx.FindChild(transform, "IceElementalArea", false);
-		m_elementalButtons[0] = new ElementalButton(child, 
+		m_elementalButtons[(int)ElementalButtonName.ICE] = new ElementalButton(child, 
 												   UnityEx.FindChild(child, "Sprite", false).GetComponent<UISprite>(),
 												   UnityEx.FindChild(child, "IceElementalButton", false).GetComponent<UIImageButton>());
 		
 		/// Fire
 		child = UnityEx.FindChild(transform, "FireElementalArea", false);
-		m_elementalButtons[1] = new ElementalButton(child, 
+		m_elementalButtons[(int)ElementalButtonName.FIRE] = new ElementalButton(child, 
 									                UnityEx.FindChild(child, "Sprite", false).GetComponent<UISprite>(),
 									                UnityEx.FindChild(child, "FireElementalButton", false).GetComponent<UIImageButton>());
 		/// Earth;
 		child = UnityEx.FindChild(transform, "EarthElementalArea", false);
-		m_elementalButtons[2] = new ElementalButton(child, 
+		m_elementalButtons[(int)ElementalButtonName.EARTH] = new ElementalButton(child, 
 									                UnityEx.FindChild(child, "Sprite", false).GetComponent<UISprite>(),
 									                UnityEx.FindChild(child, "EarthElementalButton", false).GetComponent<UIImageButton>());
 		
@@ -412,9 +412,9 @@ public class ScreenGame : MenuScreen
 			    m_topRightParent.localPosition = Easing.Apply(TOP_RIGHT_LOC[1], TOP_RIGHT_LOC[0], m_timer, TRANSITION_IN_DURATION, EasingType.IN_QUADRATIC);
 			    m_hearthParent.localPosition = Easing.Apply(HEARTH_LOC[1], HEARTH_LOC[0], m_timer, TRANSITION_IN_DURATION, EasingType.IN_QUADRATIC);
 
-				m_elementalButtons[0].parent.localPosition = Easing.Apply( ICE_LOC[1], ICE_LOC[0], m_timer, TRANSITION_IN_DURATION, EasingType.IN_QUADRATIC );
-				m_elementalButtons[2].parent.localPosition = Easing.Apply( EARTH_LOC[1], EARTH_LOC[0], m_timer, TRANSITION_IN_DURATION, EasingType.IN_QUADRATIC);
-			    m_elementalButtons[1].parent.localPosition = Easing.Apply( FIRE_LOC[1], FIRE_LOC[0], m_timer, TRANSITION_IN_DURATION, EasingType.IN_QUADRATIC);
+				m_elementalButtons[(int)ElementalButtonName.ICE].parent.localPosition = Easing.Apply( ICE_LOC[1], ICE_LOC[0], m_timer, TRANSITION_IN_DURATION, EasingType.IN_QUADRATIC );
+				m_elementalButtons[(int)ElementalButtonName.EARTH].parent.localPosition = Easing.Apply( EARTH_LOC[1], EARTH_LOC[0], m_timer, TRANSITION_IN_DURATION, EasingType.IN_QUADRATIC);
+			    m_elementalButtons[(int)ElementalButtonName.FIRE].parent.localPosition = Easing.Apply( FIRE_LOC[1], FIRE_LOC[0], m_timer, TRANSITION_IN_DURATION, EasingType.IN_QUADRATIC);
 				
 				
 				// When the slide-in finishes the battle is started and the screen waits in INITIAL
@@ -473,9 +473,9 @@ public class ScreenGame : MenuScreen
 				m_topRightParent.localPosition = TOP_RIGHT_LOC[0];
 				m_hearthParent.localPosition = HEARTH_LOC[0];
 				
-				m_elementalButtons[0].parent.localPosition = ICE_LOC[0];
-				m_elementalButtons[2].parent.localPosition = EARTH_LOC[0];
-				m_elementalButtons[1].parent.localPosition = FIRE_LOC[0];
+				m_elementalButtons[(int)ElementalButtonName.ICE].parent.localPosition = ICE_LOC[0];
+				m_elementalButtons[(int)ElementalButtonName.EARTH].parent.localPosition = EARTH_LOC[0];
+				m_elementalButtons[(int)ElementalButtonName.FIRE].parent.localPosition = FIRE_LOC[0];
                 UpdateElementalButtons();
                 break;
             case State.IDLE:
@@ -497,9 +497,9 @@ public class ScreenGame : MenuScreen
 				m_topRightParent.localPosition = TOP_RIGHT_LOC[1];
 				m_hearthParent.localPosition = HEARTH_LOC[1];
 				
-				m_elementalButtons[0].parent.localPosition = ICE_LOC[1];
-				m_elementalButtons[2].parent.localPosition = EARTH_LOC[1];
-				m_elementalButtons[1].parent.localPosition = FIRE_LOC[1];
+				m_elementalButtons[(int)ElementalButtonName.ICE].parent.localPosition = ICE_LOC[1];
+				m_elementalButtons[(int)ElementalButtonName.EARTH].parent.localPosition = EARTH_LOC[1];
+				m_elementalButtons[(int)ElementalButtonName.FIRE].parent.localPosition = FIRE_LOC[1];
                 
                 m_timer = 0f;
 				
