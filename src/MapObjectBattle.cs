@@ -253,7 +253,7 @@ public class MapObjectBattle : MapObject
 				for(int i = 0; i < friendsList.Count; i++) {
 					
 					// Battle 100 and above skips the next-battle check and takes the first friend.
-					if(m_battleData.m_battleIndex < 100) {
+					if(m_battleData.m_battleIndex < PlayerData.BATTLES_SIZE) {
 						bool obstacle = false;
 
 						List<FacebookFriendScore> nextList = GameManager.instance.m_facebook.GetFriendsAtBattle(m_battleData.m_battleIndex+1);	

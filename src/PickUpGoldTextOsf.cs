@@ -58,7 +58,7 @@ public class PickUpGoldTextOsf : Osf
 			
 		case State.SHOWING:
 			{
-				if( m_timer >= STATE_DURATION[ 1 ] )
+				if( m_timer >= STATE_DURATION[ (int)State.SHOWING ] )
 				{
 					Hide();
 				}

@@ -524,7 +524,7 @@ public class ScreenGame : MenuScreen
             case State.REVIVE:
                 m_reviveView.m_lastUpdate = Time.realtimeSinceStartup;
                 // The revive offer lasts 10 seconds.
-                m_reviveView.m_reviveCounter = 10f;
+                m_reviveView.m_reviveCounter = ReviveView.MAX_REVIVE_TIME;
                 m_reviveView.m_counterLabel.text = Mathf.CeilToInt(m_reviveView.m_reviveCounter).ToString();
                 m_reviveView.m_parent.gameObject.SetActive(true);
                 break;
