@@ -11,11 +11,11 @@ public class AdXTracking
 		if (Application.platform == RuntimePlatform.Android)
 		{
 			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.zalnolixentertainment.AdXOverride.AdXActivity");
-			AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("OverrideInstance");
+			AndroidJavaObject overrideInstance = androidJavaClass.GetStatic<AndroidJavaObject>("OverrideInstance");
 			// Skips the call when the plugin has no static OverrideInstance set yet.
-			if (@static != null)
+			if (overrideInstance != null)
 			{
-				@static.Call("sendEvent", new object[]
+				overrideInstance.Call("sendEvent", new object[]
 				{
 					eventname,
 					valuestr,
