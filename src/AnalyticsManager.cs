@@ -524,7 +524,7 @@ public class AnalyticsManager : MonoBehaviour
         LogEventWithParameters(eventName, parameters, false);
 
         // Armory entries are passed on for the first five battles only.
-        if (PlayerData.m_currentBattle <= 5)
+        if (PlayerData.m_currentBattle <= ARMORY_FIRST_BATTLES_TO_LOG)
             LogArmoryEnterWithBattleNumber(PlayerData.m_currentBattle, source);
     }
 

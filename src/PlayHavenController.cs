@@ -282,7 +282,7 @@ public class PlayHavenController : MonoBehaviour
                 break;
         }
         #region O Offers Completed - AppDisplayTag: win_last_battle
-        if (isWon && PlayerData.m_currentBattle >= 100)
+        if (isWon && PlayerData.m_currentBattle >= PlayerData.BATTLES_SIZE)
         {
             ContentRequest((int)PLACEMENT_TAGS.WIN_LAST_BATTLE);
         }
