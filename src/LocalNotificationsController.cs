@@ -126,9 +126,9 @@ public class LocalNotificationsController
 			
 			if(GameManager.DEBUG_ENABLED)
 			{
-				Debug.Log((string.Format("NotificationController :: Notification={0} :: RepeatingIntervalMinutes={1}", 
+				Debug.Log(string.Format("NotificationController :: Notification={0} :: RepeatingIntervalMinutes={1}", 
 													"days", 
-													((i + 1) * repeatingInterval) / 60)).ToString());
+													((i + 1) * repeatingInterval) / 60));
 			}
 		}
 	}
@@ -150,8 +150,7 @@ public class LocalNotificationsController
 	
 	public static DateTime AdjustTime(string name, DateTime selectedTime)
 	{
-		DateTime notifyDate = default(DateTime);
-		notifyDate = selectedTime;
+		DateTime notifyDate = selectedTime;
 		try
 		{
 			// Steps forward at most 24 hours, one hour at a time, until the hour falls inside
