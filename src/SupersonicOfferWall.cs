@@ -53,8 +53,7 @@ public class SupersonicOfferWall : BaseOfferWall
 
         #if !UNITY_EDITOR
 
-        Dictionary<string, object> ext_params = null;
-        ext_params = new Dictionary<string, object>();
+        Dictionary<string, object> ext_params = new Dictionary<string, object>();
         ext_params.Add("demoCampaigns", 1); //1 for on, 0 for off
 
         Supersonic.initOfferWall(APPLICATION_KEY_ANDROID, SystemInfo.deviceUniqueIdentifier, ext_params);
