@@ -280,9 +280,9 @@ public class AISimulation : MonoBehaviour
 		}
 		
 		fileWriter.WriteLine("Day #,Iterations,Gold (avg),Score (avg),Kills (avg),Max. Killstreak (avg),Enemies," + groupsHeader);
-		foreach(int red in m_dayStats.Keys)
+		foreach(int day in m_dayStats.Keys)
 		{
-			var stats = m_dayStats[red];
+			var stats = m_dayStats[day];
 			
 			if(stats.iterations > 0)
 			{
@@ -305,7 +305,7 @@ public class AISimulation : MonoBehaviour
 				}
 				
 				string[] inputs = new string[7 + groups.Length];
-				inputs[0] = red.ToString();
+				inputs[0] = day.ToString();
 				inputs[1] = stats.iterations.ToString();
 				// This is integer division before rounding, so the average is truncated. For
 				// example, 7 gold over 2 iterations writes 3.
@@ -325,7 +325,7 @@ public class AISimulation : MonoBehaviour
 			else
 			{
 				// Days with no iterations get zeroed columns, which avoids dividing by zero.
-				fileWriter.WriteLine("{0},{1},{2},{3},{4},{5},{6},{7}", red, stats.iterations, 0, 0, 0, 0, string.Empty, string.Empty);
+				fileWriter.WriteLine("{0},{1},{2},{3},{4},{5},{6},{7}", day, stats.iterations, 0, 0, 0, 0, string.Empty, string.Empty);
 			}
 		}
 		
