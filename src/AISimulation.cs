@@ -188,15 +188,15 @@ public class AISimulation : MonoBehaviour
 		{
 			// Unity names instances with a "(Clone)" suffix. Stripping it groups spawns by prefab
 			// name.
-			string property = enemy.name.Replace("(Clone)", string.Empty);
+			string enemyName = enemy.name.Replace("(Clone)", string.Empty);
 			var stats = m_dayStats[m_levelManager.m_currentBattle];
 
-			if(!stats.enemies.ContainsKey(property))
+			if(!stats.enemies.ContainsKey(enemyName))
 			{
-				stats.enemies.Add(property, 0);
+				stats.enemies.Add(enemyName, 0);
 			}
 
-			++stats.enemies[property];
+			++stats.enemies[enemyName];
 
 			// Enemies are grouped by their gold value: base score times the scavenge modifier at
 			// the current level, truncated to int. For example, a base of 10 with a modifier of
