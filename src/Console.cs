@@ -260,7 +260,7 @@ public class Console : MonoBehaviour
 					}
 					
 					if(GUI.Button(new Rect(Screen.width-150*m_guiXScale,590*m_guiYScale,150*m_guiXScale,30*m_guiYScale),"UNL ALLB")) {
-						PlayerData.m_currentBattle = 100;
+						PlayerData.m_currentBattle = PlayerData.BATTLES_SIZE;
 						(FindObjectOfType(typeof(MapManager)) as MapManager).Show();
 					}
 					
