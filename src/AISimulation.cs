@@ -313,7 +313,7 @@ public class AISimulation : MonoBehaviour
 				inputs[3] = Mathf.RoundToInt(stats.score / stats.iterations).ToString();
 				inputs[4] = Mathf.RoundToInt(stats.kills / stats.iterations).ToString();
 				inputs[5] = Mathf.RoundToInt(stats.killstreakMax / stats.iterations).ToString();
-				inputs[6] = enemies.ToString();
+				inputs[6] = enemies;
 				
 				for(int i = 7; i < inputs.Length; ++i)
 				{

@@ -509,22 +509,22 @@ public class Console : MonoBehaviour
 				case "set":
 					// Coordinates are given as "x,y" with no spaces, e.g. "set 3,4". A 1x1 cell is
 					// occupied, while is_empty and nearest below test a 2x2 area.
-					string[] s = tokens[1].ToString().Split(',');
+					string[] s = tokens[1].Split(',');
 					Grid2 g1 = new Grid2(int.Parse(s[0]),int.Parse(s[1]));
 					NavigationGrid.OccupyGrid(g1,new Grid2(1,1));
 					break;
 				case "free":
-					string[] u = tokens[1].ToString().Split(',');
+					string[] u = tokens[1].Split(',');
 					Grid2 g2 = new Grid2(int.Parse(u[0]),int.Parse(u[1]));
 					NavigationGrid.FreeGrid(g2,new Grid2(1,1));
 					break;
 				case "is_empty":
-					string[] t = tokens[1].ToString().Split(',');
+					string[] t = tokens[1].Split(',');
 					Grid2 g3 = new Grid2(int.Parse(t[0]),int.Parse(t[1]));
 					Log(NavigationGrid.IsGridEmpty(g3,new Grid2(2,2)).ToString());
 					break;
 				case "nearest":
-					string[] f = tokens[1].ToString().Split(',');
+					string[] f = tokens[1].Split(',');
 					Grid2 g4 = new Grid2(int.Parse(f[0]),int.Parse(f[1]));
 					// g4 is passed by ref, and the logged value is whatever GetNearestFree writes
 					// back into it.
@@ -541,18 +541,18 @@ public class Console : MonoBehaviour
 					// Form: "add 50 gold" or "add 50 g". An unknown currency word does nothing,
 					// and the amount is not clamped.
 					int quantity = System.Convert.ToInt32(tokens[1]);
-					if(tokens[2].ToString().ToLower() == "gold" || tokens[2].ToString().ToLower() == "g") {
+					if(tokens[2].ToLower() == "gold" || tokens[2].ToLower() == "g") {
 						PlayerData.m_currencyGold += quantity;
-					} else if(tokens[2].ToString().ToLower() == "crystal" || tokens[2].ToString().ToLower() == "c") {
+					} else if(tokens[2].ToLower() == "crystal" || tokens[2].ToLower() == "c") {
 						PlayerData.m_currencyCrystals += quantity;
 					}
 					break;
 					
 				case "remove": // Only gold or crystals
 					quantity = System.Convert.ToInt32(tokens[1]);
-					if(tokens[2].ToString().ToLower() == "gold" || tokens[2].ToString().ToLower() == "g") {
+					if(tokens[2].ToLower() == "gold" || tokens[2].ToLower() == "g") {
 						PlayerData.m_currencyGold -= quantity;
-					} else if(tokens[2].ToString().ToLower() == "crystal" || tokens[2].ToString().ToLower() == "c") {
+					} else if(tokens[2].ToLower() == "crystal" || tokens[2].ToLower() == "c") {
 						PlayerData.m_currencyCrystals -= quantity;
 					}
 					break;
