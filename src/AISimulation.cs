@@ -188,15 +188,15 @@ public class AISimulation : MonoBehaviour
 		{
 			// Unity names instances with a "(Clone)" suffix. Stripping it groups spawns by prefab
 			// name.
-			string property = enemy.name.Replace("(Clone)", string.Empty);
+			string enemyName = enemy.name.Replace("(Clone)", string.Empty);
 			var stats = m_dayStats[m_levelManager.m_currentBattle];
 
-			if(!stats.enemies.ContainsKey(property))
+			if(!stats.enemies.ContainsKey(enemyName))
 			{
-				stats.enemies.Add(property, 0);
+				stats.enemies.Add(enemyName, 0);
 			}
 
-			++stats.enemies[property];
+			++stats.enemies[enemyName];
 
 			// Enemies are grouped by their gold value: base score times the scavenge modifier at
 			// the current level, truncated to int. For example, a base of 10 with a modifier of
@@ -280,9 +280,9 @@ public class AISimulation : MonoBehaviour
 		}
 		
 		fileWriter.WriteLine("Day #,Iterations,Gold (avg),Score (avg),Kills (avg),Max. Killstreak (avg),Enemies," + groupsHeader);
-		foreach(int red in m_dayStats.Keys)
+		foreach(int day in m_dayStats.Keys)
 		{
-			var stats = m_dayStats[red];
+			var stats = m_dayStats[day];
 			
 			if(stats.iterations > 0)
 			{
@@ -305,7 +305,7 @@ public class AISimulation : MonoBehaviour
 				}
 				
 				string[] inputs = new string[7 + groups.Length];
-				inputs[0] = red.ToString();
+				inputs[0] = day.ToString();
 				inputs[1] = stats.iterations.ToString();
 				// This is integer division before rounding, so the average is truncated. For
 				// example, 7 gold over 2 iterations writes 3.
@@ -313,7 +313,7 @@ public class AISimulation : MonoBehaviour
 				inputs[3] = Mathf.RoundToInt(stats.score / stats.iterations).ToString();
 				inputs[4] = Mathf.RoundToInt(stats.kills / stats.iterations).ToString();
 				inputs[5] = Mathf.RoundToInt(stats.killstreakMax / stats.iterations).ToString();
-				inputs[6] = enemies.ToString();
+				inputs[6] = enemies;
 				
 				for(int i = 7; i < inputs.Length; ++i)
 				{
@@ -325,7 +325,7 @@ public class AISimulation : MonoBehaviour
 			else
 			{
 				// Days with no iterations get zeroed columns, which avoids dividing by zero.
-				fileWriter.WriteLine("{0},{1},{2},{3},{4},{5},{6},{7}", red, stats.iterations, 0, 0, 0, 0, string.Empty, string.Empty);
+				fileWriter.WriteLine("{0},{1},{2},{3},{4},{5},{6},{7}", day, stats.iterations, 0, 0, 0, 0, string.Empty, string.Empty);
 			}
 		}
 		
